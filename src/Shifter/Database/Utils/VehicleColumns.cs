@@ -1,0 +1,10 @@
+namespace Shifter.Database.Utils;
+
+/// <summary>
+/// Column name constants for the Vehicle table.
+/// </summary>
+public class VehicleColumns
+{
+    public const string ID = "id",
+        Name = "name";
+}

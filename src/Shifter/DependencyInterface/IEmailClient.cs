@@ -1,0 +1,13 @@
+using Shifter.Models;
+
+namespace Shifter.DependencyInterface
+{
+    public interface IEmailClient
+    {
+        void SendMail(Email mail);
+        /// <summary>
+        /// Check this before calling SendMail.
+        /// </summary>
+        bool CanSendEmail { get; }
+    }
+}

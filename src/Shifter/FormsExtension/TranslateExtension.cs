@@ -1,0 +1,39 @@
+using ShifterApp.Translation;
+using System;
+using Microsoft.Maui.Controls;
+using Microsoft.Maui.Controls.Xaml;
+
+namespace Shifter.FormsExtension
+{
+    /// <summary>
+    /// XAML markup extension that looks up Text as a translation key.
+    /// </summary>
+    [ContentProperty(nameof(Text))]
+    public class TranslateExtension : IMarkupExtension
+    {
+        public string Text
+        {
+            set;
+            get;
+        }
+
+        public string Format
+        {
+            set;
+            get;
+        }
+
+        public object ProvideValue(IServiceProvider serviceProvider)
+        {
+            // A missing key gives an empty string, and this check runs before the service provider
+            // is checked.
+            if (Text == null)
+                return "";
+            if (serviceProvider == null)
+                throw new ArgumentNullException();
+            // Format is added to the end of the translated text; when it is null, nothing is
+            // added.
+            return ResourceLoader.Instance[Text] + Format;
+        }
+    }
+}

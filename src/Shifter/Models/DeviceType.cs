@@ -1,0 +1,14 @@
+namespace Shifter.Models
+{
+    /// <summary>
+    /// Values come from position. UNKNOWN_DEVICE is last, at 4.
+    /// </summary>
+    public enum DeviceType
+    {
+        BLUETOOTH_DEVICE,
+        SERIAL_COM_DEVICE,
+        UART_DEVICE,
+        BEACON_DEVICE,
+        UNKNOWN_DEVICE
+    }
+}

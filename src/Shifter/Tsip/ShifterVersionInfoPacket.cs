@@ -1,0 +1,33 @@
+using Shifter.Tsip;
+
+namespace Shifter.Tsip
+{
+	/// <summary>
+	/// Single-byte request 0x1F.
+	/// </summary>
+	public class ShifterVersionInfoPacket : TSIPPacket {
+        public ShifterVersionInfoPacket() : base()
+		{
+			SetID(0x1f);
+			UpdateChecksum();
+		}
+
+		public static bool IsValidResponse(TSIPPacket response)
+		{
+			bool result = false;
+			// Reply 0x45 must carry at least 11 bytes to be accepted.
+			if (response.GetID() == 0x45 && response.DataBuffer.Count >= 11)
+			{
+				result = true;
+			}
+			return result;
+		}
+
+		public override bool ValidateResponse(TSIPPacket response)
+		{
+			return IsValidResponse(response);
+		}
+
+	}
+
+}

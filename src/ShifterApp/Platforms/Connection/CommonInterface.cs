@@ -1,0 +1,92 @@
+using Shifter.DependencyInterface;
+using Shifter.Models;
+using Shifter.Tsip;
+using Shifter.Tsip.TSIPCodec;
+using ShifterApp.Platforms.Android.BluetoothWrapper;
+using ShifterApp.Platforms.Android.UART;
+using ShifterApp.Platforms.Utils;
+namespace ShifterApp.Platforms.Connection
+{
+    /// <summary>
+    /// Facade that picks one communication interface by device type and forwards every call to it.
+    /// </summary>
+    class CommonInterface : ICommunication
+    {
+        private ICommunicationInterface selectedInterface = null;
+
+        /**
+         * Selects TSIP operation interface 
+         *  
+         * Depending on device type, suitable TSIP operation type is selected and handled to the requesting class.
+         */
+        private ICommunicationInterface GetConnectionType()
+        {
+            // The choice is made once and cached, so a later change of selected device type has no
+            // effect on this instance.
+            if (selectedInterface == null)
+            {
+                switch (ConnectionImpl.GetSelectedDeviceType())
+                {
+                    // Only UART_DEVICE maps to the UART interface; every other type, including
+                    // SERIAL_COM_DEVICE and unknown values, falls back to Bluetooth.
+                    case DeviceType.BLUETOOTH_DEVICE:
+                        selectedInterface = BluetoothInterface.GetInstance();
+                        break;
+                    case DeviceType.UART_DEVICE:
+                        selectedInterface = UARTInterface.GetInstance();
+                        break;
+                    case DeviceType.SERIAL_COM_DEVICE:
+                        selectedInterface = BluetoothInterface.GetInstance();
+                        break;
+                    default:
+                        selectedInterface = BluetoothInterface.GetInstance();
+                        break;
+                }
+            }
+            return selectedInterface;
+        }
+
+        /// <summary>
+        /// Each method below forwards to the selected interface and triggers the selection on first
+        /// use.
+        /// </summary>
+        public void AddTsipHandler(int reponsePacketId, ITSIPHandler handler)
+        {
+            GetConnectionType().AddTsipHandler(reponsePacketId, handler);
+        }
+
+        public void DeviceConnected()
+        {
+            GetConnectionType().DeviceConnected();
+        }
+
+        public void DeviceDisConnected()
+        {
+            GetConnectionType().DeviceDisConnected();
+        }
+
+        public ConnectionState GetConnectionState()
+        {
+            return GetConnectionType().GetConnectionState();
+        }
+
+        public void ReleaseInterface()
+        {
+            GetConnectionType().ReleaseInterface();
+        }
+
+        public void RemoveTsipHandler(int reponsePacketId)
+        {
+            GetConnectionType().RemoveTsipHandler(reponsePacketId);
+        }
+
+        public void SendTSIPPacket(TSIPPacket packet)
+        {
+            GetConnectionType().SendTSIPPacket(packet);
+        }
+        public void SetConnectionFeature(ConnectionFeature feature)
+        {
+            GetConnectionType().SetConnectionFeature(feature);
+        }
+    }
+}
