@@ -4,10 +4,10 @@ using Android.OS;
 using AndroidX.Core.App;
 using AndroidX.Work;
 using Java.IO;
+using File = Java.IO.File;
 using System;
 using System.Collections.Generic;
 using Shifter.Database;
-using Plugin.Connectivity;
 using Shifter.Database.Model;
 using System.Linq;
 using System.Text;
@@ -51,9 +51,9 @@ namespace ShifterApp
         }
 
         /// <summary>
-        /// Runs on a WorkManager background thread. The "Finished" flag is written only after a
-        /// successful run; on failure the flag keeps its earlier value and the notification is
-        /// still removed.
+        /// Runs on a WorkManager background thread. The flag reads "Running" while it works and
+        /// "Finished" only after a successful run; on failure it stays "Running" and the
+        /// notification is still removed.
         /// </summary>
         public override Result DoWork()
         {
@@ -64,6 +64,7 @@ namespace ShifterApp
 
             FileLoggerImp.Instance.LogAndFlush("Dowork called");
             ShowNotification(); // Show notification when the method starts
+            PreferenceManager.SetString(Constants.DatabaseInitWorkerCalled, "Running");
 
             try
             {

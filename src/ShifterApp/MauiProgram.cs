@@ -6,21 +6,18 @@ using Android.Views;
 using AndroidX.Core.App;
 using AndroidX.Work;
 using CommunityToolkit.Maui;
+using Microsoft.Maui.Controls.Compatibility.Hosting;
 using Shifter;
-using Shifter.Common;
-using Shifter.Connection;
 using Shifter.Controls;
 using Shifter.Database;
 using Shifter.Database.Model;
 using Shifter.DependencyInterface;
-using Shifter.Functional.Manage.AssignWO;
-using Shifter.Functional.Manage.WorkOrder;
-using Shifter.Functional.Setting;
-using Shifter.Functional.UserManagement;
-using Shifter.Tabview;
 using Shifter.Util;
 using ShifterApp.Platforms.Connection;
-using ShifterApp.Platforms.Helpers;
+using ShifterApp.Platforms.Database;
+using ShifterApp.Platforms.Android.FilePicker;
+using ShifterApp.Platforms.Android.UART;
+using ShifterApp.Utils;
 using ShifterApp.Platforms.Utils;
 using ZXing.Net.Maui.Controls;
 
@@ -65,14 +62,33 @@ namespace ShifterApp
                 // native view yet.
                 if (handler.PlatformView != null)
                 {
-                    handler.PlatformView.BackgroundTintList = Android.Content.Res.ColorStateList.ValueOf(Android.Graphics.Color.Gray);
+                    ((global::Android.Views.View)handler.PlatformView).BackgroundTintList = Android.Content.Res.ColorStateList.ValueOf(Android.Graphics.Color.Gray);
                 }
             });
 
             // Services must be registered before Build, because the container is fixed once the
             // app is built.
             RegisterDependencyServices(builder);
+            OpenEquipmentDatabase();
             return builder.Build();
+        }
+
+        /// <summary>
+        /// Opens the equipment database the vehicle pages read, and has it filled in the background
+        /// until one filling has finished.
+        /// </summary>
+        private static void OpenEquipmentDatabase()
+        {
+            var database = new EquipmentDatabaseImpl(DatabaseInitializationWorker.DatabasePath);
+            // The instance must be set first: opening the connection upgrades through it.
+            EquipmentDatabase.SetInstance(database);
+            database.CreateConnection();
+            if (!PreferenceManager.GetString(Constants.DatabaseInitWorkerCalled, "NotStarted").Equals("Finished"))
+            {
+                // Posted, so the worker starts once the App exists: it reads the App's translations.
+                new Handler(Looper.MainLooper).Post(() =>
+                    WorkManager.GetInstance(global::Android.App.Application.Context).Enqueue(OneTimeWorkRequest.Builder.From<DatabaseInitializationWorker>().Build()));
+            }
         }
 
         // Dependency services are registered here to achieve abstraction of functionality of android.
@@ -84,13 +100,16 @@ namespace ShifterApp
             // get a new instance on every resolve.
             builder.Services.AddSingleton<IFileLogger, FileLoggerImpl>();
             builder.Services.AddTransient<IBluetoothManager, BluetoothManagerImpl>();
-            builder.Services.AddTransient<IConnection, ConnectionImpl>();
+            builder.Services.AddSingleton<IConnection, ConnectionImpl>();
             builder.Services.AddTransient<ICommunication, CommonInterface>();
-            builder.Services.AddTransient<IFileExplorer, FileExplorerImpl>();
+            builder.Services.AddTransient<IFileExplorer>(services => FilePickerHelper.GetInstance());
             builder.Services.AddTransient<IQRImageReader, QRImageReaderImpl>();
             builder.Services.AddTransient<IAlertHelper, AlertHelperImpl>();
             builder.Services.AddTransient<IFirmwareProgress, NotificationService>();
-            builder.Services.AddTransient<IUARTManager, UARTManagerImpl>();
+            builder.Services.AddTransient<IUARTManager>(services => UARTInterface.GetInstance());
+            // Pages read these two through DependencyService, which does not see builder.Services.
+            DependencyService.Register<IAlertHelper, AlertHelperImpl>();
+            DependencyService.Register<IBeaconHelper, BeaconHelperImpl>();
         }
     }
 }

@@ -1,4 +1,4 @@
-using Shifter.Models;
+using Email = Shifter.Models.Email;
 
 namespace Shifter.DependencyInterface
 {

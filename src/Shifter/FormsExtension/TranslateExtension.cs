@@ -25,12 +25,10 @@ namespace Shifter.FormsExtension
 
         public object ProvideValue(IServiceProvider serviceProvider)
         {
-            // A missing key gives an empty string, and this check runs before the service provider
-            // is checked.
+            // A missing key gives an empty string. The service provider is not used, so code may
+            // pass null.
             if (Text == null)
                 return "";
-            if (serviceProvider == null)
-                throw new ArgumentNullException();
             // Format is added to the end of the translated text; when it is null, nothing is
             // added.
             return ResourceLoader.Instance[Text] + Format;

@@ -1,3 +1,6 @@
+// MAUI's implicit usings bring in Microsoft.Maui.Devices.DeviceType too; the app means this one.
+global using DeviceType = Shifter.Models.DeviceType;
+
 namespace Shifter.Models
 {
     /// <summary>

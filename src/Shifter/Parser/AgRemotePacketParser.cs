@@ -1,5 +1,4 @@
 using Shifter.DependencyInterface;
-using Shifter.Logger;
 using Shifter.Models;
 using Shifter.Tsip;
 using ShifterApp.Helpers;
@@ -17,6 +16,14 @@ namespace Shifter.Parser
         private System.Delegate? DisplayContentDelegate;
 
         private const string TAG = "RDIInterfaceImpl";
+
+        /// <summary>
+        /// Cursor modes a display line can carry; Blink is the blinking block cursor.
+        /// </summary>
+        public enum CursorMode : byte
+        {
+            Blink = 0x01
+        }
 
         private static AgRemotePacketParser? instance;
         /// <summary>
@@ -45,7 +52,7 @@ namespace Shifter.Parser
         public void UnlockRDI(bool onOff, DeviceType deviceType)
         {
             // The connection feature is set before the on/off packet is sent, in both directions.
-            ServiceHelper.GetService<ICommunication>().SetConnectionFeature(onOff ? DependencyInterface.ConnectionFeature.SendingTsip: DependencyInterface.ConnectionFeature.None);
+            ServiceHelper.GetService<ICommunication>().SetConnectionFeature(onOff ? DependencyInterface.ConnectionFeature.AG_REMOTE: DependencyInterface.ConnectionFeature.NONE);
             byte usageCode = onOff ? (byte)0x06 : (byte)0x00;
             RDIOnOFFPacket rdiPacket = new RDIOnOFFPacket(usageCode);
             
@@ -87,7 +94,7 @@ namespace Shifter.Parser
         {
             // Each key press is followed by a data request so the page that results from the key
             // is fetched.
-            ServiceHelper.GetService<ICommunication>().SendTSIPPacket(new KeyPressTSIPPacket((byte)KeyPadButtonCode.Enter));
+            ServiceHelper.GetService<ICommunication>().SendTSIPPacket(new KeyPressTSIPPacket((byte)KeyPressTSIPPacket.RDI_ENTER));
             ServiceHelper.GetService<ICommunication>().SendTSIPPacket(new AgRemoteDataPacket());
         }
 
@@ -96,7 +103,7 @@ namespace Shifter.Parser
         /// </summary>
         public void EscButtonPressed()
         {
-            ServiceHelper.GetService<ICommunication>().SendTSIPPacket(new KeyPressTSIPPacket((byte)KeyPadButtonCode.Esc));
+            ServiceHelper.GetService<ICommunication>().SendTSIPPacket(new KeyPressTSIPPacket((byte)KeyPressTSIPPacket.RDI_ESC));
             ServiceHelper.GetService<ICommunication>().SendTSIPPacket(new AgRemoteDataPacket());
         }
 
@@ -105,7 +112,7 @@ namespace Shifter.Parser
         /// </summary>
         public void DownButtonPressed()
         {
-            ServiceHelper.GetService<ICommunication>().SendTSIPPacket(new KeyPressTSIPPacket((byte)KeyPadButtonCode.Down));
+            ServiceHelper.GetService<ICommunication>().SendTSIPPacket(new KeyPressTSIPPacket((byte)KeyPressTSIPPacket.RDI_DOWN));
             ServiceHelper.GetService<ICommunication>().SendTSIPPacket(new AgRemoteDataPacket());
         }
 
@@ -114,7 +121,7 @@ namespace Shifter.Parser
         /// </summary>
         public void LeftButtonPressed()
         {
-            ServiceHelper.GetService<ICommunication>().SendTSIPPacket(new KeyPressTSIPPacket((byte)KeyPadButtonCode.Left));
+            ServiceHelper.GetService<ICommunication>().SendTSIPPacket(new KeyPressTSIPPacket((byte)KeyPressTSIPPacket.RDI_LEFT));
             ServiceHelper.GetService<ICommunication>().SendTSIPPacket(new AgRemoteDataPacket());
         }
 
@@ -123,7 +130,7 @@ namespace Shifter.Parser
         /// </summary>
         public void RightButtonPressed()
         {
-            ServiceHelper.GetService<ICommunication>().SendTSIPPacket(new KeyPressTSIPPacket((byte)KeyPadButtonCode.Right));
+            ServiceHelper.GetService<ICommunication>().SendTSIPPacket(new KeyPressTSIPPacket((byte)KeyPressTSIPPacket.RDI_RIGHT));
             ServiceHelper.GetService<ICommunication>().SendTSIPPacket(new AgRemoteDataPacket());
         }
 
@@ -132,7 +139,7 @@ namespace Shifter.Parser
         /// </summary>
         public void UpButtonPressed()
         {
-            ServiceHelper.GetService<ICommunication>().SendTSIPPacket(new KeyPressTSIPPacket((byte)KeyPadButtonCode.Up));
+            ServiceHelper.GetService<ICommunication>().SendTSIPPacket(new KeyPressTSIPPacket((byte)KeyPressTSIPPacket.RDI_UP));
             ServiceHelper.GetService<ICommunication>().SendTSIPPacket(new AgRemoteDataPacket());
         }
 

@@ -1,4 +1,3 @@
-using Android.Media;
 using Newtonsoft.Json.Linq;
 using Shifter.DependencyInterface;
 using Shifter.Models;

@@ -1,6 +1,5 @@
 using Shifter.Database.Model;
 using Shifter.Models;
-using Shifter.Resources;
 using Math = System.Math;
 
 namespace Shifter.Util

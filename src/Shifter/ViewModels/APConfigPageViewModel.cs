@@ -1,8 +1,5 @@
-using Android.Net.Wifi;
-using MetalMapper.Helpers;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Storage;
-using Shifter.DataAccess;
 using Shifter.DependencyInterface;
 using Shifter.Models;
 using Shifter.Parser;

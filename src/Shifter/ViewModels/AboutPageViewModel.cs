@@ -1,7 +1,5 @@
 using System;
 using System.ComponentModel;
-using Shifter.Interfaces;
-using Shifter.Helpers;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Devices;
 using Microsoft.Maui.ApplicationModel;

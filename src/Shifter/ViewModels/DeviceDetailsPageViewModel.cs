@@ -1,8 +1,6 @@
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Text;
-using CommunityToolkit.Maui.Alerts;
-using CommunityToolkit.Maui.Core;
 using Microsoft.Maui.Devices;
 using ShifterApp.Helpers;
 using ShifterApp.Translation;
@@ -133,7 +131,7 @@ namespace Shifter.ViewModels
             {
                 // Contains guards against adding the update action twice when this is called again
                 // for the same page.
-                if ((null != connectedDevice) && DeviceModel.DeviceType.BLUETOOTH == connectedDevice._DeviceType && !ActionList.Contains(UpdateModel))
+                if ((null != connectedDevice) && DeviceType.BLUETOOTH_DEVICE == connectedDevice._DeviceType && !ActionList.Contains(UpdateModel))
                     ActionList.Add(UpdateModel);
             }
         }

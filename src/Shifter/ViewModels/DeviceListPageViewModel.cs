@@ -1,10 +1,8 @@
-using CommunityToolkit.Maui.Converters;
 using Shifter.DependencyInterface;
 using Shifter.Models;
 using Shifter.Parser;
 using Shifter.Tsip;
 using Shifter.Util;
-using Plugin.Connectivity;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -12,9 +10,7 @@ using System.Linq;
 using System.Windows.Input;
 using ShifterApp.Helpers;
 using Microsoft.Maui.Controls;
-using Shifter.Protocol;
 using ShifterApp.Translation;
-using static Android.Icu.Text.CaseMap;
 
 namespace Shifter.ViewModels
 {
@@ -325,7 +321,7 @@ namespace Shifter.ViewModels
             ShowProgress(ResourceLoader.Instance["waiting_for_response"], false);
             // Only Bluetooth devices are connected here; for other device types only the selection
             // is stored and progress is shown.
-            if (_SelectedDevice._DeviceType == DeviceType.BLUETOOTH)
+            if (_SelectedDevice._DeviceType == DeviceType.BLUETOOTH_DEVICE)
             {
                 ServiceHelper.GetService<IBluetoothManager>().ConnectToDevice(_SelectedDevice);
             }

@@ -36,7 +36,15 @@ namespace Shifter.ViewModels
                 TargetType = typeof(DeviceListPage)
             });
 
-            // Ids are 1 and 4, so an Id is not the item's index in MenuItems.
+            MenuItems.Add(new LandingPageMenuItem
+            {
+                Id = 2,
+                FontIcon = TabsFontIconSymbols.BeaconDevice,
+                Title = beaconString,
+                TargetType = typeof(BeaconDetailsPage)
+            });
+
+            // Ids are 1, 2 and 4, so an Id is not the item's index in MenuItems.
             MenuItems.Add(new LandingPageMenuItem()
             {
                 Id = 4,

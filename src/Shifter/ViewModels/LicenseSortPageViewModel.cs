@@ -1,5 +1,3 @@
-using CommunityToolkit.Maui.Core;
-using CommunityToolkit.Maui.Views;
 using Shifter.Models;
 using ShifterApp.Translation;
 using System;

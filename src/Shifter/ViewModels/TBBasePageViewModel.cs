@@ -225,7 +225,7 @@ namespace Shifter.ViewModels
         public void ShowProgressState(ProgressType progressType, ProgressState progressValue, string message)
         {
             // Only a download that reaches DONE or FAILURE dismisses. Other states, and progress
-            // types other than TOAST, are ignored, and the bar is not advanced here.
+            // types other than SNACKBAR, are ignored, and the bar is not advanced here.
             if (progressType == ProgressType.DOWNLOAD_PROGRESS)
             {
                 if (progressValue == ProgressState.DONE || progressValue == ProgressState.FAILURE)
@@ -233,7 +233,7 @@ namespace Shifter.ViewModels
                     DismissProgress();
                 }
             }
-            else if (progressType == ProgressType.TOAST)
+            else if (progressType == ProgressType.SNACKBAR)
             {
                 ShowSnackBar(message);
             }

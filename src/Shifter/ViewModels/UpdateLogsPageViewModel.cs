@@ -8,5 +8,6 @@ namespace Shifter.ViewModels
     class UpdateLogsPageViewModel
     {
         public String LogDetails { get; set; }
+        public bool LogsLayoutVisibility { get; set; } = true;
     }
 }

@@ -14,7 +14,6 @@ using Device = Microsoft.Maui.Controls.Device;
 #if __ANDROID__
 using Android.Net;
 using Microsoft.Maui.ApplicationModel;
-using CommunityToolkit.Maui.Views;
 #endif
 
 namespace Shifter.Views;
@@ -83,7 +82,7 @@ public partial class APConfigPage : TBBasePage
     public override void PageBroughtToTop()
     {
         if (ConnectedDevice == null
-            || (ConnectedDevice._DeviceType == DeviceType.WIFI
+            || (ConnectedDevice._DeviceType == DeviceType.BLUETOOTH_DEVICE
             && !ServiceHelper.GetService<IBluetoothManager>().IsBluetoothOn()))
         {
             NavigateToRootPage();

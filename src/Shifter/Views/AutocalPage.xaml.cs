@@ -6,7 +6,6 @@ using Microsoft.Maui.Controls.Xaml;
 using Microsoft.Maui.Graphics;
 using Shifter.Controls;
 using Shifter.DependencyInterface;
-using Shifter.Helpers;
 using Shifter.Models;
 using Shifter.Parser;
 using Shifter.Util;
@@ -153,7 +152,7 @@ namespace Shifter.Views
             if (App.PageStack.Peek().Equals(this)) PageBroughtToTop();
 
             //if the device gets disconnected, just navigate to the root page
-            if (ConnectedDevice == null || (ConnectedDevice._DeviceType == DeviceModel.BT_CONNECTION && !ServiceHelper.GetService<IBluetoothManager>().IsBluetoothOn()))
+            if (ConnectedDevice == null || (ConnectedDevice._DeviceType == DeviceType.BLUETOOTH_DEVICE && !ServiceHelper.GetService<IBluetoothManager>().IsBluetoothOn()))
             {
                 NavigateToRootPage();
             }

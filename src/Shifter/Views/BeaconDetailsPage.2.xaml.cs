@@ -12,6 +12,18 @@ namespace Shifter.Views;
 
 public partial class BeaconDetailsPage : TBBasePage
 {
+    private StackLayout RootLayout, HeaderLayout, DeviceInfoLayout, DetailsDataLayout, PowerDataLayout, ConfigDataLayout;
+    private Image DeviceIcon;
+    private Label ControllerType, SerialNumber, FirmwareVersion, NoResultLabel, PowerMode, SetpowerLabel, SetConfigLabel;
+    private Label AdvInterval, TransmitPower, ACCRMSInterval, AccMinMaxInterval, AccMeterODR, AccMeterFs;
+    private AbsoluteLayout TabLayout;
+    private FlatButton DetailsBtn, ConfigBtn;
+    private BoxView Selector;
+    private Switch OperationSwitch;
+    private ListView BeaconInfoListView;
+    private Grid controlGrid;
+    private CustomPicker AdvIntervalPicker, TransmitPicker, RMSPicker, MinMaxPicker, ODRPicker, FSPicker;
+
     /// <summary>
     /// Builds the page in code; BindingContext is a fresh BeaconPageViewModel, so all bindings
     /// resolve against it.
@@ -334,5 +346,57 @@ public partial class BeaconDetailsPage : TBBasePage
         ConfigDataLayout.Children.Add(SetConfigLabel);
         RootLayout.Children.Add(ConfigDataLayout);
         this.Content = RootLayout;
+    }
+
+    /// <summary>
+    /// Loads the rows of BeaconInfoListView: the parameter name and its value side by side.
+    /// </summary>
+    private class cm
+    {
+        public object[] parentValues;
+        public BeaconDetailsPage root;
+
+        public object LoadDataTemplate()
+        {
+            var grid = new Grid { StyleId = "ListItem", HorizontalOptions = LayoutOptions.FillAndExpand, Padding = new Thickness(16, 8, 8, 8), BackgroundColor = Colors.White};
+            // Two star columns split the row width equally between name and value.
+            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+
+            var parameterName = new Label
+            {
+                StyleId = "Parameter",
+                FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label)),
+                AutomationId = "ParameterName",
+                VerticalOptions = LayoutOptions.Center,
+                TextColor = Colors.Black,
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                VerticalTextAlignment = TextAlignment.Start,
+                LineBreakMode = LineBreakMode.WordWrap
+            };
+            Grid.SetColumn(parameterName, 0);
+            // Items must expose properties named exactly ParameterName and Value; a mismatch
+            // leaves the label blank without an error.
+            parameterName.SetBinding(Label.TextProperty, "ParameterName");
+            grid.Children.Add(parameterName);
+
+            var value = new Label()
+            {
+                StyleId = "Value",
+                Margin = new Thickness(8, 0, 0, 0),
+                AutomationId = "Value",
+                FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label)),
+                VerticalOptions = LayoutOptions.Center,
+                TextColor = Colors.Black,
+                HorizontalOptions = LayoutOptions.FillAndExpand,
+                VerticalTextAlignment = TextAlignment.Center,
+                LineBreakMode = LineBreakMode.WordWrap
+            };
+            Grid.SetColumn(value, 1);
+            value.SetBinding(Label.TextProperty, "Value");
+            grid.Children.Add(value);
+
+            return new ViewCell { View = grid };
+        }
     }
 }

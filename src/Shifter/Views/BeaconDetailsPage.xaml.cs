@@ -2,17 +2,31 @@ using System.Collections.Generic;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
 using Shifter.DependencyInterface;
-using Shifter.Model;
 using System;
 using Shifter.ViewModels;
-using Plugin.Connectivity;
 
 namespace Shifter.Views
 {
+    public delegate void BeaconInfoDelegate(IDictionary<string, string> beaconInfo);
+    public delegate void NFCStateDelegate(bool isNFCOn);
+
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BeaconDetailsPage : TBBasePage
     {
 
         #region Variables
+
+        private static readonly int[] TX_POWER_OPTIONS_DBM = { -40, -20, -16, -12, -8, -4, 0, 3, 4 };
+        private static readonly int[] ADV_INT_OPTIONS_MS = { 100, 250, 500, 1000, 1500, 2000, 5000, 10000 };
+        private static readonly int[] ACC_RMS_INTERVAL_OPTIONS_S = { 1, 2, 5, 10, 30, 60 };
+        private static readonly int[] ACC_MINMAX_INTERVAL_OPTIONS_S = { 1, 2, 5, 10, 30, 60 };
+        private static readonly int[] ACC_ODR_OPTIONS_HZ = { 1, 10, 25, 50, 100, 200, 400 };
+        private static readonly int[] ACC_FS_OPTIONS_G = { 2, 4, 8, 16 };
+
+        /// <summary>
+        /// Recomputed on every read.
+        /// </summary>
+        string timestamp => (DateTime.Now.ToShortTimeString() + "  " + DateTime.Now.ToShortDateString() + "  ");
 
         private IDictionary<string, string> _BeaconInfo;
 
@@ -50,6 +64,7 @@ namespace Shifter.Views
             // delegate is registered only in PageBroughtToTop.
             DependencyService.Get<IBeaconHelper>().InitializeNFCManager();
             nfcStateDelegate = new NFCStateDelegate(NFCStateChanged);
+            DependencyService.Get<IBeaconHelper>().SetNFCStateDelegate(nfcStateDelegate);
             beaconInfoDelegate = new BeaconInfoDelegate(BeaconInfoListChanged);
 
             // Starts on the Details tab; UpdateLayoutUI hides both layouts until the first beacon
@@ -654,7 +669,7 @@ namespace Shifter.Views
             isDataLodaed = false;
             DependencyService.Get<IBeaconHelper>().SetBeaconInfoDelegate(null);
             
-            DependencyService.Get<IConnection>().SetSelectedDevice(null);
+            ShifterApp.Helpers.ServiceHelper.GetService<IConnection>().SetSelectedDevice(null);
             DependencyService.Get<IBeaconHelper>().DisconnectDevice();
         }
     }

@@ -1,5 +1,4 @@
 using Microsoft.Maui.Controls;
-using Microsoft.Maui.Controls.Internals;
 using Microsoft.Maui.Controls.Xaml;
 using Microsoft.Maui.Devices;
 using Microsoft.Maui.Graphics;
@@ -229,9 +228,9 @@ public partial class DeviceDetailsPage : TBBasePage, TSIPCodec.ITSIPHandler
         APPacketParser.Instance.GetInfo();
         APPacketParser.Instance.GetOptions();
 
-        // With no device, or a BLE device while Bluetooth is off, the page returns to root before
+        // With no device, or a Bluetooth device while Bluetooth is off, the page returns to root before
         // IsWaiting is cleared or the toolbar item is added.
-        if (ConnectedDevice == null || (ConnectedDevice._DeviceType == DeviceType.BLE && !ServiceHelper.GetService<IBluetoothManager>().IsBluetoothOn()))
+        if (ConnectedDevice == null || (ConnectedDevice._DeviceType == DeviceType.BLUETOOTH_DEVICE && !ServiceHelper.GetService<IBluetoothManager>().IsBluetoothOn()))
         {
             NavigateToRootPage();
             return;

@@ -3,10 +3,8 @@ using Shifter.Util;
 using Shifter.DependencyInterface;
 using Shifter.Parser;
 using Shifter.Tsip;
-using Shifter.Tsip.TSIPCodec;
+using static Shifter.Tsip.TSIPCodec;
 using ShifterApp.Helpers;
-using ShifterApp.Util;
-using ShifterApp.Views;
 using Shifter.Models;
 
 namespace Shifter.Views;
@@ -83,7 +81,7 @@ public partial class DeviceInfoPage : TBBasePage, ITSIPHandler
     APPacketParser.Instance.GetOptions();
 
     // With no device, or with Bluetooth off for a Bluetooth device, return to the root page.
-    if (ConnectedDevice == null || (ConnectedDevice._DeviceType == eDeviceType.BLUETOOTH && !ServiceHelper.GetService<IBluetoothManager>().IsBluetoothOn()))
+    if (ConnectedDevice == null || (ConnectedDevice._DeviceType == DeviceType.BLUETOOTH_DEVICE && !ServiceHelper.GetService<IBluetoothManager>().IsBluetoothOn()))
     {
       NavigateToRootPage();
       return;

@@ -1,8 +1,6 @@
-using Shifter.Pages.Base;
 using Shifter.Util;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.ApplicationModel;
-using ShifterApp.Util;
 using Microsoft.Maui.Devices;
 using ShifterApp.Platforms.Android.Helpers;
 
@@ -18,7 +16,7 @@ public partial class LaunchPage : TBBasePage
     {
 
     }
-    private async void CheckStoragePermission()
+    public async void CheckStoragePermission()
     {
         PermissionStatus status = PermissionStatus.Unknown;
         // Branches on the device OS major version: 13 and above checks StoragePermission, lower

@@ -14,7 +14,6 @@ using Shifter.Models;
 using Shifter.Parser;
 using Shifter.DependencyInterface;
 using ShifterApp.Translation;
-using Shifter.Popup;
 using System.Collections.Specialized;
 using Microsoft.Maui.ApplicationModel;
 
@@ -290,7 +289,7 @@ public partial class LicensesPage : TBBasePage
 
     private void HandleCameraPermission(PermissionState permissionState)
     {
-        if (permissionState == PermissionState.PERMISSION_GRANTED)
+        if (permissionState == PermissionState.STATE_PERMISSION_GRANTED)
         {
             ServiceHelper.GetService<IFileLogger>().LogAndFlush("Device info: " + Microsoft.Maui.Devices.DeviceInfo.Manufacturer + " " + Microsoft.Maui.Devices.DeviceInfo.Model);
             // Devices reporting this manufacturer use the front camera. All others use the rear
@@ -767,7 +766,7 @@ public partial class LicensesPage : TBBasePage
     {
         // Returns to the root page when there is no device, or when the device uses Bluetooth and
         // Bluetooth is off.
-        if (ConnectedDevice == null || ((ConnectedDevice._DeviceType == DeviceModel.DeviceType.Bluetooth) && !ServiceHelper.GetService<IBluetoothManager>().IsBluetoothOn()))
+        if (ConnectedDevice == null || ((ConnectedDevice._DeviceType == DeviceType.BLUETOOTH_DEVICE) && !ServiceHelper.GetService<IBluetoothManager>().IsBluetoothOn()))
         {
             NavigateToRootPage();
             return;
@@ -787,6 +786,7 @@ public partial class LicensesPage : TBBasePage
         // exists; otherwise the whole list is used.
         if (isFilterOrSortOption)
         {
+            isFilterOrSortOption = false;
             FilterBtn.Text = FilterButtonText;
             SortBtn.Text = SortBtnText;
             ShowProgress(ResourceLoader.Instance["please_wait"], false);

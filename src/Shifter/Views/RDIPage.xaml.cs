@@ -3,9 +3,7 @@ using System.ComponentModel;
 using Microsoft.Maui.Controls.PlatformConfiguration.iOSSpecific;
 using Microsoft.Maui.Graphics;
 
-using Shifter.BaseClasses;
 using Shifter.Controls;
-using Shifter.Devices;
 using Shifter.ViewModels;
 using Shifter.DependencyInterface;
 using Shifter.Models;
@@ -71,14 +69,14 @@ public partial class RDIPage : TBBasePage
 
     public override void PageBroughtToTop()
     {
-        var devType = ConnectedDevice != null ? ConnectedDevice._DeviceType : DeviceType.NONE;
+        var devType = ConnectedDevice != null ? ConnectedDevice._DeviceType : DeviceType.UNKNOWN_DEVICE;
 
         #if ANDROID
         if (DeviceInfo.Idiom == DeviceIdiom.Phone)
             ServiceHelper.GetService<ICommonUtil>().SetScreenOrientation(true);
         #endif
 
-        if ((DeviceType.AG_DISPLAY == devType) && (!ServiceHelper.GetService<IBluetoothManager>().IsBluetoothOn()))
+        if ((DeviceType.BLUETOOTH_DEVICE == devType) && (!ServiceHelper.GetService<IBluetoothManager>().IsBluetoothOn()))
         {
             NavigateToRootPage();
         }

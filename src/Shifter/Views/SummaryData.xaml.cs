@@ -2,7 +2,6 @@ using Shifter.DependencyInterface;
 
 namespace Shifter.Views;
 using Models;
-using Constants;
 using Parser;
 using ShifterApp.Helpers;
 using ShifterApp.Translation;
@@ -67,7 +66,7 @@ public partial class SummaryData : TBBasePage
         }
         // With no device, or a Bluetooth device while Bluetooth is off, the page leaves for the
         // root instead of loading data.
-        if ((ConnectedDevice == null) || (ConnectedDevice._DeviceType == DeviceType.Bluetooth && !ServiceHelper.GetService<IBluetoothManager>().IsBluetoothOn()))
+        if ((ConnectedDevice == null) || (ConnectedDevice._DeviceType == DeviceType.BLUETOOTH_DEVICE && !ServiceHelper.GetService<IBluetoothManager>().IsBluetoothOn()))
         {
             NavigateToRootPage();
         }

@@ -3,6 +3,7 @@ using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Xaml;
 using Microsoft.Maui.Graphics;
 using Shifter.FormsExtension;
+using Shifter.Models;
 using Shifter.Util;
 using Shifter.ViewModels;
 using System.Collections.Generic;
@@ -11,6 +12,53 @@ namespace Shifter.Views
 {
     public partial class UpdatePage : TBBasePage
     {
+        private StackLayout NavigationLayout, HeaderLayout, DeviceInfoLayout, PickedFileDetailsLayout, PickedFileDetailsContainer, FileNotSelectedLayout,
+            LanguageUpdateLayout, UpdateCompleteLayout, UnableToUpdateLayout, UpdatingLayout, DeviceDisconnectedLayout;
+        private Label BackIcon, UpdateText, ControllerType, SerialNumber, FirmwareVersion, FileIcon, PickedFileName, PickedFileSize, PickedFileSizeUnit,
+            RemoveFileIcon, AddFileIcon, UpdateCompleteIcon, UnableToUpdateIcon;
+        private Image DeviceIcon;
+        private Button UpdateFileButton, AddFileButton, RetryButton, ViewLogsButton;
+        private ProgressBar UpdateProgressBar;
+
+        public UpdatePage(DeviceModel connectedDevice, string hardwareModel, string deviceSerialNumber, string fwVersion, HardwareInfo hardwareInfo)
+        {
+            InitializeComponent();
+            if (BindingContext is UpdatePageViewModel viewModel)
+            {
+                viewModel.Navigation = Navigation;
+                viewModel.SetData(connectedDevice.DeviceName, hardwareModel, deviceSerialNumber, fwVersion, hardwareInfo);
+            }
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            if (App.PageStack.Peek().Equals(this))
+            {
+                PageBroughtToTop();
+            }
+        }
+
+        protected override void OnDisappearing()
+        {
+            base.OnDisappearing();
+            (BindingContext as UpdatePageViewModel)?.PageDisappearing();
+        }
+
+        public override void PageBroughtToTop()
+        {
+            (BindingContext as UpdatePageViewModel)?.PageAppearing();
+        }
+
+        public override void PagePoppedFromStack()
+        {
+        }
+
+        private void OnBackIconTapped(object sender, EventArgs e)
+        {
+            (BindingContext as UpdatePageViewModel)?.BackClicked();
+        }
+
         private void InitializeComponent()
         {
             var headerColor = Color.FromArgb("#055795");
@@ -47,7 +95,7 @@ namespace Shifter.Views
 
             double smallFontSize = tabsSmallFontSize;
             double mediumFontSize = tabsMediumFontSize;
-            var fontName = (string)LookupResource("TabsFontName");
+            var fontName = LookupResource("TabsFontName") is OnPlatform<string> fontNames ? fontNames : (string)LookupResource("TabsFontName");
             var symbolConverter = (IValueConverter)LookupResource("TabsFontSymbolConverter");
 
             var rootLayout = new StackLayout

@@ -12,7 +12,6 @@ namespace Shifter.Views
 {
 	public partial class VehicleCreationPage : TBBasePage
 	{
-		public static string TAG = "Vehicle Creation page: ";
 		/// <summary>
 		/// Sets hitch and track-spacing visibility, label numbering and diagrams for the chosen
 		/// vehicle type. The number after each label marks its position in the diagram, and it

@@ -4,10 +4,7 @@ using Microsoft.Maui.Controls.Xaml;
 
 using Shifter.Models;
 using Shifter.ViewModels;
-using Shifter.Services;
 using System.Numerics;
-using Shifter.Common.ControlHelpers;
-using Shifter.Helpers;
 
 namespace Shifter.Views
 {
@@ -19,7 +16,6 @@ namespace Shifter.Views
         /// <param name="isSelected">Whether the vehicle type selected</param>
         private delegate void SelectVehicleDelegate(bool isSelected);
 
-        public static string TAG = nameof(VehicleCreationPage);
         /// <summary>
         /// Unit suffix for lengths, which the page shows in metres.
         /// </summary>

@@ -141,7 +141,7 @@ public partial class VehicleCreationPage : TBBasePage {
     async void OnVehicleTypeTapped(object sender, EventArgs e) {
         var VehicleTypes = Vehicle.GetTableValues("Vehicle_type");
         // action sheets with a lot of rows tend to go off screen, switching it from lamda to a variable makes it reference the page itself and its solved.
-        var result = await DisplayActionSheet(ResourceLoader.Instance["vehicle_type"], cancel, null, VehicleTypes.ConvertString());
+        var result = await DisplayActionSheet(ResourceLoader.Instance["vehicle_type"], cancel, null, EnumTable.ConvertString(VehicleTypes));
         // A null result or the cancel label means the sheet was dismissed; the current selection
         // is then left as it is.
         if (result != null && !result.Equals(cancel))
@@ -187,7 +187,7 @@ public partial class VehicleCreationPage : TBBasePage {
     async void OnVehicleManufacturerTapped(object sender, EventArgs e)
     {
         var VehicleManufatures = Vehicle.GetVehicleManufacturers((int)viewModel.NewVehicleModel.Type);
-        string result = await DisplayActionSheet(ResourceLoader.Instance["vehicle_make"], cancel, null, VehicleManufatures.ConvertString());
+        string result = await DisplayActionSheet(ResourceLoader.Instance["vehicle_make"], cancel, null, EnumTable.ConvertString(VehicleManufatures));
         if (result != null && !result.Equals(cancel)) {
             // Same cascade as the type picker, one level down: the type is kept and everything
             // from make onward is cleared.
@@ -288,7 +288,7 @@ public partial class VehicleCreationPage : TBBasePage {
 
     async void OnVehicleOptionsTapped(object sender, EventArgs e) {
         var VehicleOptions = Vehicle.GetVehicleOptions((int)viewModel.NewVehicleModel.Type, (int)viewModel.NewVehicleModel.VehicleMake, viewModel.NewVehicleModel.VehicleSeries.id, viewModel.NewVehicleModel.Model);
-        string result = await DisplayActionSheet(ResourceLoader.Instance["vehicle_options"], cancel, null, VehicleOptions.ConvertString());
+        string result = await DisplayActionSheet(ResourceLoader.Instance["vehicle_options"], cancel, null, EnumTable.ConvertString(VehicleOptions));
         if (result != null && !result.Equals(cancel)) 
         {
             ServiceHelper.GetService<IFileLogger>().LogAndFlush(TAG + "Vehicle Options is Selected "+result);
@@ -330,11 +330,11 @@ public partial class VehicleCreationPage : TBBasePage {
                     // The proposed name is the localized make label, a space and the model string;
                     // CheckAgainstCurrentNames may then change it before it is stored as the
                     // vehicle name.
-                    string newName = ServiceHelper.GetService<ICommonUtil>().GetLabel(typeof(Model.Manufacturer), Enum.GetName(typeof(Model.Manufacturer), (int)viewModel.NewVehicleModel.VehicleMake))
+                    string newName = ServiceHelper.GetService<ICommonUtil>().GetLabel(typeof(Manufacturer), Enum.GetName(typeof(Manufacturer), (int)viewModel.NewVehicleModel.VehicleMake))
                         + ' ' + modelString;
                     viewModel.NewVehicle.Name = CheckAgainstCurrentNames(newName);
     
-                    foreach (Model.EnumTable apOpt in Model.Vehicle.GetAutopilotPlatformOptions((int)viewModel.NewVehicleModel.Type,
+                    foreach (EnumTable apOpt in Vehicle.GetAutopilotPlatformOptions((int)viewModel.NewVehicleModel.Type,
                                     (int)viewModel.NewVehicleModel.VehicleMake,
                                     viewModel.NewVehicleModel.VehicleSeries.id,
                                     viewModel.NewVehicleModel.Model,
@@ -343,7 +343,7 @@ public partial class VehicleCreationPage : TBBasePage {
                         // type, make, series, model and option; the first id that
                         // IsAutopilotProfile accepts ends the loop, so isAutoPilotProfile holds
                         // the result for that id, or for the last id tried when none qualifies.
-                        var id = Model.Vehicle.GetModelId((int)viewModel.NewVehicleModel.Type,
+                        var id = Vehicle.GetModelId((int)viewModel.NewVehicleModel.Type,
                                 (int)viewModel.NewVehicleModel.VehicleMake,
                                 viewModel.NewVehicleModel.VehicleSeries.id,
                                 viewModel.NewVehicleModel.Model,

@@ -1,11 +1,19 @@
 using Microsoft.Maui.Layouts;
 using Shifter.Util;
 using Shifter.ViewModels;
+using ShifterApp.Translation;
 
 namespace Shifter.Views;
 
 public partial class VehicleSummaryPage : TBBasePage
 {
+    private StackLayout RootLayout, HeaderLayout, DeviceInfoLayout, SummaryLayout, IMUYawLayout, SummaryAxleLayout, SummaryTowHitchLayout,
+        SummaryThreePointHitchLayout, SumamryTrackSpacingLayout;
+    private Image DeviceIcon;
+    private Label ControllerType, SerialNumber, AxleLabel, SummaryTowHitchLabel, SummaryThreePointHitchLabel, SummaryTrackSpacingLabel;
+    private Grid DataLayout, ButtonLayout;
+    private Button Cancel, Delete, Edit;
+
     /// <summary>
     /// Builds the page in code: page-level bindings resolve against VehicleSummaryViewModel, which
     /// is set as BindingContext before any child is created, so every child binding inherits it.
@@ -29,18 +37,18 @@ public partial class VehicleSummaryPage : TBBasePage
         resources.Add("StringConverter", stringConverter);
         Resources = resources;
 
-        Title = CommonUtils.getTranslation("vehicle_summary");
+        Title = ResourceLoader.Instance["vehicle_summary"];
         AutomationId = "Vehicle Summary";
-        SetBinding(TBBasePage.IsProgressIndicatorLayoutProperty, "IsProgressIndicatorLayout");
-        SetBinding(TBBasePage.UpdateProgressValueProperty, "UpdateProgressValue");
-        SetBinding(TBBasePage.TextProperty, "IndicatorText");
-        SetBinding(TBBasePage.UpdateProgressProperty, "UpdateProgress");
-        SetBinding(TBBasePage.IsActivityIndicatorLayoutProperty, "IsActivityIndicatorLayout");
-        SetBinding(TBBasePage.IsActivityIndicatorProperty, "IsActivityIndicator");
-        SetBinding(TBBasePage.IsShowSnackBarProperty, "IsShowSnackBar");
-        SetBinding(TBBasePage.TextColorProperty, "TextColor");
-        SetBinding(TBBasePage.SnackBarMessageProperty, "SnackBarMessage");
-        SetBinding(TBBasePage.SnackBarBgColorProperty, "SnackBarBgColor");
+        this.SetBinding(TBBasePage.IsProgressIndicatorLayoutProperty, "IsProgressIndicatorLayout");
+        this.SetBinding(TBBasePage.UpdateProgressValueProperty, "UpdateProgressValue");
+        this.SetBinding(TBBasePage.TextProperty, "IndicatorText");
+        this.SetBinding(TBBasePage.UpdateProgressProperty, "UpdateProgress");
+        this.SetBinding(TBBasePage.IsActivityIndicatorLayoutProperty, "IsActivityIndicatorLayout");
+        this.SetBinding(TBBasePage.IsActivityIndicatorProperty, "IsActivityIndicator");
+        this.SetBinding(TBBasePage.IsShowSnackBarProperty, "IsShowSnackBar");
+        this.SetBinding(TBBasePage.TextColorProperty, "TextColor");
+        this.SetBinding(TBBasePage.SnackBarMessageProperty, "SnackBarMessage");
+        this.SetBinding(TBBasePage.SnackBarBgColorProperty, "SnackBarBgColor");
         BindingContext = new VehicleSummaryViewModel();
 
         RootLayout = new StackLayout
@@ -259,7 +267,7 @@ public partial class VehicleSummaryPage : TBBasePage
             HorizontalOptions = LayoutOptions.Start,
             HorizontalTextAlignment = TextAlignment.Center,
             AutomationId = automationId,
-            Text = CommonUtils.getTranslation(key),
+            Text = ResourceLoader.Instance[key],
             VerticalOptions = LayoutOptions.Center,
             VerticalTextAlignment = TextAlignment.Center
         };
@@ -277,7 +285,7 @@ public partial class VehicleSummaryPage : TBBasePage
         };
         // A null key leaves the text empty so it can be set later, as the tow hitch caption is.
         if (key != null)
-            label.Text = CommonUtils.getTranslation(key);
+            label.Text = ResourceLoader.Instance[key];
         return label;
     }
 
@@ -292,7 +300,7 @@ public partial class VehicleSummaryPage : TBBasePage
             HorizontalTextAlignment = TextAlignment.Start,
             TextColor = Colors.Black,
             AutomationId = automationId,
-            Text = CommonUtils.getTranslation(key),
+            Text = ResourceLoader.Instance[key],
             VerticalOptions = LayoutOptions.Center
         };
         Grid.SetColumn(label, 0);
@@ -369,7 +377,7 @@ public partial class VehicleSummaryPage : TBBasePage
             BackgroundColor = backgroundColor,
             AutomationId = automationId,
             HorizontalOptions = LayoutOptions.FillAndExpand,
-            Text = CommonUtils.getTranslation(key),
+            Text = ResourceLoader.Instance[key],
             TextTransform = TextTransform.Default,
             TextColor = Colors.White
         };

@@ -1,10 +1,8 @@
-using CommunityToolkit.Maui.Views;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Xaml;
 using Shifter.DependencyInterface;
 using Shifter.Database.Model;
 using Shifter.Models;
-using Shifter.Popups;
 using Shifter.ViewModels;
 using Shifter.Util;
 using ShifterApp.Translation;
@@ -15,6 +13,10 @@ namespace Shifter.Views;
 [XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class VehicleSummaryPage : TBBasePage
 {
+    /// <summary>
+    /// Tag string that identifies this page, matching the class name.
+    /// </summary>
+    public static string TAG = "VehicleSummaryPage";
 
     private DeviceModel ConnectedDevice;
 
@@ -84,7 +86,7 @@ public partial class VehicleSummaryPage : TBBasePage
     {
         // A missing device, or a Bluetooth device while Bluetooth is off, counts as disconnected.
         // The page returns to the root and stops before touching the view model.
-        if ((ConnectedDevice == null) || (ConnectedDevice._DeviceType == DeviceModel.DeviceType.BLUETOOTH && !ServiceHelper.GetService<IBluetoothManager>().IsBluetoothOn()))
+        if ((ConnectedDevice == null) || (ConnectedDevice._DeviceType == DeviceType.BLUETOOTH_DEVICE && !ServiceHelper.GetService<IBluetoothManager>().IsBluetoothOn()))
         {
             NavigateToRootPage();
             return;

@@ -421,11 +421,11 @@ namespace Shifter.Database.Model
         public int GetVehicleSubTypeId()
         {
             List<Persistables> persistables = EquipmentDatabase.Instance.Query<Persistables>(
-        "SELECT Distinct model FROM vehicle_model where _id = " + this.ModelId);
+        "SELECT vehicleSubTypeId FROM vehicle_model where _id = " + this.ModelId);
 
             if (persistables.Count > 0)
             {
-                return persistables[0]._id;
+                return persistables[0].vehicleSubTypeId;
             }
             else
             {
@@ -441,12 +441,12 @@ namespace Shifter.Database.Model
             if (persistable != null)
             {
                 vehicleModel = new VehicleModel();
-                vehicleModel.Type = (VehicleType)ConvertionUtil.ConvertToEnumClass(typeof(VehicleType), persistable.vehicleTypeId.ToString() ?? "");
-                vehicleModel.VehicleMake = (Manufacturer)ConvertionUtil.ConvertToEnumClass(typeof(Manufacturer), persistable.manufacturerId.ToString() ?? "");
-                vehicleModel.VehicleOptions = (VehicleOption)ConvertionUtil.ConvertToEnumClass(typeof(VehicleOption), persistable.vehicleOptionId.ToString() ?? "");
-                vehicleModel.AutopilotPlatformOptions = (AutopilotPlatformOptions)ConvertionUtil.ConvertToEnumClass(typeof(AutopilotPlatformOptions), persistable.autopilotPlatformOptionId.ToString() ?? "");
+                vehicleModel.Type = (VehicleType)EnumTable.ConvertToEnumClass(typeof(VehicleType), persistable.vehicleTypeId.ToString() ?? "");
+                vehicleModel.VehicleMake = (Manufacturer)EnumTable.ConvertToEnumClass(typeof(Manufacturer), persistable.manufacturerId.ToString() ?? "");
+                vehicleModel.VehicleOptions = (VehicleOption)EnumTable.ConvertToEnumClass(typeof(VehicleOption), persistable.vehicleOptionId.ToString() ?? "");
+                vehicleModel.AutopilotPlatformOptions = (AutopilotPlatformOptions)EnumTable.ConvertToEnumClass(typeof(AutopilotPlatformOptions), persistable.autopilotPlatformOptionId.ToString() ?? "");
                 vehicleModel.Model = persistable.model;
-                vehicleModel.VehicleSubType = (VehicleSubType)ConvertionUtil.ConvertToEnumClass(typeof(VehicleSubType), persistable.vehicleSubTypeId.ToString() ?? "");
+                vehicleModel.VehicleSubType = (VehicleSubType)EnumTable.ConvertToEnumClass(typeof(VehicleSubType), persistable.vehicleSubTypeId.ToString() ?? "");
                 vehicleModel.VehicleSeries = GetSeries(persistable.seriesId);
             }
 

@@ -1,7 +1,7 @@
 using Shifter.DependencyInterface;
 using Shifter.Models;
 using Shifter.Tsip;
-using Shifter.Tsip.TSIPCodec;
+using static Shifter.Tsip.TSIPCodec;
 using ShifterApp.Platforms.Android.BluetoothWrapper;
 using ShifterApp.Platforms.Android.UART;
 using ShifterApp.Platforms.Utils;

@@ -4,6 +4,7 @@ using AndroidX.AppCompat.App;
 using Shifter.Controls;
 using Shifter.DependencyInterface;
 using ShifterApp.Helpers;
+using ShifterApp.Platforms.Android;
 using ShifterApp.Translation;
 using Android.Views;
 using Android.Widget;
@@ -11,6 +12,8 @@ using Android.Text;
 using System;
 using Microsoft.Maui.ApplicationModel;
 using System.Globalization;
+using Button = Android.Widget.Button;
+using View = Android.Views.View;
 
 namespace ShifterApp.Platforms.Utils
 {

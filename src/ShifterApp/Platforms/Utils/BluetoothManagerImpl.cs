@@ -5,18 +5,14 @@ using Android.Util;
 using Microsoft.Maui.Controls.PlatformConfiguration;
 using ShifterApp.Platforms.Android;
 
-using Shifter.Services;
 using Shifter.Models;
 using Shifter.DependencyInterface;
 using ShifterApp.Platforms.Android.Helpers;
 using Android.Bluetooth;
 using Android;
-using ShifterApp.Platforms.Android.Interfaces;
-using Shifter.Global;
 using ShifterApp.Platforms.Android.BluetoothWrapper;
 using ShifterApp.Translation;
 using System.Text.Json.Nodes;
-using Bluetooth_JobScheduler_Splitted.Utils;
 
 namespace ShifterApp.Platforms.Utils
 {

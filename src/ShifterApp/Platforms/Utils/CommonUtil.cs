@@ -20,7 +20,7 @@ using Shifter.Network.Response;
 using ShifterApp.Helpers;
 using ShifterApp.Platforms.Android.Helpers;
 using ShifterApp.Platforms.Database;
-using ShifterApp.Platforms.LifeCycle;
+using ShifterApp.Platforms.Android;
 using ShifterApp.Translation;
 
 namespace ShifterApp.Platforms.Utils

@@ -3,7 +3,6 @@ using Shifter.Models;
 using ShifterApp.Platforms.Android;
 using ShifterApp.Platforms.Android.BluetoothWrapper;
 using ShifterApp.Platforms.Android.UART;
-using Shifter.Global;
 
 namespace ShifterApp.Platforms.Utils
 {
@@ -39,7 +38,7 @@ namespace ShifterApp.Platforms.Utils
 
             switch (deviceType)
             {
-                case DeviceType.BR_EDR_DEVICE:
+                case DeviceType.BLUETOOTH_DEVICE:
 
                     // Picking a Bluetooth device only switches the route. Connecting goes through
                     // the Bluetooth manager.

@@ -20,8 +20,6 @@ using ShifterApp.Platforms.Utils;
 using ShifterApp.Platforms.Android;
 using ShifterApp.Platforms.Android.Utils;
 using static ShifterApp.Platforms.Android.Utils.BTConnectionHandler;
-using Shifter.Tsip.Packet;
-using Android.Telephony;
 
 namespace ShifterApp.Platforms.Android.BluetoothWrapper
 {

@@ -102,12 +102,14 @@ namespace ShifterApp.Platforms.Android.BluetoothWrapper
                         OnBluetoothEventConnection(BluetoothEvent.Connected, DeviceModel);
                     }
                     
+                    // Next may already have moved on, so the state that ran is noted first.
+                    var wasConnecting = currentState is BluetoothConnectingState;
                     var nextResult = currentState.Next();
                     if (!(initResult && executeResult && nextResult))
                     {
                         // Failure in the connecting state counts as a failed attempt; failure in
                         // any later state counts as a lost link.
-                        if (currentState is BluetoothConnectingState)
+                        if (wasConnecting)
                         {
                             OnBluetoothEventConnection(BluetoothEvent.ConnectionFailed, DeviceModel);
                         }

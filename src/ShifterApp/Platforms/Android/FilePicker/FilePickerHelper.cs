@@ -6,6 +6,7 @@ using Android.Provider;
 using AndroidX.Core.Content;
 using Java.IO;
 using Android.OS;
+using Shifter.DependencyInterface;
 using Shifter.Models;
 using ShifterApp.Platforms.Android.Helpers;
 using ShifterApp.Platforms.Utils;
@@ -23,7 +24,7 @@ namespace ShifterApp.Platforms.Android.FilePicker
     /// Single shared instance, so the pending task and file names survive the round trip through
     /// the system picker activity.
     /// </summary>
-    class FilePickerHelper
+    class FilePickerHelper : IFileExplorer
     {
 
         static FilePickerHelper? Instance;
@@ -73,6 +74,45 @@ namespace ShifterApp.Platforms.Android.FilePicker
         public Uri GetSelectedFilePath()
         {
             return SelectedFilePath;
+        }
+
+        /// <summary>
+        /// The picker each file type opens: a firmware image is picked among all files, a QR photo
+        /// among images, and a configuration file is saved under a name built from fileName.
+        /// </summary>
+        static readonly Dictionary<FileType, PermissionsHelper.PermissionRequests> FilePickerRequests = new()
+        {
+            { FileType.FILE_TYPE_IMAGE, PermissionsHelper.PermissionRequests.ALLOW_FPGA_UPDATE },
+            { FileType.FILE_TYPE_AP_CONFIG, PermissionsHelper.PermissionRequests.REQUEST_PERMISSION_TO_WRITE_CONFIG },
+            { FileType.FILE_TYPE_LICENSE, PermissionsHelper.PermissionRequests.REQUEST_PERMISSION_TO_READ_LICENSE },
+            { FileType.FILE_TYPE_VDB, PermissionsHelper.PermissionRequests.REQUEST_PERMISSION_TO_READ_VDB },
+            { FileType.FILE_TYPE_RAUCBTAR, PermissionsHelper.PermissionRequests.REQUEST_PERMISSION_TO_READ_RAUCBTAR_FILE },
+            { FileType.FILE_TYPE_QR_IMAGE, PermissionsHelper.PermissionRequests.REQUEST_PERMISSION_TO_READ_IMAGE },
+        };
+
+        /// <summary>
+        /// Completes once the picker's result comes back through PickedItem; null when nothing was
+        /// picked.
+        /// </summary>
+        public Task<PickedItemDetails> OpenFilePicker(FileType fileType, FileAccessMode mode, String fileName)
+        {
+            var taskSource = new TaskCompletionSource<PickedItemDetails>();
+            SetFilePickerTask(taskSource);
+            if (mode == FileAccessMode.SAVE)
+            {
+                SetConfigFileName(fileName);
+            }
+            OpenFileBrowser((int)FilePickerRequests[fileType], Microsoft.Maui.ApplicationModel.Platform.CurrentActivity);
+            return taskSource.Task;
+        }
+
+        /// <summary>
+        /// "r" reads the file; "w" replaces its content.
+        /// </summary>
+        public Stream GetStream(String uri, String mode = "r")
+        {
+            var contentResolver = Microsoft.Maui.ApplicationModel.Platform.AppContext.ContentResolver;
+            return mode == "w" ? contentResolver.OpenOutputStream(Uri.Parse(uri), "wt") : contentResolver.OpenInputStream(Uri.Parse(uri));
         }
 
         public void SetFilePickerTask(TaskCompletionSource<PickedItemDetails> taskSource)
@@ -276,6 +316,7 @@ namespace ShifterApp.Platforms.Android.FilePicker
             PermissionsHelper.PermissionRequests.REQUEST_PERMISSION_TO_READ_IMAGE => IMAGE_FILE_EXT,
             PermissionsHelper.PermissionRequests.REQUEST_PERMISSION_TO_READ_LICENSE => LICENSE_FILE_EXT,
             PermissionsHelper.PermissionRequests.REQUEST_PERMISSION_TO_READ_RAUCBTAR_FILE => RAUCBTAR_FILE_EXT,
+            PermissionsHelper.PermissionRequests.ALLOW_FPGA_UPDATE => IMAGE_FILE_EXT,
             _ => ""
         };
 

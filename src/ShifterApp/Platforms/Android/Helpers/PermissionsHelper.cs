@@ -5,10 +5,13 @@ using Android.Content;
 using Android.Content.PM;
 using Android.Net;
 using Android.OS;
+using Android.Runtime;
 using AndroidX.Core.App;
 using AndroidX.Core.Content;
 using Microsoft.Maui.ApplicationModel;
 using Shifter.DependencyInterface;
+using Application = Android.App.Application;
+using Uri = Android.Net.Uri;
 
 namespace ShifterApp.Platforms.Android.Helpers
 {
@@ -71,6 +74,7 @@ namespace ShifterApp.Platforms.Android.Helpers
             REQUEST_PERMISSION_TO_READ_RAUCBTAR_FILE = 120,
             REQUEST_PERMISSION_TO_READ_QR_IMAGE_FILE = 121,
             REQUEST_PERMISSION_TO_POST_NOTIFICATION = 122,
+            ALLOW_FPGA_UPDATE = 123,
         }
 
         public static readonly string[] LocationPermission = new string[] { Manifest.Permission.AccessCoarseLocation, Manifest.Permission.AccessFineLocation };
@@ -104,7 +108,7 @@ namespace ShifterApp.Platforms.Android.Helpers
             // granted, and grantResults is ignored.
             bool isPermissionsGranted = IsPermissionsGranted(Application.Context, PermissionsHelper.CameraPermission);
 
-            PermissionDelegate?.DynamicInvoke(isPermissionsGranted ? PermissionState.PERMISSION_GRANTED : PermissionState.PERMISSION_DENIED);
+            PermissionDelegate?.DynamicInvoke(isPermissionsGranted ? PermissionState.STATE_PERMISSION_GRANTED : PermissionState.STATE_PERMISSION_DENIED);
         }
 
         /// <summary>

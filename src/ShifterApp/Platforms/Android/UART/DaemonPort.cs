@@ -1,5 +1,6 @@
 using Android.Util;
 using Java.IO;
+using IOException = Java.IO.IOException;
 using Java.Lang;
 using Java.Net;
 using Java.Nio;

@@ -1,7 +1,6 @@
 using System;
 using Java.Nio;
 using Java.Net;
-using Java.Interop;
 using Android.Util;
 using Java.Text;
 using Java.Lang;

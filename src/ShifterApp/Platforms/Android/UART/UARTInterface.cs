@@ -1,5 +1,4 @@
 using System;
-using Android.Hardware.Usb;
 using Android.OS;
 using Android.Util;
 using Microsoft.Maui.ApplicationModel;
@@ -9,7 +8,7 @@ using Shifter.Tsip;
 
 namespace ShifterApp.Platforms.Android.UART
 {
-    class UARTInterface : ICommunicationInterface
+    class UARTInterface : ICommunicationInterface, IUARTManager
     {
         private const string TAG = "UARTInterface";
         private const int CONNECT = 0;

@@ -25,7 +25,7 @@ namespace ShifterApp.Platforms.Android.Utils
             base.HandleMessage(msg);
             switch (msg.What)
             {
-                case BluetoothInterface.CODE_UNABLE_TO_CONNECT:
+                case BTConnectionManager.MESSAGE_UNABLE_TO_CONNECT:
                     // Both times are reset on every connection state change so stale timing cannot
                     // trigger a timeout on the new link.
                     MsgReceivedTime = 0;
@@ -34,22 +34,22 @@ namespace ShifterApp.Platforms.Android.Utils
                     BluetoothInterface.GetInstance().UpdatePairedDevices();
                     AlertUtil.Instance.DisplayAlert(ResourceLoader.Instance["failed"], ResourceLoader.Instance["unable_to_connect_selected_device"], ResourceLoader.Instance["Ok"], null);                  
                     break;
-                case BluetoothInterface.CODE_CONNECTED:
+                case BTConnectionManager.MESSAGE_DEVICE_CONNECTED:
                     MsgReceivedTime = 0;
                     MsgSentTime = 0;
                     FileLoggerImp.Instance.LogAndFlush("connected In Handler");
                     BluetoothInterface.GetInstance().DeviceConnected();
                     break;
-                case BluetoothInterface.CODE_DATA_RECEIVED:
+                case BTConnectionManager.MESSAGE_READ:
                     // Any received data clears the pending request time, so a later timeout check
                     // will not fire for that request.
                     MsgReceivedTime = Java.Lang.JavaSystem.CurrentTimeMillis();
                     MsgSentTime = 0;
                     break;
-                case BluetoothInterface.CODE_REQUEST_SENT:
+                case BTConnectionManager.MESSAGE_WRITE:
                     MsgSentTime = Java.Lang.JavaSystem.CurrentTimeMillis();
                     break;
-                case BluetoothInterface.CODE_RESPONSE_TIME_OUT:
+                case BTConnectionManager.MESSAGE_READ_TIMEOUT:
                     // The timeout fires only when a request is still pending and more than 7
                     // seconds have passed since it was sent; e.g. sent at 10000 ms, checked at
                     // 17500 ms gives 7500 > 7000.
@@ -61,7 +61,7 @@ namespace ShifterApp.Platforms.Android.Utils
                         MsgSentTime = 0;
                     }                    
                     break;
-                case BluetoothInterface.CODE_DISCONNECTED:
+                case BTConnectionManager.MESSAGE_DEVICE_DISCONNECTED:
                     MsgReceivedTime = 0;
                     MsgSentTime = 0;                    
                     BluetoothInterface.GetInstance().DeviceDisConnected();

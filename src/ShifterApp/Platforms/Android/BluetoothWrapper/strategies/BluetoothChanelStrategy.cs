@@ -9,11 +9,8 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Activity = Android.App.Activity;
-using Java.Interop;
 using System.IO;
 using Android.Content;
-using static Android.Bluetooth.BluetoothClass;
-using static Java.Util.Jar.Attributes;
 using Android.Util;
 using Microsoft.Maui.Controls;
 
@@ -264,7 +261,7 @@ namespace ShifterApp.Platforms.Android.BluetoothWrapper.strategies
         private void ProcessBufferData(byte[] buffer, int len)
         {
             BTConnectionManager ConnectionMgr = bluetoothStateContext.BTConnectionManager;
-            global::Android.OS.Message msg = ConnectionMgr?.GetHandler().ObtainMessage((int)BluetoothHandlerState.SEND_REPONSE_RECEIVED);
+            global::Android.OS.Message msg = ConnectionMgr?.GetHandler().ObtainMessage(BTConnectionManager.MESSAGE_READ);
             ConnectionMgr?.GetHandler().SendMessage(msg);
             if (buffer.Length > 2)
             {
@@ -338,7 +335,7 @@ namespace ShifterApp.Platforms.Android.BluetoothWrapper.strategies
                     if (!IgnoreReadTimeout)
                     {
                         var connectionManager = bluetoothStateContext.BTConnectionManager;
-                        global::Android.OS.Message msg = connectionManager.GetHandler().ObtainMessage((int)BluetoothHandlerState.RESPONSE_TIMEOUT);
+                        global::Android.OS.Message msg = connectionManager.GetHandler().ObtainMessage(BTConnectionManager.MESSAGE_READ_TIMEOUT);
                         connectionManager.GetHandler().SendMessage(msg);
                     }
                 }
@@ -391,13 +388,13 @@ namespace ShifterApp.Platforms.Android.BluetoothWrapper.strategies
         }
 
         /// <summary>
-        /// Called from the Reading state only; stores the buffer by reference in the next ring
-        /// slot. With 100 slots, a reader that falls 100 blocks behind has unread slots
-        /// overwritten.
+        /// Called from the Reading state only; stores a copy of the bytes read in the next ring
+        /// slot, because the state reuses its buffer for the next read. With 100 slots, a reader
+        /// that falls 100 blocks behind has unread slots overwritten.
         /// </summary>
         public void GetInputBufferRead(byte[] buffer, int length)
         {
-            inputBuffer[inputBufferIndex] = buffer;
+            inputBuffer[inputBufferIndex] = buffer.Take(length).ToArray();
             inputBufferReadSizes[inputBufferIndex] = length;
             inputBufferIndex = (inputBufferIndex + 1) % READ_BLOCKS_COUNT;
         }

@@ -1,0 +1,7 @@
+namespace Shifter.Controls;
+/// <summary>
+/// A button drawn flat, without the platform's raised look.
+/// </summary>
+public class FlatButton : Button
+{
+}

@@ -1,0 +1,180 @@
+using System.Text;
+using Android.Content;
+using Android.Nfc;
+using Android.Nfc.Tech;
+using Newtonsoft.Json;
+using Shifter.DependencyInterface;
+using Shifter.Util;
+
+namespace ShifterApp.Platforms.Utils
+{
+    /// <summary>
+    /// Android side of IBeaconHelper. While a page listens for beacon info, NFC reader mode is on. A
+    /// beacon held to the phone is an NDEF tag whose record holds its values as a JSON object of
+    /// strings (MIME application/json). The pending operation is written to it first, in the same
+    /// form: "Beacon On"/"Beacon Off" writes powermode, "Configure" writes the values set through
+    /// the Set* calls under the beacon's write keys. The values read back go to the info delegate.
+    /// </summary>
+    public class BeaconHelperImpl : Java.Lang.Object, IBeaconHelper, NfcAdapter.IReaderCallback
+    {
+        private const string MIME_TYPE = "application/json";
+        private NfcAdapter nfcAdapter;
+        private Ndef connectedBeacon;
+        private Delegate beaconInfoDelegate;
+        private Delegate progressDelegate;
+        private Delegate powerStateDelegate;
+        private Delegate nfcStateDelegate;
+        private string operation = Constants.PowerMode_ReadStatus;
+        private IDictionary<string, string> beaconInfo = new Dictionary<string, string>();
+        private readonly IDictionary<string, string> configuration = new Dictionary<string, string>();
+
+        public bool InitializeNFCManager()
+        {
+            nfcAdapter = NfcAdapter.GetDefaultAdapter(Platform.AppContext);
+            return nfcAdapter != null;
+        }
+
+        public bool IsNFCSupported()
+        {
+            return nfcAdapter != null;
+        }
+
+        public bool IsNFCOn()
+        {
+            return nfcAdapter != null && nfcAdapter.IsEnabled;
+        }
+
+        public bool IsNFCEnabled()
+        {
+            return IsNFCOn();
+        }
+
+        public void CheckNFCState()
+        {
+            nfcStateDelegate?.DynamicInvoke(IsNFCOn());
+        }
+
+        public void ShowNFCEnableAlert()
+        {
+            Platform.CurrentActivity.StartActivity(new Intent(global::Android.Provider.Settings.ActionNfcSettings));
+        }
+
+        public void DisconnectDevice()
+        {
+            connectedBeacon?.Close();
+            connectedBeacon = null;
+        }
+
+        public void SetPowerStateDelegate(Delegate powerStateDelegate)
+        {
+            this.powerStateDelegate = powerStateDelegate;
+        }
+
+        /// <summary>
+        /// Reader mode belongs to the activity in front, so it follows the page's delegate.
+        /// </summary>
+        public void SetBeaconInfoDelegate(Delegate beaconInfoDelegate)
+        {
+            this.beaconInfoDelegate = beaconInfoDelegate;
+            if (beaconInfoDelegate != null)
+                nfcAdapter?.EnableReaderMode(Platform.CurrentActivity, this, NfcReaderFlags.NfcA | NfcReaderFlags.NfcB | NfcReaderFlags.NfcF | NfcReaderFlags.NfcV, null);
+            else
+                nfcAdapter?.DisableReaderMode(Platform.CurrentActivity);
+        }
+
+        public void SetProgressDeleage(Delegate beaconProgressoDelegate)
+        {
+            progressDelegate = beaconProgressoDelegate;
+        }
+
+        public void SetNFCStateDelegate(Delegate nfcStateDelegate)
+        {
+            this.nfcStateDelegate = nfcStateDelegate;
+        }
+
+        public IDictionary<string, string> GetBeaconInfo()
+        {
+            return beaconInfo;
+        }
+
+        public void SetOperation(string operation)
+        {
+            this.operation = operation;
+        }
+
+        public string GetOperation()
+        {
+            return operation;
+        }
+
+        public void SetAccStatisticsParams(IDictionary<string, string> accParams)
+        {
+            foreach (var param in accParams)
+                configuration[param.Key] = param.Value;
+        }
+
+        public void SetTransmitPower(string transmitPower)
+        {
+            configuration[Constants.TxPower] = transmitPower;
+        }
+
+        public void SetAdvInterval(string advInterval)
+        {
+            configuration[Constants.AdvInterval] = advInterval;
+        }
+
+        public void SetAccRMSInterval(string rmsInerval)
+        {
+            configuration[Constants.SET_ACC_Satistics_RMS_Interval] = rmsInerval;
+        }
+
+        public void SetAccMinMaxInterval(string minmaxInterval)
+        {
+            configuration[Constants.SET_ACC_Satistics_Min_Max_Interval] = minmaxInterval;
+        }
+
+        public void SetAccMeterODR(string minmaxInterval)
+        {
+            configuration[Constants.SET_ACC_ODR] = minmaxInterval;
+        }
+
+        public void SetAccMeterFS(string minmaxInterval)
+        {
+            configuration[Constants.SET_ACC_FS] = minmaxInterval;
+        }
+
+        /// <summary>
+        /// Runs on NFC's own thread; the info delegate is called on the main thread.
+        /// </summary>
+        public void OnTagDiscovered(Tag tag)
+        {
+            try
+            {
+                connectedBeacon = Ndef.Get(tag);
+                connectedBeacon.Connect();
+                if (operation == Constants.PowerMode_BeaconOn || operation == Constants.PowerMode_BeaconOff)
+                    Write(new Dictionary<string, string> { { Constants.Powermode, operation == Constants.PowerMode_BeaconOn ? Constants.PowerMode_On : Constants.PowerMode_Off } });
+                else if (operation == Constants.PowerMode_Config)
+                    Write(configuration);
+                NdefRecord record = connectedBeacon.NdefMessage.GetRecords()[0];
+                beaconInfo = JsonConvert.DeserializeObject<Dictionary<string, string>>(Encoding.UTF8.GetString(record.GetPayload()));
+                IDictionary<string, string> info = beaconInfo;
+                MainThread.BeginInvokeOnMainThread(() => beaconInfoDelegate?.DynamicInvoke(info));
+            }
+            catch (Exception e)
+            {
+                FileLoggerImp.Instance.LogAndFlush(e);
+            }
+            finally
+            {
+                DisconnectDevice();
+            }
+        }
+
+        private void Write(IDictionary<string, string> values)
+        {
+            byte[] payload = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(values));
+            connectedBeacon.WriteNdefMessage(new NdefMessage(new[] { NdefRecord.CreateMime(MIME_TYPE, payload) }));
+        }
+    }
+}

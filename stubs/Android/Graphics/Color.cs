@@ -1,0 +1,24 @@
+// Stand-in for Android.Graphics.Color: an ARGB colour.
+namespace Android.Graphics
+{
+    public struct Color
+    {
+        private readonly int argb;
+
+        public Color(int argb)
+        {
+            this.argb = argb;
+        }
+
+        public static Color Gray => new Color(unchecked((int)0xFF888888));
+
+        public byte A => (byte)(argb >> 24);
+        public byte R => (byte)(argb >> 16);
+        public byte G => (byte)(argb >> 8);
+        public byte B => (byte)argb;
+
+        public int ToArgb() => argb;
+
+        public static implicit operator int(Color color) => color.argb;
+    }
+}

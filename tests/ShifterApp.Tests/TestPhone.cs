@@ -1,0 +1,45 @@
+using System.Text.Json;
+using System.Text.Json.Nodes;
+
+namespace ShifterApp.Tests;
+
+/// <summary>
+/// Starts the stand-in phone in-process on a data folder of its own, with the phone's settings (stubs/Phone/phone.json)
+/// changed as a test needs.
+/// </summary>
+public sealed class TestPhone : IDisposable
+{
+    private static readonly JsonDocumentOptions Comments = new() { CommentHandling = JsonCommentHandling.Skip };
+
+    public string DataFolder { get; }
+    public string SettingsPath { get; }
+    public Phone.Phone Phone { get; private set; }
+
+    public TestPhone(Action<JsonObject> changeSettings = null, string dataFolder = null)
+    {
+        DataFolder = dataFolder ?? Directory.CreateTempSubdirectory("shifter-test-").FullName;
+        var settings = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "phone.json")), null, Comments).AsObject();
+        changeSettings?.Invoke(settings);
+        SettingsPath = Path.Combine(DataFolder, "phone.json");
+        File.WriteAllText(SettingsPath, settings.ToJsonString());
+    }
+
+    /// <summary>Starts the app; the screen once it has settled.</summary>
+    public string Start()
+    {
+        Phone = new Phone.Phone(SettingsPath, DataFolder);
+        return Phone.Start();
+    }
+
+    public string Send(string command) => Phone.Send(command);
+
+    /// <summary>Starts the app with storage granted and the terms agreed: the screen shows the device list.</summary>
+    public string StartToDeviceList()
+    {
+        Start();
+        Send("answer Allow");
+        return Send("tap Agree");
+    }
+
+    public void Dispose() => Phone?.Dispose();
+}
