@@ -17,7 +17,7 @@ namespace Shifter
 
             var defaultCulture = CultureInfo.CurrentCulture;
 
-            var resourceLoader = new ResourceLoader(new ResourceManager("ShifterApp.Resx.AppResources", typeof(App).Assembly), defaultCulture);
+            var resourceLoader = new ResourceLoader(new ResourceManager("ShifterApp.Resx.AppResources", typeof(App).Assembly) { IgnoreCase = true }, defaultCulture);
 
             NavigateToNextPage(isPermissionsGranted: false);
 

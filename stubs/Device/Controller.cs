@@ -129,7 +129,7 @@ public sealed partial class Controller
         {
             Tick();
             if (p[0] == 0x1F) return new() { Version() };
-            if (p.Length < 4) return new();
+            if (p.Length < 4 || p[0] == 0xBE && !s.Autopilot) return new();
             if (p[0] == 0x8E && p[1] == 0x8C) return RemoteDisplay(p);
             int page = p[2], cmd = p[3];
             byte[]? r = (p[0], p[1]) switch
@@ -268,6 +268,8 @@ public sealed partial class Controller
             "acdpc" => progress.ToString(Inv),
             "acdss" => acDone ? "Done" : acRunning ? "Running" : acSeconds > 0 ? "Paused" : "Idle",
             "rosystemstate" => acRunning ? "1" : "0",
+            // While engaged the measured speed wavers around the speed the driver holds (ROSpeed).
+            "rospeed" when acRunning && double.TryParse(taps.GetValueOrDefault("ROSpeed"), NumberStyles.Float, Inv, out var speed) => (speed + (progress % 3 - 1) * 0.05).ToString("F2", Inv),
             "acdsntd" => progress / 10 % 2 == 0 ? "Left" : "Right",
             "romeassteeringanglescaled" => (acRunning ? (progress / 10 % 2 == 0 ? -1 : 1) * (5 + progress % 10 * 3.0) : 0).ToString("F1", Inv),
             "acdnsud" => (acDone ? s.AutocalResults.Count : 0).ToString(Inv),
@@ -541,7 +543,8 @@ public sealed partial class Controller
     }.ToJsonString(new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping }));
 
     // ---- remote display: 8e 8c 03 <mode> on/off, 8e 8c 00 <key> key press, any other page asks
-    //      for the screen, answered with one frame per line ----
+    //      for the screen, answered with one frame per line: the request names no line, and the
+    //      app asks once after a key press for the whole screen ----
 
     List<byte[]> RemoteDisplay(byte[] p)
     {
@@ -565,7 +568,7 @@ public sealed partial class Controller
                 var b = Head(p, 3);
                 b.Add(0); b.Add(menuOpen ? (byte)0 : (byte)1); b.Add(menuOpen ? (byte)0 : (byte)1);
                 b.Add(n);
-                Text(b, lines[n].Length > 16 ? lines[n][..16] : lines[n], 17);
+                Text(b, lines[n], 17);
                 Pad(b, b.Count + 6);
                 replies.Add(Sum(b));
             }

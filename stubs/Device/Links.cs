@@ -26,14 +26,19 @@ public sealed partial class Controller : IDisposable
     public int UartPort { get; private set; }
     /// <summary>Bound loopback port of each RFCOMM service UUID.</summary>
     public IReadOnlyDictionary<string, int> RfcommPorts => rfcommPorts;
+    /// <summary>Links the app holds open now.</summary>
+    public int OpenLinks { get { lock (clients) return clients.Count; } }
     /// <summary>Serial number named by the last UART control packet.</summary>
     public string? UartSerial { get; private set; }
+    /// <summary>UART daemon connections open now.</summary>
+    public int UartLinks => uartLinks;
+    int uartLinks;
 
     public static Controller FromFile(string? path = null) => new(DeviceSettings.Load(path));
 
     public Controller Start()
     {
-        UartPort = Listen(s.UartPort, c => Serve(c, "uart", true));
+        UartPort = Listen(s.UartPort, c => { Interlocked.Increment(ref uartLinks); try { Serve(c, "uart", true); } finally { Interlocked.Decrement(ref uartLinks); } });
         foreach (var (uuid, port) in s.Rfcomm)
             rfcommPorts[uuid] = Listen(port, uuid.Equals(ObjectPushUuid, StringComparison.OrdinalIgnoreCase) ? ReceivePush : c => Serve(c, uuid[..13], false));
         return this;

@@ -22,6 +22,8 @@ public sealed class DeviceSettings
     public DateTime MonitorDate { get; set; }
     public string ImuVersion { get; set; } = "0.0";
     public DateTime ImuDate { get; set; }
+    /// <summary>False: no autopilot application runs, so autopilot (0xBE) requests go unanswered.</summary>
+    public bool Autopilot { get; set; } = true;
     public int UartPort { get; set; } = 18120;
     public Dictionary<string, int> Rfcomm { get; set; } = new();
     public Dictionary<string, string> Taps { get; set; } = new();

@@ -74,7 +74,7 @@ public sealed class Phone : IDisposable
 }
 
 /// <summary>The phone's operating system, inside the app's process.</summary>
-internal sealed class Os(string settingsPath, string dataFolder) : IDisposable
+internal sealed partial class Os(string settingsPath, string dataFolder) : IDisposable
 {
     private readonly UiThread ui = new();
     private readonly List<string> events = [];
@@ -105,6 +105,7 @@ internal sealed class Os(string settingsPath, string dataFolder) : IDisposable
         Services.Install(settings, dataFolder, app, ui);
         ui.Invoke(() =>
         {
+            System.Globalization.CultureInfo.CurrentCulture = new((string)settings["locale"] ?? "en-US");
             Looper.PrepareMainLooper();
             var type = app.GetTypes().Single(t => t.IsDefined(typeof(ApplicationAttribute)));
             var application = (Android.App.Application)Activator.CreateInstance(type, IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
@@ -135,6 +136,10 @@ internal sealed class Os(string settingsPath, string dataFolder) : IDisposable
                     ui.Invoke(() => ((ClipboardManager)Android.App.Application.Context.GetSystemService(Context.ClipboardService)).PrimaryClip = ClipData.NewPlainText("text", rest));
                     break;
                 case "answer": ui.Invoke(() => Answer(rest)); break;
+                case "nfc":
+                    if (!PhoneHost.HoldNfcTag())
+                        throw new Refused("nothing reads NFC tags now (NFC off, or no reader in front)");
+                    break;
                 case "back": ui.Invoke(Back); break;
                 default: ui.Invoke(() => OnPage(command, rest)); break;
             }
@@ -266,6 +271,8 @@ internal sealed class Os(string settingsPath, string dataFolder) : IDisposable
                         path == null ? null : new Intent().SetData(Android.Net.Uri.Parse(new Uri(path).AbsoluteUri)));
                     return true;
                 }),
+            Intent.ActionChooser => ShareChooser(intent),
+            "android.settings.ACTION_NOTIFICATION_LISTENER_SETTINGS" => NotificationAccess(),
             _ when intent.Action?.StartsWith("android.settings.") == true => Ask("settings", intent.Action, ["Back"], (button, text) => true),
             _ => throw new ActivityNotFoundException("No Activity found to handle " + intent),
         };

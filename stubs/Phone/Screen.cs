@@ -110,6 +110,8 @@ sealed class Screen
             case Label label:
                 if (!string.IsNullOrEmpty(Text(label)))
                     Add(items, element, Wrap(Text(label), tap));
+                else if (tap)
+                    Add(items, element, $"[{label.AutomationId}]");
                 return;
             case Button button:
                 Add(items, element, $"[{button.Text}]" + (button.IsEnabled ? "" : " (disabled)"), button.Text);
@@ -290,18 +292,22 @@ sealed class Screen
         chosen.List.NotifyRowTapped(chosen.Group, chosen.Index, chosen.Cell);
     }
 
-    /// <summary>A row by its number (1 is the first) or its text.</summary>
+    /// <summary>A row by its text or its number (1 is the first); a row whose text is the number comes first.</summary>
     private static int Index(List<string> texts, string row)
     {
-        int index = int.TryParse(row, out int number) ? number - 1 : texts.FindIndex(t => string.Equals(t, row, StringComparison.OrdinalIgnoreCase));
+        int index = texts.FindIndex(t => string.Equals(t, row, StringComparison.OrdinalIgnoreCase));
+        if (index < 0 && int.TryParse(row, out int number))
+            index = number - 1;
         if (index < 0)
             index = texts.FindIndex(t => t?.Contains(row, StringComparison.OrdinalIgnoreCase) == true);
         return index >= 0 && index < texts.Count ? index : throw new Refused("no such row: " + row);
     }
 
+    /// <summary>Flips a switch or check box, or the one a list row holds.</summary>
     public void Toggle(Window window, string target)
     {
-        switch (Find(window, target).Element)
+        var element = Find(window, target).Element;
+        switch (((IVisualTreeElement)element).GetVisualTreeDescendants().FirstOrDefault(e => e is Switch or CheckBox) ?? element)
         {
             case Switch toggle: toggle.IsToggled = !toggle.IsToggled; break;
             case CheckBox check: check.IsChecked = !check.IsChecked; break;

@@ -24,6 +24,22 @@ public sealed class TestPhone : IDisposable
         File.WriteAllText(SettingsPath, settings.ToJsonString());
     }
 
+    /// <summary>
+    /// Starts the stand-in controller on free loopback ports and points the phone's paired device (its RFCOMM services)
+    /// and the UART daemon port at it.
+    /// </summary>
+    public static DeviceStandIn.Controller StartController(JsonObject settings, Action<DeviceStandIn.DeviceSettings> changeDevice = null)
+    {
+        var deviceSettings = DeviceStandIn.DeviceSettings.Load().WithFreePorts();
+        changeDevice?.Invoke(deviceSettings);
+        var controller = new DeviceStandIn.Controller(deviceSettings).Start();
+        foreach (var device in settings["bluetooth"]["services"].AsObject())
+            foreach (var (uuid, port) in controller.RfcommPorts)
+                device.Value[uuid] = "127.0.0.1:" + port;
+        settings["ports"] = new JsonObject { ["18120"] = controller.UartPort };
+        return controller;
+    }
+
     /// <summary>Starts the app; the screen once it has settled.</summary>
     public string Start()
     {

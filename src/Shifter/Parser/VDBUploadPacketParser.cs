@@ -10,9 +10,8 @@ namespace Shifter.Parser
 {
     /// <summary>
     /// Sends a VDB or CFG file to the autopilot: a prepare request, then the file in 228-byte chunks,
-    /// each sent once the one before is acknowledged, then a reset command. Selecting a vehicle ends
-    /// with the switch-VDB command and reports the result to the select-vehicle delegate; a plain
-    /// file upload ends with the return-mode reset.
+    /// each sent once the one before is acknowledged, then the switch-VDB command. Selecting a vehicle
+    /// also reports the result to the select-vehicle delegate.
     /// </summary>
     public class VDBUploadPacketParser : TSIPCodec.ITSIPHandler
     {
@@ -85,7 +84,7 @@ namespace Shifter.Parser
                 else
                 {
                     SentPacketNumber = -1;
-                    Send(new APVDBResetController(IsSelectVehicle ? APBasePacket.AP_RESET_CONTROLLER_SWITCH_APP_ID : APBasePacket.AP_RESET_CONTROLLER_RETURN_MODE));
+                    Send(new APVDBResetController(APBasePacket.AP_RESET_CONTROLLER_SWITCH_APP_ID));
                 }
             }
             else if (APVDBResetController.IsValidResponse(packet) && SentPacketNumber == -1)

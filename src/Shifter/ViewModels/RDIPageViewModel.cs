@@ -92,9 +92,10 @@ namespace Shifter.ViewModels
                 // Offset is one cell width plus 0.2 per character, e.g. column 3 with width 10
                 // gives 30.6.
                 TranslationX = cursorStopX * (_CursorWidth) + (cursorStopX * 0.2);
-                IsCursorVisible = true;
                 _CursorLine = cursorStopY;
                 CursorMode = Convert.ToInt32(content.GetCursorMode());
+                // Shown last: the page starts the blink on this change and reads the mode then.
+                IsCursorVisible = true;
             }
             else
             {

@@ -52,6 +52,13 @@ public partial class LandingPage : FlyoutPage
                 navPage.Popped += PagePopped;
                 navPage.PoppedToRoot += PagePoppedToRoot;
 
+                // The pages of the Detail being replaced leave the stack.
+                foreach (var oldPage in App.PageStack.OfType<TBBasePage>())
+                {
+                    oldPage.IsOnTop = false;
+                    oldPage.PagePoppedFromStack();
+                }
+
                 Detail = navPage;
 
                 // Clear Stack of Pages

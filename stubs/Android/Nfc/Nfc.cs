@@ -1,6 +1,7 @@
 // Stand-in for Android.Nfc and Android.Nfc.Tech.Ndef: the phone's NFC reader (settings "nfc": {"enabled": true,
-// "beacon": file}; no "nfc" section, no NFC). The beacon file is the NDEF tag's memory: a JSON array of its records,
-// [{"mimeType": "...", "payload": "..."}]. The phone's "nfc" command holds it to the phone (PhoneHost.HoldNfcTag).
+// "beacon": file, relative to the phone's folder}; no "nfc" section, no NFC). The beacon file is the NDEF tag's
+// memory: a JSON array of its records, [{"mimeType": "...", "payload": "..."}]. The phone's "nfc" command holds it
+// to the phone (PhoneHost.HoldNfcTag).
 using System;
 using System.IO;
 using System.Linq;
@@ -71,7 +72,7 @@ namespace Android.Nfc
         /// thread. False when NFC is off or no activity in front reads tags.</summary>
         internal static bool TagHeld()
         {
-            var path = (string)Section?["beacon"] ?? throw new InvalidOperationException("The settings name no NFC beacon file");
+            var path = Path.GetFullPath((string)Section?["beacon"] ?? throw new InvalidOperationException("The settings name no NFC beacon file"), AppContext.BaseDirectory);
             IReaderCallback callback;
             lock (instance)
                 callback = instance.IsEnabled && readerActivity != null && readerActivity == Microsoft.Maui.ApplicationModel.AndroidPlatform.Current ? readerCallback : null;

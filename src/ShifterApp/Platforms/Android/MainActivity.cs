@@ -102,6 +102,8 @@ namespace ShifterApp.Platforms.Android
                     BluetoothInterface.GetInstance().UnableToConnect();
                 deviceToConnect = null;
             }
+            else if (requestCode == (int)PermissionsHelper.PermissionRequests.REQUEST_BLUETOOTH_CONNECT && PermissionsHelper.IsBluetoothPermissionGranted())
+                BluetoothInterface.GetInstance().UpdatePairedDevices();
         }
 
         protected override void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)

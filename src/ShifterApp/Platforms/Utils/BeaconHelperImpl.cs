@@ -11,9 +11,9 @@ namespace ShifterApp.Platforms.Utils
     /// <summary>
     /// Android side of IBeaconHelper. While a page listens for beacon info, NFC reader mode is on. A
     /// beacon held to the phone is an NDEF tag whose record holds its values as a JSON object of
-    /// strings (MIME application/json). The pending operation is written to it first, in the same
-    /// form: "Beacon On"/"Beacon Off" writes powermode, "Configure" writes the values set through
-    /// the Set* calls under the beacon's write keys. The values read back go to the info delegate.
+    /// strings (MIME application/json). The pending operation is applied to the values read and
+    /// written back in the same form: "Beacon On"/"Beacon Off" sets powermode, "Configure" the
+    /// values set through the Set* calls. The beacon's values then go to the info delegate.
     /// </summary>
     public class BeaconHelperImpl : Java.Lang.Object, IBeaconHelper, NfcAdapter.IReaderCallback
     {
@@ -125,22 +125,22 @@ namespace ShifterApp.Platforms.Utils
 
         public void SetAccRMSInterval(string rmsInerval)
         {
-            configuration[Constants.SET_ACC_Satistics_RMS_Interval] = rmsInerval;
+            configuration[Constants.ACC_Satistics_RMS_Interval] = rmsInerval;
         }
 
         public void SetAccMinMaxInterval(string minmaxInterval)
         {
-            configuration[Constants.SET_ACC_Satistics_Min_Max_Interval] = minmaxInterval;
+            configuration[Constants.ACC_Satistics_Min_Max_Interval] = minmaxInterval;
         }
 
         public void SetAccMeterODR(string minmaxInterval)
         {
-            configuration[Constants.SET_ACC_ODR] = minmaxInterval;
+            configuration[Constants.ACC_ODR] = minmaxInterval;
         }
 
         public void SetAccMeterFS(string minmaxInterval)
         {
-            configuration[Constants.SET_ACC_FS] = minmaxInterval;
+            configuration[Constants.ACC_FS] = minmaxInterval;
         }
 
         /// <summary>
@@ -152,13 +152,21 @@ namespace ShifterApp.Platforms.Utils
             {
                 connectedBeacon = Ndef.Get(tag);
                 connectedBeacon.Connect();
-                if (operation == Constants.PowerMode_BeaconOn || operation == Constants.PowerMode_BeaconOff)
-                    Write(new Dictionary<string, string> { { Constants.Powermode, operation == Constants.PowerMode_BeaconOn ? Constants.PowerMode_On : Constants.PowerMode_Off } });
-                else if (operation == Constants.PowerMode_Config)
-                    Write(configuration);
                 NdefRecord record = connectedBeacon.NdefMessage.GetRecords()[0];
-                beaconInfo = JsonConvert.DeserializeObject<Dictionary<string, string>>(Encoding.UTF8.GetString(record.GetPayload()));
-                IDictionary<string, string> info = beaconInfo;
+                IDictionary<string, string> info = JsonConvert.DeserializeObject<Dictionary<string, string>>(Encoding.UTF8.GetString(record.GetPayload()));
+                if (operation == Constants.PowerMode_BeaconOn || operation == Constants.PowerMode_BeaconOff)
+                {
+                    info[Constants.Powermode] = operation == Constants.PowerMode_BeaconOn ? Constants.PowerMode_On : Constants.PowerMode_Off;
+                    Write(info);
+                }
+                else if (operation == Constants.PowerMode_Config)
+                {
+                    foreach (var value in configuration)
+                        info[value.Key] = value.Value;
+                    Write(info);
+                    configuration.Clear();
+                }
+                beaconInfo = info;
                 MainThread.BeginInvokeOnMainThread(() => beaconInfoDelegate?.DynamicInvoke(info));
             }
             catch (Exception e)

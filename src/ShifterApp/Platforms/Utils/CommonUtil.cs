@@ -212,10 +212,18 @@ namespace ShifterApp.Platforms.Utils
         {
             if (data.StartsWith("{\"sn\":"))
             {
-                var response = JsonConvert.DeserializeObject<DownloadEntitlementResponse>(data);
-                // Codes arriving inside JSON get their missing scheme back one by one.
-                response.CodeList = response.CodeList.Select(code => AddMissedPrefix(code)).ToList();
-                return JsonConvert.SerializeObject(response);
+                try
+                {
+                    var response = JsonConvert.DeserializeObject<DownloadEntitlementResponse>(data);
+                    // Codes arriving inside JSON get their missing scheme back one by one.
+                    response.CodeList = response.CodeList.Select(code => AddMissedPrefix(code)).ToList();
+                    return JsonConvert.SerializeObject(response);
+                }
+                // Text that only starts like the JSON form (broken, or without a codeList) is no licence either.
+                catch (Exception e) when (e is JsonException or ArgumentNullException)
+                {
+                    return null;
+                }
             }
 
             data = AddMissedPrefix(data);

@@ -147,11 +147,13 @@ namespace ShifterApp.Platforms.Android.BluetoothWrapper
         }
 
         /// <summary>
-        /// Does nothing if the adapter is missing, already enabled, or the permission is not
-        /// granted. The user's answer returns to the activity under REQ_ENABLE_BLUETOOTH.
+        /// Does nothing if the adapter is missing or already enabled; without the permission it is
+        /// asked for, and the next tap asks to enable. The user's answer returns to the activity
+        /// under REQ_ENABLE_BLUETOOTH.
         /// </summary>
         public void TurnOnBluetooth(Activity activity)
         {
+            PermissionsHelper.RequestBluetoothPermission();
             if (BTAdapter != null && !BTAdapter.IsEnabled && PermissionsHelper.IsBluetoothPermissionGranted())
             {
                 Intent i = new (BluetoothAdapter.ActionRequestEnable);

@@ -227,7 +227,7 @@ namespace ShifterApp.Platforms.Android.FilePicker
             {
                 FileLoggerImp.Instance.LogAndFlush("Picked item URI => " + data.Data?.ToString());
 
-                // Request codes with no mapping, such as ALLOW_FPGA_UPDATE, take the default arm
+                // Request codes with no mapping take the default arm
                 // and end in the invalid-name toast and a null result.
                 String desiredExtn = GetDesiredExtension(requestCode);
                 if (AP_CONFIG_FILE_EXT.Equals(desiredExtn))

@@ -294,9 +294,9 @@ internal class MasterModuleManagerImpl
     }
 
     /// <summary>
-    /// Runs connection attempts on the Handler of the thread that created it. Run retries every
-    /// port that needs a connection every FREQUENCY milliseconds (5000, i.e. 5 s) while the manager
-    /// is running.
+    /// Runs connection attempts on the main thread's Handler, not on the subscribing thread, which
+    /// waits for them. Run retries every port that needs a connection every FREQUENCY milliseconds
+    /// (5000, i.e. 5 s) while the manager is running.
     /// </summary>
     private class PortReconnector : Java.Lang.Object, IRunnable, IDisposable
     {
@@ -304,7 +304,7 @@ internal class MasterModuleManagerImpl
 
         private MasterModuleManagerImpl _MasterModuleMgrImpl;
 
-        private global::Android.OS.Handler _Handler = new global::Android.OS.Handler();
+        private global::Android.OS.Handler _Handler = new global::Android.OS.Handler(global::Android.OS.Looper.MainLooper);
 
         public new nint Handle => 0;
 
@@ -325,8 +325,7 @@ internal class MasterModuleManagerImpl
 
         /// <summary>
         /// Connection is posted, not run inline, so the caller's WaitForConnection blocks while the
-        /// Handler's thread does the work. If that thread is the caller's own, the post cannot run
-        /// until the wait ends.
+        /// Handler's thread does the work.
         /// </summary>
         public void Connect(DaemonPort port)
         {
