@@ -4,6 +4,6 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 dotnet build ShifterApp.slnx
-for class in $(grep -ho "public class [A-Za-z]*Tests" tests/ShifterApp.Tests/*.cs | cut -d' ' -f3); do
+for class in $(grep -hoE "class [A-Za-z]*Tests\b" tests/ShifterApp.Tests/*.cs | cut -d" " -f2); do
     dotnet test tests/ShifterApp.Tests --no-build --filter "FullyQualifiedName~ShifterApp.Tests.$class."
 done
