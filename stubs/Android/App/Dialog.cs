@@ -167,9 +167,14 @@ namespace Android.App
         {
             private readonly AlertDialog dialog;
 
-            public Builder(Context context)
+            public Builder(Context context) : this(new AlertDialog(context))
             {
-                dialog = new AlertDialog(context);
+            }
+
+            /// <summary>For a builder of a dialog of another kind (the AppCompat one).</summary>
+            protected Builder(AlertDialog dialog)
+            {
+                this.dialog = dialog;
             }
 
             public Builder SetTitle(string title) { dialog.SetTitle(title); return this; }
