@@ -120,7 +120,7 @@ public class AutopilotTests
         string path = Path.Combine(phone.DataFolder, "bad.vdb");
         File.WriteAllText(path, content);
         phone.Send("tap uploadVdb");
-        string screen = phone.Send("answer Open " + path);
+        string screen = Until(phone, "answer Open " + path, "-- alert: Error --");
         Assert.Contains("-- alert: Error --", screen);
         Assert.Contains("The VDB file could not be uploaded.", screen);
         Assert.Null(controller.ReceivedVdb);
