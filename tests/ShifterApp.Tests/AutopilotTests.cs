@@ -27,15 +27,6 @@ public class AutopilotTests
         return phone;
     }
 
-    /// <summary>Sends the command, then lets time pass until the screen shows the text (a few seconds at most).</summary>
-    private static string Until(TestPhone phone, string command, string text)
-    {
-        string screen = phone.Send(command);
-        for (int i = 0; i < 25 && !screen.Contains(text); i++)
-            screen = phone.Send("wait 0.2");
-        return screen;
-    }
-
     [Fact]
     public void GetShowsTheControllersValue()
     {
@@ -85,9 +76,9 @@ public class AutopilotTests
         string value = new string('7', digits);
         using var phone = Open(out var controller, d => d.Taps = new() { ["vms"] = "Rig", ["vbl"] = value });
         using var _ = controller;
-        Assert.Contains("-- file chooser: Save as Rig - ", Until(phone, "tap download", "-- file chooser"));
+        Assert.Contains("-- file chooser: Save as Rig - ", phone.Until("tap download", "-- file chooser"));
         string path = Path.Combine(phone.DataFolder, "setup.cfg");
-        Assert.Contains("File downloaded", Until(phone, "answer Open " + path, "File downloaded"));
+        Assert.Contains("File downloaded", phone.Until("answer Open " + path, "File downloaded"));
         Assert.Equal("vms: Rig\nvbl: " + value + "\nendc", File.ReadAllText(path).ReplaceLineEndings("\n").Trim());
     }
 
@@ -120,7 +111,7 @@ public class AutopilotTests
         string path = Path.Combine(phone.DataFolder, "bad.vdb");
         File.WriteAllText(path, content);
         phone.Send("tap uploadVdb");
-        string screen = Until(phone, "answer Open " + path, "-- alert: Error --");
+        string screen = phone.Until("answer Open " + path, "-- alert: Error --");
         Assert.Contains("-- alert: Error --", screen);
         Assert.Contains("The VDB file could not be uploaded.", screen);
         Assert.Null(controller.ReceivedVdb);
@@ -131,8 +122,7 @@ public class AutopilotTests
     {
         using var phone = OpenAutocal(out var controller, 30);
         using var _ = controller;
-        phone.Send("tap Engage");
-        string screen = phone.Send("wait 2.5");
+        string screen = phone.Until("tap Engage", @"progress [1-9]\d?%");
         Assert.Equal("3", controller.AutocalState);
         Assert.Contains("3.00  #DesiredSpeed", screen);
         Assert.Contains("Running  #Status", screen);
@@ -172,8 +162,7 @@ public class AutopilotTests
             new() { Name = "WheelMotorAngPerTurnAvg", Value = 360, Source = "AutoCal", Rank = 0 },
         ]);
         using var _ = controller;
-        phone.Send("tap Engage");
-        string screen = phone.Send("wait 3.5");
+        string screen = phone.Until("tap Engage", "- Maximum slew limit");
         Assert.Equal("4", controller.AutocalState);
         Assert.Contains("== SummaryData: Summary data ==", screen);
         Assert.Contains("- Maximum slew limit | Left: 24.6 °/s\nAccuracy: A\nSource: AutoCal | Right: 25.1 °/s\nAccuracy: B", screen);

@@ -120,8 +120,7 @@ public class LicenseTests
         File.WriteAllBytes(image, QrPng(New));
         using var l = new Licenses(camera: image);
         Assert.Contains("android.permission.CAMERA", l.Install("Scan QR code"));
-        l.Send("answer Allow");
-        AssertInstalled(l, l.Send("wait 1.5"));
+        AssertInstalled(l, l.Phone.Until("answer Allow", "Licence installation Success"));
     }
 
     [Fact]

@@ -11,9 +11,8 @@ public class RemoteDisplayTests
         phone.Send("answer Allow");
         phone.Send("tap NAV-900:5834R00123");
         phone.Send("answer Allow");
-        phone.Send("tap Remote display");
         // The app asks for the first screen half a second after the page opens: wait for it, as a user would.
-        return phone.Send("wait 1");
+        return phone.Until("tap Remote display", "System Info  #LabelTwo");
     }
 
     [Fact]

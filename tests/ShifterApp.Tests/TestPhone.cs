@@ -1,5 +1,6 @@
 using System.Text.Json;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 
 namespace ShifterApp.Tests;
 
@@ -48,6 +49,15 @@ public sealed class TestPhone : IDisposable
     }
 
     public string Send(string command) => Phone.Send(command);
+
+    /// <summary>Sends the command, then lets time pass until the screen matches the pattern (a few seconds at most).</summary>
+    public string Until(string command, string pattern)
+    {
+        string screen = Send(command);
+        for (int i = 0; i < 25 && !Regex.IsMatch(screen, pattern); i++)
+            screen = Send("wait 0.2");
+        return screen;
+    }
 
     /// <summary>Starts the app with storage granted and the terms agreed: the screen shows the device list.</summary>
     public string StartToDeviceList()

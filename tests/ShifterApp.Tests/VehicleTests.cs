@@ -119,13 +119,14 @@ public sealed class VehicleTests : IDisposable
     {
         OpenVehicleList();
         CreateVehicle();
-        Run("tap Case IH Magnum 340", "tap SelectVehicle", "wait 1");
+        Run("tap Case IH Magnum 340", "tap SelectVehicle");
+        double Tap(string name) => double.Parse(controller.Tap(name), System.Globalization.CultureInfo.InvariantCulture);
+        // The app sets the TAPs once the controller reports the VDB switched: wait for the height, among the last set.
+        Assert.True(SpinWait.SpinUntil(() => Math.Round(Tap("alz"), 3) == -3.1, 5000));
         Assert.Contains("vms:\"Magnum 340\"\nvbl:2.95", controller.ReceivedVdb);
         Assert.Equal("Magnum 340", controller.ActiveVdbName);
-        double Tap(string name) => double.Parse(controller.Tap(name), System.Globalization.CultureInfo.InvariantCulture);
         Assert.Equal(2.95, Tap("vbl"), 3);
         Assert.Equal(2.6, Tap("vwi"), 3);
-        Assert.Equal(-3.1, Tap("alz"), 3);
         Assert.Equal(1.1, Tap("alx"), 3);
         Assert.Equal(0, Tap("iay"));
 

@@ -458,20 +458,20 @@ public partial class LicensesPage : TBBasePage
             switch (selectedTab)
             {
                 case SelectedTab.EXPIRED:
-                    // EndDate is milliseconds since 1970-01-01 UTC and is compared with
-                    // DateTime.UtcNow. EndDate 0 means it never expires. The expired tab applies no
+                    // EndDate is milliseconds since 1970-01-01 and is compared with local
+                    // DateTime.Now. EndDate 0 means it never expires. The expired tab applies no
                     // type check, so expired region licences appear here too.
-                    licenseModels = licenseModels.Where(p => p.EndDate != 0 && (new DateTime(1970, 1, 1)).AddMilliseconds(p.EndDate) < DateTime.UtcNow).ToList();
+                    licenseModels = licenseModels.Where(p => p.EndDate != 0 && (new DateTime(1970, 1, 1)).AddMilliseconds(p.EndDate) < DateTime.Now).ToList();
                     break;
                 case SelectedTab.ACTIVE:
                     // Active shows licences that are not Region and are either undated or not yet
                     // expired. The Region tab applies the same date test to Region licences only.
                     licenseModels = licenseModels.Where(p => (p.LicenseType == null || (p.LicenseType != null && !p.LicenseType.Equals("Region")))
-                                        && (p.EndDate == 0 || (new DateTime(1970, 1, 1)).AddMilliseconds(p.EndDate) > DateTime.UtcNow)).ToList();
+                                        && (p.EndDate == 0 || (new DateTime(1970, 1, 1)).AddMilliseconds(p.EndDate) > DateTime.Now)).ToList();
                     break;
                 case SelectedTab.REGION:
                     licenseModels = licenseModels.Where(p => p.LicenseType != null && p.LicenseType.Equals("Region")
-                                        && (p.EndDate == 0 || (new DateTime(1970, 1, 1)).AddMilliseconds(p.EndDate) > DateTime.UtcNow)).ToList();
+                                        && (p.EndDate == 0 || (new DateTime(1970, 1, 1)).AddMilliseconds(p.EndDate) > DateTime.Now)).ToList();
                     break;
             }
             foreach (var data in licenseModels)
@@ -574,9 +574,9 @@ public partial class LicensesPage : TBBasePage
     private string GetStartEndLabel(string label, LicenseModel licenseData)
     {
         var legacyDate = new DateTime(1970, 1, 1);
-        // UTC time since 1970-01-01 in milliseconds, compared directly with the stored StartDate
+        // Local time since 1970-01-01 in milliseconds, compared directly with the stored StartDate
         // and EndDate.
-        var currentTimeInMillis = (long)(DateTime.UtcNow - legacyDate).TotalMilliseconds;
+        var currentTimeInMillis = (long)(DateTime.Now - legacyDate).TotalMilliseconds;
         if (label.Equals("licenseStart"))
         {
             if (currentTimeInMillis > licenseData.StartDate)

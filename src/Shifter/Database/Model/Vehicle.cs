@@ -421,11 +421,11 @@ namespace Shifter.Database.Model
         public int GetVehicleSubTypeId()
         {
             List<Persistables> persistables = EquipmentDatabase.Instance.Query<Persistables>(
-        "SELECT vehicleSubTypeId FROM vehicle_model where _id = " + this.ModelId);
+        "SELECT Distinct model FROM vehicle_model where _id = " + this.ModelId);
 
             if (persistables.Count > 0)
             {
-                return persistables[0].vehicleSubTypeId;
+                return persistables[0]._id;
             }
             else
             {
