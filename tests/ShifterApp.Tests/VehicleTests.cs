@@ -127,6 +127,7 @@ public sealed class VehicleTests : IDisposable
         Assert.Equal("Magnum 340", controller.ActiveVdbName);
         Assert.Equal(2.95, Tap("vbl"), 3);
         Assert.Equal(2.6, Tap("vwi"), 3);
+        Assert.Equal(-3.1, Tap("alz"), 3);
         Assert.Equal(1.1, Tap("alx"), 3);
         Assert.Equal(0, Tap("iay"));
 
