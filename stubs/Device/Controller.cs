@@ -360,12 +360,13 @@ public sealed partial class Controller
             b.AddRange(new byte[3]);
             Int(b, setupFile.Length);
         }
-        else if (page == 5 && cmd == 3 && p.Length >= 9)
+        else if (page == 5 && cmd == 3 && p.Length >= 12)
         {
-            int n = p[4] << 8 | p[5], offset = (n - 1) * Chunk;
+            // be 41 05 03 <five-byte packet number> <len> <sum>
+            int n = (int)Int(p, 5), offset = (n - 1) * Chunk;
             bool ok = setupFile != null && n >= 1 && offset < setupFile.Length;
             b.Add(ok ? (byte)0 : (byte)1);
-            b.Add(p[4]); b.Add(p[5]);
+            Short(b, n);
             if (ok) b.AddRange(setupFile!.Skip(offset).Take(Chunk));
         }
         else if (page == 5 && cmd == 0)

@@ -174,6 +174,16 @@ public class AutopilotTests
     }
 
     [Fact]
+    public void ACompletedRunWithNoSummaryItemsOpensAnEmptySummary()
+    {
+        using var phone = OpenAutocal(out var controller, 1.5, d => d.AutocalResults = []);
+        using var _ = controller;
+        string screen = phone.Until("tap Engage", @"== SummaryData(?![\s\S]*\(busy\))");
+        Assert.Contains("== SummaryData: Summary data ==", screen);
+        Assert.DoesNotContain("(busy)", screen);
+    }
+
+    [Fact]
     public void AManualOverrideEndsTheRunWithTheWarningAndLeavingResetsIt()
     {
         using var phone = OpenAutocal(out var controller, 30);

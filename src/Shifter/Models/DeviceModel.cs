@@ -128,11 +128,11 @@ namespace Shifter.Models
         }
 
         /// <summary>
-        /// Hashes the MAC address as is, so a null MAC throws here.
+        /// Hashes the MAC address ignoring case, as Equals compares it, so a null MAC throws here.
         /// </summary>
         public override int GetHashCode()
         {
-            return MacAddress.GetHashCode();
+            return StringComparer.OrdinalIgnoreCase.GetHashCode(MacAddress);
         }
 
         public override bool Equals(object obj)

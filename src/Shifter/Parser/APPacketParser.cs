@@ -211,9 +211,10 @@ namespace Shifter.Parser
             // 0.667.
             UpdateProgressDelegate?.DynamicInvoke((double)currentPacketNumber / TotalPacketCount);
 
-            // Every download response that reaches this method adds one full chunk to the byte
-            // count, whichever branch below handles it.
-            AutopilotConfigFileSizeProcessed += FILE_MAX_SIZE_UPLOAD;
+            // The expected chunk, or the last-packet id, adds one full chunk to the byte count; a
+            // chunk with another number adds nothing.
+            if (currentPacketNumber == ExpectedPacketNumber || currentPacketNumber == XFR_LAST_PACKET_ID)
+                AutopilotConfigFileSizeProcessed += FILE_MAX_SIZE_UPLOAD;
             // The transfer ends when the controller sends the last-packet id or when the counted
             // bytes reach the announced file size, whichever comes first.
             if (currentPacketNumber == XFR_LAST_PACKET_ID || AutopilotConfigFileSizeProcessed >= AutopilotConfigFileSize)
@@ -237,9 +238,9 @@ namespace Shifter.Parser
             }
             else
             {
-                // A chunk with an unexpected number is not written. The chunk after it is
-                // requested, and ExpectedPacketNumber stays unchanged.
-                ServiceHelper.GetService<ICommunication>().SendTSIPPacket(new APFileDownloadPacket(currentPacketNumber + 1));
+                // A chunk with an unexpected number is not written, and the expected chunk is
+                // requested again.
+                RequestDownloadPacket(ExpectedPacketNumber);
             }
 
             ServiceHelper.GetService<IFileLogger>().LogAndFlush("---------- AP config packet : " + currentPacketNumber + " of " + TotalPacketCount);

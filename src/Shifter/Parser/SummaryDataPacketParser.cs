@@ -200,14 +200,17 @@ namespace Shifter.Parser
                 case "acdnsud":
                     // Items are walked from the highest access id down to 0. For a count of 3, ids
                     // 2, 1 and 0 are requested, and stepping to -1 builds the result. A count of 0
-                    // or less requests nothing more, so neither UpdateResult nor the summary
-                    // delegate is reached.
+                    // or less requests nothing more and builds the (empty) result at once.
                     totalNumOfSummaryData = int.Parse(data[1]);
                     if (totalNumOfSummaryData > 0)
                     {
                         ServiceHelper.GetService<IFileLogger>().LogAndFlush(TAG + " Number of summary data items: " + totalNumOfSummaryData.ToString());
                         currentSummaryDataAccessId = totalNumOfSummaryData - 1;
                         RequestSummaryDataByAccessId(currentSummaryDataAccessId);
+                    }
+                    else
+                    {
+                        UpdateResult();
                     }
                     break;
                 case "acdsudne":
@@ -471,7 +474,7 @@ namespace Shifter.Parser
                     case AutocalDiagnosticSummaryData.AUTO_CAL_DIAGNOSTICS_SUMMARY_DATA_MEASURED_ANG_ERR:
                         {
                             var model = new SummaryDataModel(ResourceLoader.Instance["AUTOCAL_SUMMARY_DATA_MEASURED_ANG_ERR"]);
-                            var v = string.Format(new CultureInfo("en-US"), "{0:0.0#}", value.value) + " °";
+                            var v = string.Format(new CultureInfo("en-US"), "{0:0.0#}", value.value) + " %";
                             model.LeftData = ResourceLoader.Instance["AUTOCAL_SUMMARY_DATA_ESTIMATE"] + v;
                             AppendAccuracyGrade(model, 1, value.accuracy);
                             model.RightData = ResourceLoader.Instance["AUTOCAL_SUMMARY_DATA_SOURCE"] + value.source;

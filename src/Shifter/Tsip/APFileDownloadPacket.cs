@@ -24,9 +24,9 @@ namespace Shifter.Tsip
 			SetSubID(AP_FILE_REQ_SUB_ID);
 			SetPageID(AP_FILE_REQ_PAGE_ID);
 			SetCmdID(AP_FILE_DOWNLOAD_PACKET_CMD_ID);
-			// Packet number is written as a short at offset 4, so only the low 16 bits are sent;
-			// 0xFFFF coincides with the last-packet marker.
-			SetShort(AP_FILE_TRANSFER_PACKET_COUNT_OFFSET, packetNumber);
+			// Packet number is written as five big-endian bytes at offset 4: a zero byte, then the int.
+			PutData(AP_FILE_TRANSFER_PACKET_COUNT_OFFSET, EMPTY);
+			SetInt(AP_FILE_TRANSFER_PACKET_COUNT_OFFSET + 1, packetNumber);
 
             UpdateLength();
 			UpdateChecksum();

@@ -201,7 +201,8 @@ namespace Shifter.Tsip
         public bool ValidChecksum()
         {
             int cksum = GetChecksum();
-            int calculatedCksum = CalculateChecksum();
+            // The stored checksum bytes at the end are taken back out of the sum.
+            int calculatedCksum = (CalculateChecksum() - GetByte(DataBuffer.Count - 2) - GetByte(DataBuffer.Count - 1)) & 0xffff;
             return cksum == calculatedCksum;
         }
         public int GetChecksum()
@@ -212,8 +213,8 @@ namespace Shifter.Tsip
         {
             int checkSum = 0;
             // Starts at index 1, so the ID byte is left out of the sum. On a received packet the
-            // loop also covers the two checksum bytes at the end, which ValidChecksum then
-            // compares against.
+            // loop also covers the two checksum bytes at the end, which ValidChecksum takes back
+            // out.
             for (int count = 1; count < DataBuffer.Count; count++)
             {
                 checkSum = checkSum + (DataBuffer.ElementAt(count) & 0xff);

@@ -207,14 +207,18 @@ namespace Shifter.Util
                 if (closeFile)
                 {
                     sWriter.Flush();
+                    sWriter.Dispose();
                     sWriter = null;
                     RemoveBlankLines(uri);
                 }
             }
             catch (Exception ex)
             {
-                // Errors are logged only. The caller gets no failure signal.
+                // Errors are logged only. The caller gets no failure signal; the unfinished file's
+                // writer is closed so that the next transfer starts a file of its own.
                 ServiceHelper.GetService<IFileLogger>().LogAndFlush("Error : " + ex.Message);
+                sWriter?.Dispose();
+                sWriter = null;
             }
         }
 

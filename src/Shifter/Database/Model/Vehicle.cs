@@ -421,11 +421,11 @@ namespace Shifter.Database.Model
         public int GetVehicleSubTypeId()
         {
             List<Persistables> persistables = EquipmentDatabase.Instance.Query<Persistables>(
-        "SELECT Distinct model FROM vehicle_model where _id = " + this.ModelId);
+        "SELECT Distinct vehicleSubTypeId FROM vehicle_model where _id = " + this.ModelId);
 
             if (persistables.Count > 0)
             {
-                return persistables[0]._id;
+                return persistables[0].vehicleSubTypeId;
             }
             else
             {
@@ -436,7 +436,7 @@ namespace Shifter.Database.Model
         public static VehicleModel GetVehicleModel(int modelId)
         {
             Persistables persistable = EquipmentDatabase.Instance.Query<Persistables>(
-                "SELECT * FROM vehicle_model where _id = " + modelId)[0];
+                "SELECT * FROM vehicle_model where _id = " + modelId).FirstOrDefault();
             VehicleModel vehicleModel = null;
             if (persistable != null)
             {
@@ -456,7 +456,7 @@ namespace Shifter.Database.Model
         public static VehicleSeries GetSeries(int seriesId)
         {
             Persistables persistable = EquipmentDatabase.Instance.Query<Persistables>(
-        "SELECT * FROM manufacturer_series where _id = " + seriesId)[0];
+        "SELECT * FROM manufacturer_series where _id = " + seriesId).FirstOrDefault();
             VehicleSeries series = null;            
             if (persistable != null)
             {
@@ -581,12 +581,11 @@ namespace Shifter.Database.Model
 
         public static Persistables GetAutopilotProfile ( int typeId, int manufactuererId, int seriesId, string model, int optionId, int AutopilotPlaformOptionId)
         {
-            // This overload filters on neither vehicleOptionId nor status. When several rows
-            // match, the first row SQLite returns is used, and without ORDER BY that row is not
-            // fixed.
+            // This overload does not filter on status. When several rows match, the first row
+            // SQLite returns is used, and without ORDER BY that row is not fixed.
             List<Persistables> persistabes = EquipmentDatabase.Instance.Query<Persistables>(
                "SELECT * FROM vehicle_model where vehicleTypeId = " + typeId + " and seriesId = " + seriesId 
-               + " and autopilotPlatformOptionId = " + AutopilotPlaformOptionId + " and model = ? and manufacturerId = " + manufactuererId, model);
+               + " and autopilotPlatformOptionId = " + AutopilotPlaformOptionId + " and vehicleOptionId = ? and model = ? and manufacturerId = " + manufactuererId, optionId, model);
             if (persistabes.Count > 0)
                 return persistabes[0];
             else 
