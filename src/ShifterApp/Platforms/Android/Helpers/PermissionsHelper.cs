@@ -104,9 +104,9 @@ namespace ShifterApp.Platforms.Android.Helpers
         public static void PermissionResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults)
         {
 
-            // Whatever the request code, the result reported is whether the camera permission is
-            // granted, and grantResults is ignored.
-            bool isPermissionsGranted = IsPermissionsGranted(Application.Context, PermissionsHelper.CameraPermission);
+            // Granted only when every permission the request asked for was granted; a cancelled
+            // request (empty results) counts as denied.
+            bool isPermissionsGranted = grantResults.Length > 0 && grantResults.All(result => result == Permission.Granted);
 
             PermissionDelegate?.DynamicInvoke(isPermissionsGranted ? PermissionState.STATE_PERMISSION_GRANTED : PermissionState.STATE_PERMISSION_DENIED);
         }
