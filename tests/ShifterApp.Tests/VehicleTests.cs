@@ -63,6 +63,21 @@ public sealed class VehicleTests : IDisposable
         Assert.Single(log.Split('\n'), line => line.Contains("Dowork called"));
     }
 
+    /// <summary>An existing database older than the app's (3) whose upgrade script is not in the package.</summary>
+    [Theory]
+    [InlineData(1)]
+    [InlineData(2)]
+    public void AnUpgradeThatFailsLeavesTheDatabaseAtItsVersion(int version)
+    {
+        string path = Path.Combine(Directory.CreateDirectory(Path.Combine(phone.DataFolder, "files/ToolBoxPlus/Database")).FullName, "equipment.db");
+        using (var db = new SQLite.SQLiteConnection(path))
+            db.Execute("PRAGMA user_version = " + version);
+        Assert.Contains("== DeviceListPage", phone.StartToDeviceList());
+        phone.Send("wait 0.5");
+        using (var db = new SQLite.SQLiteConnection(path))
+            Assert.Equal(version, db.ExecuteScalar<int>("PRAGMA user_version"));
+    }
+
     [Fact]
     public void ListStartsEmptyAndTheWizardAddsTheVehicle()
     {

@@ -90,8 +90,9 @@ namespace ShifterApp.Platforms.Database
       {
         FileLoggerImp.Instance.LogAndFlush("Update of database required from " + currentVersion + " to " +
                                            DATABASE_VERSION);
-        // Only the step to version 3 has a script. From version 2 it runs upgrade_v2_v3.sql; from
-        // 0 or 1 no script runs, and the version is still set to 3.
+        // Only the step to version 3 has a script, so an existing database (1 or 2) runs
+        // upgrade_v2_v3.sql; a new one (0) gets its tables at version 3 from the initialization
+        // worker and runs none.
         var nextUpgradeVersion = currentVersion + 1;
         if (!EquipmentDatabase.Instance.DoesTableExist("DBInfo"))
         {
@@ -100,9 +101,17 @@ namespace ShifterApp.Platforms.Database
 
         DBInfo.InsertOrUpdateDataseInfo();
 
-        if (nextUpgradeVersion == 3)
+        if (nextUpgradeVersion >= 2)
         {
-          EquipmentDatabase.Instance.ExecuteDBScript("upgrade_v2_v3.sql");
+          try
+          {
+            EquipmentDatabase.Instance.ExecuteDBScript("upgrade_v2_v3.sql");
+          }
+          catch (Exception)
+          {
+            // The version stays as it was, so the next start runs the upgrade again.
+            return;
+          }
         }
 
         SetDatabaseToVersion(DATABASE_VERSION);
@@ -111,15 +120,15 @@ namespace ShifterApp.Platforms.Database
 
     /// <summary>
     /// Each non-blank line not starting with "--" runs as one statement, so a statement must not
-    /// span lines. Failures are logged, not thrown.
+    /// span lines. A failure is logged and thrown, and the statements after it do not run.
     /// </summary>
-    public async void ExecuteDBScript(string fileName)
+    public void ExecuteDBScript(string fileName)
     {
       StreamReader reader = null;
 
       try
       {
-        await using (var stream = await FileSystem.OpenAppPackageFileAsync(fileName))
+        using (var stream = FileSystem.OpenAppPackageFileAsync(fileName).GetAwaiter().GetResult())
         {
           reader = new StreamReader(stream);
 
@@ -138,6 +147,7 @@ namespace ShifterApp.Platforms.Database
       catch (Exception e)
       {
         FileLoggerImp.Instance.LogAndFlush(e.StackTrace);
+        throw;
       }
       finally
       {
