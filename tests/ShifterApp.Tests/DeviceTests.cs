@@ -64,6 +64,16 @@ public class DeviceTests
     }
 
     [Fact]
+    public void TurningBluetoothOnWithLocationOffAsksForLocationOnce()
+    {
+        using var phone = new TestPhone(s => { s["bluetooth"]["enabled"] = false; s["location"]["gps"] = false; s.Remove("uart"); });
+        phone.StartToDeviceList();
+        foreach (var command in new[] { "tap TurnOnBluetooth", "answer Allow", "tap TurnOnBluetooth", "answer Allow" })
+            phone.Send(command);
+        Assert.Single(phone.Send("wait 0.5").Split('\n'), line => line == "-- dialog: Location is off --");
+    }
+
+    [Fact]
     public void NothingPairedOrFoundShowsTheNoDevicesPanel()
     {
         using var phone = new TestPhone(s => { s["bluetooth"]["bonded"] = new JsonArray(); s.Remove("uart"); });

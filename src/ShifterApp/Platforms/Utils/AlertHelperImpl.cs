@@ -58,7 +58,7 @@ namespace ShifterApp.Platforms.Utils
             DismissAlert();
 
             MainThread.BeginInvokeOnMainThread(() => {
-                var builder = new AlertDialog.Builder(Platform.CurrentActivity);
+                var builder = new global::Android.App.AlertDialog.Builder(Platform.CurrentActivity);
                 
                 builder.SetTitle(title).SetMessage(message).SetCancelable(isCancelable);
 
@@ -70,7 +70,7 @@ namespace ShifterApp.Platforms.Utils
                     {
                         if (cancelOnAction)
                         {
-                            ((AlertDialog)sender).Dismiss();
+                            ((global::Android.App.AlertDialog)sender).Dismiss();
                         }
 
                         if (listener != null)
@@ -84,7 +84,7 @@ namespace ShifterApp.Platforms.Utils
                     {
                         if (cancelOnAction)
                         {
-                            ((AlertDialog)sender).Dismiss();
+                            ((global::Android.App.AlertDialog)sender).Dismiss();
                         }
 
                         if (listener != null)
@@ -92,7 +92,7 @@ namespace ShifterApp.Platforms.Utils
                     });
                 }
 
-                AlertDialog alert = builder.Show();
+                alertDialog = builder.Show();
             });
         }
 
