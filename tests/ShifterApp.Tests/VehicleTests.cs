@@ -84,7 +84,8 @@ public sealed class VehicleTests : IDisposable
         Assert.DoesNotContain("\n- ", OpenVehicleList());
         Assert.Contains("[Rear axle to antenna(3) 1.1 m]", ToAntennaStep());
 
-        string screen = Run("tap AntennaHeight", "answer OK 25");
+        Assert.Contains("? dialog does not take OK x", Run("tap AntennaHeight", "answer OK x"));
+        string screen = phone.Send("answer OK 25");
         Assert.Contains("? dialog does not take OK 25", screen);
         Assert.DoesNotContain("[OK]", screen);
         screen = Run("answer Cancel", "tap AntennaHeight", "answer OK 3.3", "tap AntennaLeftRightOffset", "answer Left", "answer OK 0.25",

@@ -275,8 +275,8 @@ namespace ShifterApp.Platforms.Utils
                     {
                         // This removes the separator that is not the culture's decimal mark. With
                         // ',' as the decimal, "1.234,5" becomes "1234,5". Text that can't be
-                        // converted leaves by the outer catch, which logs it and leaves OK as it
-                        // was.
+                        // converted, such as an empty field, is logged and leaves number at
+                        // PositiveInfinity.
                         if (Convert.ToChar(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator).Equals(','))
                         {
                             value = value.Replace(".", "");
@@ -287,7 +287,7 @@ namespace ShifterApp.Platforms.Utils
                         }
                         number = Convert.ToDouble(value);
                     }
-                    catch (Java.Text.ParseException e)
+                    catch (FormatException e)
                     {
                         FileLoggerImp.Instance.LogAndFlush(e.StackTrace);
                     }
