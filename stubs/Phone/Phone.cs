@@ -259,7 +259,7 @@ internal sealed partial class Os(string settingsPath, string dataFolder) : IDisp
                 return true;
             }),
             BluetoothAdapter.ActionRequestDiscoverable => Ask("dialog", "An app wants to make your phone visible to other Bluetooth devices", ["Allow", "Deny"], (button, text) => true),
-            Intent.ActionOpenDocument or Intent.ActionCreateDocument or "android.intent.action.GET_CONTENT" =>
+            Intent.ActionOpenDocument or Intent.ActionCreateDocument or "android.intent.action.GET_CONTENT" when (bool?)PhoneHost.Settings["documents"] != false =>
                 Ask("file chooser", intent.Action == Intent.ActionCreateDocument ? "Save as " + intent.GetStringExtra(Intent.ExtraTitle) : "Open " + intent.Type, ["Open", "Cancel"], (button, text) =>
                 {
                     string path = button == "Cancel" ? null : Path.GetFullPath(text ?? button);

@@ -18,7 +18,7 @@ public class LicenseTests
         public Controller Controller;
         public string Screen;
 
-        public Licenses(Action<DeviceSettings> device = null, string camera = null)
+        public Licenses(Action<DeviceSettings> device = null, string camera = null, Action<JsonObject> phone = null)
         {
             Phone = new TestPhone(s =>
             {
@@ -26,6 +26,7 @@ public class LicenseTests
                 s["permissions"] = new JsonArray("android.permission.BLUETOOTH_CONNECT", "android.permission.BLUETOOTH_SCAN",
                     "android.permission.ACCESS_COARSE_LOCATION", "android.permission.ACCESS_FINE_LOCATION");
                 if (camera != null) s["camera"] = camera;
+                phone?.Invoke(s);
             });
             Phone.StartToDeviceList();
             Send("tap NAV-900:" + Serial);
@@ -129,6 +130,16 @@ public class LicenseTests
         using var l = new Licenses();
         l.Send("clip " + New);
         AssertInstalled(l, l.Install("Paste licence"));
+    }
+
+    [Fact]
+    public void WithoutAFileChooserTheFileInstallsEnd()
+    {
+        using var l = new Licenses(phone: s => s["documents"] = false);
+        Assert.Contains("toast: This operation is not supported on this phone.", l.Install("Install from file"));
+        l.Install("Install QR code from file");
+        string log = File.ReadAllText(Directory.GetFiles(Path.Combine(l.Phone.DataFolder, "files/ToolBoxPlus/logs")).Single());
+        Assert.Equal(2, log.Split('\n').Count(line => line.Contains("Error occured in file selection")));
     }
 
     static void AssertInstalled(Licenses l, string screen)

@@ -142,6 +142,7 @@ namespace ShifterApp.Platforms.Android.FilePicker
                 catch (System.Exception e)
                 {
                     FileLoggerImp.Instance.LogAndFlush("Error picking image " + e.Message);
+                    PickedItem(requestCode, null);
                 }
             }
             else
@@ -189,11 +190,12 @@ namespace ShifterApp.Platforms.Android.FilePicker
                 }
                 catch (Exception e)
                 {
-                    // Reached when no app can handle the intent. The user only sees a toast, and
-                    // the pending task is not completed here.
+                    // Reached when no app can handle the intent. The user sees a toast, and the
+                    // pending task is completed with null.
                     FileLoggerImp.Instance.LogAndFlush("Open file browser not working!");
                     FileLoggerImp.Instance.LogAndFlush(e);
                     AlertUtil.Instance.ShowToast(ResourceLoader.Instance["operation_not_supported"]);
+                    PickedItem(requestCode, null);
                 }
             }
         }
