@@ -274,16 +274,20 @@ namespace ShifterApp.Platforms.Android.FilePicker
 
         /// <summary>
         /// Size is read in bytes and reported in megabytes. The display name comes from the
-        /// provider and may differ from the stored file name.
+        /// provider and may differ from the stored file name. A provider that gives no cursor gives
+        /// null, as when nothing was picked.
         /// </summary>
         public PickedItemDetails GetPickedFileInfo(String fileUri)
         {
             ICursor? cursor = Microsoft.Maui.ApplicationModel.Platform.AppContext.ContentResolver.Query(Uri.Parse(fileUri), null, null, null, null);
+            if (cursor == null)
+                return null;
             int nameIndex = cursor.GetColumnIndex(IOpenableColumns.DisplayName);
             int mbSize = cursor.GetColumnIndex(IOpenableColumns.Size);
             cursor.MoveToFirst();
             String fileName = cursor.GetString(nameIndex);
             double fileSize = FileUtil.Instance.ConvertBytesToMegabytes(cursor.GetLong(mbSize));
+            cursor.Close();
             return new PickedItemDetails(fileUri, fileSize, fileName);
         }
 
@@ -300,6 +304,7 @@ namespace ShifterApp.Platforms.Android.FilePicker
             if (cursor != null && cursor.MoveToFirst())
             {
                 String fileName = cursor.GetString(cursor.GetColumnIndex(IOpenableColumns.DisplayName));
+                cursor.Close();
                 if (!String.IsNullOrEmpty(fileName) &&
                     fileName.EndsWith(requiredExt) &&
                     !fileName.Equals(requiredExt) &&
@@ -308,6 +313,7 @@ namespace ShifterApp.Platforms.Android.FilePicker
                     return true;
                 }
             }
+            cursor?.Close();
             return false;
         }
 
