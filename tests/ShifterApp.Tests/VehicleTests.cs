@@ -63,13 +63,29 @@ public sealed class VehicleTests : IDisposable
         Assert.Single(log.Split('\n'), line => line.Contains("Dowork called"));
     }
 
+    /// <summary>An existing database older than the app's (3) whose upgrade script is not in the package.</summary>
+    [Theory]
+    [InlineData(1)]
+    [InlineData(2)]
+    public void AnUpgradeThatFailsLeavesTheDatabaseAtItsVersion(int version)
+    {
+        string path = Path.Combine(Directory.CreateDirectory(Path.Combine(phone.DataFolder, "files/ToolBoxPlus/Database")).FullName, "equipment.db");
+        using (var db = new SQLite.SQLiteConnection(path))
+            db.Execute("PRAGMA user_version = " + version);
+        Assert.Contains("== DeviceListPage", phone.StartToDeviceList());
+        phone.Send("wait 0.5");
+        using (var db = new SQLite.SQLiteConnection(path))
+            Assert.Equal(version, db.ExecuteScalar<int>("PRAGMA user_version"));
+    }
+
     [Fact]
     public void ListStartsEmptyAndTheWizardAddsTheVehicle()
     {
         Assert.DoesNotContain("\n- ", OpenVehicleList());
         Assert.Contains("[Rear axle to antenna(3) 1.1 m]", ToAntennaStep());
 
-        string screen = Run("tap AntennaHeight", "answer OK 25");
+        Assert.Contains("? dialog does not take OK x", Run("tap AntennaHeight", "answer OK x"));
+        string screen = phone.Send("answer OK 25");
         Assert.Contains("? dialog does not take OK 25", screen);
         Assert.DoesNotContain("[OK]", screen);
         screen = Run("answer Cancel", "tap AntennaHeight", "answer OK 3.3", "tap AntennaLeftRightOffset", "answer Left", "answer OK 0.25",
