@@ -92,7 +92,7 @@ namespace ShifterApp.Platforms.Android.UART
                 // excluded and bytes above 127 count as negative.
                 for (int i = 4; i < POS_CS; ++i)
                 {
-                    sum += encoded[i];
+                    sum += (sbyte)encoded[i];
                 }
                 buffer.PutInt(sum);
             }
