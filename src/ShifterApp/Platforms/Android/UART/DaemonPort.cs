@@ -231,12 +231,13 @@ namespace ShifterApp.Platforms.Android.UART
             return Send(data, true);
         }
         /// <summary>
-        /// Spy ports never send. With wrap set, a data header sized from the buffer capacity is
-        /// queued before the data; both are queued under one lock so they stay adjacent.
+        /// Spy ports never send data, only their control packets (wrap unset). With wrap set, a data
+        /// header sized from the buffer capacity is queued before the data; both are queued under one
+        /// lock so they stay adjacent.
         /// </summary>
         public int Send(ByteBuffer data, bool wrap)
         {
-            if (_Spy)
+            if (_Spy && wrap)
             {
                 return -1;
             }

@@ -72,7 +72,7 @@ namespace ShifterApp.Platforms.Android.UART
         }
 
         /// <summary>
-        /// Spy subscriptions get a port that refuses to send.
+        /// Spy subscriptions get a port that refuses to send data.
         /// </summary>
         public ModuleAPort SubscribeSpy(string sn, int portNum, IOnNewData callback)
         {
