@@ -215,10 +215,19 @@ internal class MasterModuleManagerImpl
                     switch (pendingChange._Type)
                     {
                         // Type 2 re-registers a channel already known to the selector with new
-                        // interest ops; _PortMap is left as it is.
+                        // interest ops; _PortMap is left as it is. A channel closed in the meantime
+                        // is logged and skipped.
                         case 2:
-                            socketChannel.KeyFor(_Selector);
-                            socketChannel.Register(_Selector, pendingChange._Ops);
+                            try
+                            {
+                                socketChannel.KeyFor(_Selector);
+                                socketChannel.Register(_Selector, pendingChange._Ops);
+                            }
+                            catch (ClosedChannelException ex)
+                            {
+                                Log.Warn(LOG_TAG, ex.StackTrace);
+                            }
+
                             break;
                         // Type 1 registers a new channel and maps it to its port. A channel closed
                         // in the meantime is logged and left unmapped.
