@@ -62,6 +62,23 @@ public class UartTests
         Assert.Equal(1, controller.UartLinks);
     }
 
+    [Fact]
+    public void ADeviceWithoutASerialIsReportedNotFoundAndNotConnected()
+    {
+        DeviceStandIn.Controller controller = null;
+        using var phone = new TestPhone(s =>
+        {
+            controller = TestPhone.StartController(s);
+            s["uart"]["device"] = JsonNode.Parse("""[{"serialNumber":"","type":"g10"}]""");
+        });
+        using var _ = controller;
+        phone.StartToDeviceList();
+        Assert.Contains("Device not found", phone.Send("tap GFX-750"));
+        string screen = phone.Send("answer OK");
+        Assert.Contains("== DeviceListPage", screen);
+        Assert.DoesNotContain("(busy)", screen);
+    }
+
     /// <summary>The daemon's side of the wire: control packets (the first names the serial, the last before data
     /// asks for the serial bytes), then each TSIP frame (DLE ... DLE ETX and the codec's two zeros) behind a data header.</summary>
     [Fact]

@@ -215,17 +215,16 @@ namespace ShifterApp.Platforms.Android.UART
             SelectedFeature = connectionFeature;
         }
 
-        void ConnectionTaskCompleted(string deviceSerial)
+        bool ConnectionTaskCompleted(string deviceSerial)
         {
-            // Success here only means a non-empty serial was supplied, not that the port opened.
-            bool isConnected = deviceSerial != null && deviceSerial.Length > 0;
+            // Success needs a non-empty serial and a port whose subscription succeeded.
+            bool isConnected = deviceSerial != null && deviceSerial.Length > 0 && _ModuleAPort != null && _ModuleAPort.IsValid();
 
             SendConnectionResult(isConnected);
 
             if (!isConnected)
             {
-                // This is always true inside the branch, so only the "device not found" alert is
-                // ever shown.
+                // An empty serial means the device was not found; otherwise the port failed.
                 if ((deviceSerial == null || deviceSerial.Length == 0))
                 {
                     AlertUtil.Instance.DisplayAlert(CommonUtil.Instance.GetString("error"),
@@ -236,7 +235,10 @@ namespace ShifterApp.Platforms.Android.UART
                     AlertUtil.Instance.DisplayAlert(CommonUtil.Instance.GetString("error"),
                                                  CommonUtil.Instance.GetString("unable_to_connect_kindly_check_piq_running"), CommonUtil.Instance.GetString("Ok"));
                 }
+                // Stops the manager (state NONE) and tells the page that no link exists.
+                ConnectionLost();
             }
+            return isConnected;
         }
 
         void SendConnectionResult(bool isConnected)
@@ -457,9 +459,8 @@ namespace ShifterApp.Platforms.Android.UART
                     connManager.Connect(UARTDevice);
 
                     // Opens the module manager and subscribes on channel 0 for the device's
-                    // serial, with this manager receiving data through OnNewData. If no port is
-                    // returned, receive is not enabled, yet the code still reports the device as
-                    // connected.
+                    // serial, with this manager receiving data through OnNewData. The device is
+                    // reported connected only when ConnectionTaskCompleted finds the link made.
                     connManager._MasterModuleManager = MasterModuleManager.Open();
                     connManager._ModuleAPort = connManager._MasterModuleManager.Subscribe(UARTDevice.SerialNumber, 0, connManager);
                     if (connManager._ModuleAPort != null)
@@ -469,8 +470,8 @@ namespace ShifterApp.Platforms.Android.UART
                     // show alerts and notify the UI.
                     Device.BeginInvokeOnMainThread(() =>
                     {
-                        connManager.ConnectionTaskCompleted(UARTDevice.SerialNumber);
-                        connManager.Connected(null, null);
+                        if (connManager.ConnectionTaskCompleted(UARTDevice.SerialNumber))
+                            connManager.Connected(null, null);
                     });
                 }
             }
