@@ -60,9 +60,9 @@ namespace ShifterApp.Platforms.Android.BluetoothWrapper
         
         private void StartThread()
         {
-            running.Set(true);
-            // Every call starts a new thread; Initialize is not guarded against a thread from an
-            // earlier call that is still running.
+            // Every call starts a new thread with a flag of its own, so a thread from an earlier
+            // call that is still running stops once Exit has cleared its flag.
+            running = new AtomicBoolean(true);
             stateContextThread = new Java.Lang.Thread(new Runnable(() =>
             {
                 Execute();
@@ -85,8 +85,10 @@ namespace ShifterApp.Platforms.Android.BluetoothWrapper
         {
             // Spins without sleeping: each pass runs Init, Execute and Next on the current state
             // until Exit clears the flag. States are expected to move the context forward through
-            // SetCurrentState, usually from Next.
-            while (running.Get())
+            // SetCurrentState, usually from Next. The flag is taken once, so a later StartThread
+            // does not restart this loop.
+            var keepRunning = running;
+            while (keepRunning.Get())
             {
                 if(currentState != null)
                 {
