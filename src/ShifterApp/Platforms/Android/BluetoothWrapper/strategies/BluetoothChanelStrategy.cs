@@ -145,6 +145,9 @@ namespace ShifterApp.Platforms.Android.BluetoothWrapper.strategies
             {
                 try
                 {
+                    // The response as this pass checks it; a response that the main thread decodes
+                    // later is kept for the next pass.
+                    TSIPPacket checkedResponse = responseReceived;
                     if (PacketsList.Count > 0)
                     {
                         // A packet flagged DoNotRetry is dropped on the pass after it was sent,
@@ -156,7 +159,7 @@ namespace ShifterApp.Platforms.Android.BluetoothWrapper.strategies
 
                         // A packet leaves the queue only once a decoded response validates against
                         // it; until then it stays at the head and is resent on timeout.
-                        if (packetToSend != null && responseReceived != null && packetToSend.ValidateResponse(responseReceived))
+                        if (packetToSend != null && checkedResponse != null && packetToSend.ValidateResponse(checkedResponse))
                         {
                             RemoveCurrentPacketFromList();
                             responseReceived = null;
@@ -199,9 +202,9 @@ namespace ShifterApp.Platforms.Android.BluetoothWrapper.strategies
                     // Parse the entire responses and clear the buffer.
                     while (outputIufferIndex < inputBufferIndex || System.Math.Abs(outputIufferIndex - inputBufferIndex) > (READ_BLOCKS_COUNT / 2))
                     {
-                        // Cleared before each slot so the break below only fires for a response
-                        // decoded from this slot.
-                        responseReceived = null;
+                        // The checked response is cleared before each slot, so the break below only
+                        // fires for a response decoded since the check.
+                        System.Threading.Interlocked.CompareExchange(ref responseReceived, null, checkedResponse);
                         ProcessBufferData(inputBuffer[outputIufferIndex], inputBufferReadSizes[outputIufferIndex]);
                         outputIufferIndex = (outputIufferIndex + 1) % READ_BLOCKS_COUNT;
                         if (responseReceived != null)
