@@ -187,10 +187,15 @@ namespace ShifterApp.Platforms.Android.BluetoothWrapper.strategies
 
                     }
                     // Raw data goes out one buffer per Writing pass, always on the AgRemote
-                    // stream, independent of the packet queue.
+                    // stream, independent of the packet queue. The head is read under the lock, so
+                    // a buffer that SendRawData is still adding is complete.
                     if (BytesList.Count > 0)
                     {
-                        byte[] data = BytesList[0];
+                        byte[] data;
+                        lock (syncObject)
+                        {
+                            data = BytesList[0];
+                        }
                         AgRemoteOutputStream?.Write(data, 0, data.Length);
                         lock (syncObject)
                         {
