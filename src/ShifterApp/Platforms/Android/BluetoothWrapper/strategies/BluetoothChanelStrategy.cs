@@ -456,7 +456,7 @@ namespace ShifterApp.Platforms.Android.BluetoothWrapper.strategies
                 {
                     socket?.Close();
                 }
-                catch (System.IO.IOException e)
+                catch (Java.IO.IOException e)
                 {
                     FileLoggerImp.Instance.LogAndFlush("there was an Error closing socket " + e.Message);
                 }
