@@ -212,7 +212,7 @@ namespace ShifterApp.Platforms.Android.BluetoothWrapper.strategies
                 {
                     Socket?.Close();
                 }
-                catch (System.IO.IOException e)
+                catch (Java.IO.IOException e)
                 {
                     FileLoggerImp.Instance.LogAndFlush("there was an Error closing socket " + e.Message);
                 }
