@@ -121,7 +121,7 @@ namespace ShifterApp.Platforms.Android.BluetoothWrapper.strategies
             bool isStart = true;            //gotStart
             bool isEnd = true;              //gotEnd
 
-            for (int k = stream.Length - 3; k >= 0; k--)
+            for (int k = length - 3; k >= 0; k--)
             {
                 isStart = true;
                 isEnd = true;
