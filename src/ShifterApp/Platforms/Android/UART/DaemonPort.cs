@@ -444,7 +444,7 @@ namespace ShifterApp.Platforms.Android.UART
         }
 
         /// <summary>
-        /// On failure the channel is cleared without notifying the listener, and waiters in
+        /// On failure the channel is closed and cleared as in Disconnect, and waiters in
         /// WaitForConnection time out rather than wake.
         /// </summary>
         private int FinishConnection(SelectionKey key)
@@ -459,10 +459,7 @@ namespace ShifterApp.Platforms.Android.UART
             {
                 Log.Error(LOG_TAG, _Tag + ".finishConnection: " + e.StackTrace);
                 key.Cancel();
-                lock (this)
-                {
-                    _SocketChannel = null;
-                }
+                Disconnect();
                 return -1;
             }
             //
