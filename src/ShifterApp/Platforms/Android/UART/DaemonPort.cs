@@ -332,6 +332,7 @@ namespace ShifterApp.Platforms.Android.UART
         }
         /// <summary>
         /// Swapping the field under the lock makes concurrent calls close the channel only once.
+        /// Queued writes are dropped, so a later connection starts with its control packet.
         /// </summary>
         public int Disconnect()
         {
@@ -340,6 +341,10 @@ namespace ShifterApp.Platforms.Android.UART
             {
                 socketChannel = _SocketChannel;
                 _SocketChannel = null;
+            }
+            lock (_PendingWrites)
+            {
+                _PendingWrites.Clear();
             }
             if (socketChannel == null)
             {
