@@ -297,7 +297,7 @@ namespace ShifterApp.Platforms.Android.UART
             {
                 return 0;
             }
-            SocketChannel socketChannel;
+            SocketChannel socketChannel = null;
             try
             {
                 socketChannel = SocketChannel.Open();
@@ -309,6 +309,7 @@ namespace ShifterApp.Platforms.Android.UART
             catch (IOException e)
             {
                 Log.Error(LOG_TAG, _Tag + ".connect: failed to get host 'localhost' (e=" + e.StackTrace + ").\n");
+                socketChannel?.Close();
                 return -1;
             }
 
