@@ -177,9 +177,9 @@ namespace ShifterApp.Platforms.Android.UART
             public ModuleAPort(DaemonPort daemonPort, IOnNewData newDataCallback,
                         bool disableRx)
             {
-                // Locking this instance does not serialize other constructors, so two threads can
-                // read the same _NextId.
-                lock (this)
+                // The lock is on the type, as the counter is, so two constructors never read the
+                // same _NextId.
+                lock (typeof(ModuleAPort))
                 {
                     _Id = _NextId++;
                 }
