@@ -194,6 +194,10 @@ namespace ShifterApp.Platforms.Android.UART
             {
                 Log.Error(TAG, e.StackTrace);
             }
+            finally
+            {
+                cursor?.Close();
+            }
 
             return UARTDevices;
         }
