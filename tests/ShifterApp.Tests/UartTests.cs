@@ -115,6 +115,28 @@ public class UartTests
     }
 
     [Fact]
+    public void ALinkTheDaemonDropsIsOpenedAgainWithItsControlPacket()
+    {
+        var daemon = new TcpListener(IPAddress.Loopback, 0);
+        daemon.Start();
+        try
+        {
+            using var phone = new TestPhone(s => s["ports"] = new JsonObject { ["18120"] = ((IPEndPoint)daemon.LocalEndpoint).Port });
+            phone.StartToDeviceList();
+            phone.Send("tap " + Row);
+            Assert.True(Eventually(daemon.Pending));
+            daemon.AcceptTcpClient().Close();
+            Assert.True(SpinWait.SpinUntil(daemon.Pending, 7000));
+            using var link = daemon.AcceptTcpClient();
+            link.ReceiveTimeout = 5000;
+            var header = new byte[16];
+            link.GetStream().ReadExactly(header);
+            Assert.Equal("0006", Convert.ToHexString(header)[16..20]);
+        }
+        finally { daemon.Stop(); }
+    }
+
+    [Fact]
     public void ADaemonWithoutThatSerialClosesTheLinkAndNoReplyReachesThePage()
     {
         DeviceStandIn.Controller controller = null;

@@ -324,6 +324,7 @@ internal class MasterModuleManagerImpl
         public PortReconnector(MasterModuleManagerImpl outter)
         {
             _MasterModuleMgrImpl = outter;
+            _Handler.PostDelayed(this, FREQUENCY);
         }
 
         public bool WaitForConnection(DaemonPort port)
