@@ -62,6 +62,23 @@ public class UartTests
         Assert.Equal(1, controller.UartLinks);
     }
 
+    [Fact]
+    public void ADeviceWithoutASerialIsReportedNotFoundAndNotConnected()
+    {
+        DeviceStandIn.Controller controller = null;
+        using var phone = new TestPhone(s =>
+        {
+            controller = TestPhone.StartController(s);
+            s["uart"]["device"] = JsonNode.Parse("""[{"serialNumber":"","type":"g10"}]""");
+        });
+        using var _ = controller;
+        phone.StartToDeviceList();
+        Assert.Contains("Device not found", phone.Send("tap GFX-750"));
+        string screen = phone.Send("answer OK");
+        Assert.Contains("== DeviceListPage", screen);
+        Assert.DoesNotContain("(busy)", screen);
+    }
+
     /// <summary>The daemon's side of the wire: control packets (the first names the serial, the last before data
     /// asks for the serial bytes), then each TSIP frame (DLE ... DLE ETX and the codec's two zeros) behind a data header.</summary>
     [Fact]
@@ -93,6 +110,28 @@ public class UartTests
             byte[] frame = packets[^1].Body;
             Assert.Equal(0x10, frame[0]);
             Assert.Equal("10030000", Convert.ToHexString(frame[^4..]));
+        }
+        finally { daemon.Stop(); }
+    }
+
+    [Fact]
+    public void ALinkTheDaemonDropsIsOpenedAgainWithItsControlPacket()
+    {
+        var daemon = new TcpListener(IPAddress.Loopback, 0);
+        daemon.Start();
+        try
+        {
+            using var phone = new TestPhone(s => s["ports"] = new JsonObject { ["18120"] = ((IPEndPoint)daemon.LocalEndpoint).Port });
+            phone.StartToDeviceList();
+            phone.Send("tap " + Row);
+            Assert.True(Eventually(daemon.Pending));
+            daemon.AcceptTcpClient().Close();
+            Assert.True(SpinWait.SpinUntil(daemon.Pending, 7000));
+            using var link = daemon.AcceptTcpClient();
+            link.ReceiveTimeout = 5000;
+            var header = new byte[16];
+            link.GetStream().ReadExactly(header);
+            Assert.Equal("0006", Convert.ToHexString(header)[16..20]);
         }
         finally { daemon.Stop(); }
     }

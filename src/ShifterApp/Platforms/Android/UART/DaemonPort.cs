@@ -231,12 +231,13 @@ namespace ShifterApp.Platforms.Android.UART
             return Send(data, true);
         }
         /// <summary>
-        /// Spy ports never send. With wrap set, a data header sized from the buffer capacity is
-        /// queued before the data; both are queued under one lock so they stay adjacent.
+        /// Spy ports never send data, only their control packets (wrap unset). With wrap set, a data
+        /// header sized from the buffer capacity is queued before the data; both are queued under one
+        /// lock so they stay adjacent.
         /// </summary>
         public int Send(ByteBuffer data, bool wrap)
         {
-            if (_Spy)
+            if (_Spy && wrap)
             {
                 return -1;
             }
@@ -296,7 +297,7 @@ namespace ShifterApp.Platforms.Android.UART
             {
                 return 0;
             }
-            SocketChannel socketChannel;
+            SocketChannel socketChannel = null;
             try
             {
                 socketChannel = SocketChannel.Open();
@@ -308,6 +309,7 @@ namespace ShifterApp.Platforms.Android.UART
             catch (IOException e)
             {
                 Log.Error(LOG_TAG, _Tag + ".connect: failed to get host 'localhost' (e=" + e.StackTrace + ").\n");
+                socketChannel?.Close();
                 return -1;
             }
 
@@ -331,6 +333,7 @@ namespace ShifterApp.Platforms.Android.UART
         }
         /// <summary>
         /// Swapping the field under the lock makes concurrent calls close the channel only once.
+        /// Queued writes are dropped, so a later connection starts with its control packet.
         /// </summary>
         public int Disconnect()
         {
@@ -339,6 +342,10 @@ namespace ShifterApp.Platforms.Android.UART
             {
                 socketChannel = _SocketChannel;
                 _SocketChannel = null;
+            }
+            lock (_PendingWrites)
+            {
+                _PendingWrites.Clear();
             }
             if (socketChannel == null)
             {
@@ -443,7 +450,7 @@ namespace ShifterApp.Platforms.Android.UART
         }
 
         /// <summary>
-        /// On failure the channel is cleared without notifying the listener, and waiters in
+        /// On failure the channel is closed and cleared as in Disconnect, and waiters in
         /// WaitForConnection time out rather than wake.
         /// </summary>
         private int FinishConnection(SelectionKey key)
@@ -458,10 +465,7 @@ namespace ShifterApp.Platforms.Android.UART
             {
                 Log.Error(LOG_TAG, _Tag + ".finishConnection: " + e.StackTrace);
                 key.Cancel();
-                lock (this)
-                {
-                    _SocketChannel = null;
-                }
+                Disconnect();
                 return -1;
             }
             //

@@ -145,6 +145,9 @@ namespace ShifterApp.Platforms.Android.BluetoothWrapper.strategies
             {
                 try
                 {
+                    // The response as this pass checks it; a response that the main thread decodes
+                    // later is kept for the next pass.
+                    TSIPPacket checkedResponse = responseReceived;
                     if (PacketsList.Count > 0)
                     {
                         // A packet flagged DoNotRetry is dropped on the pass after it was sent,
@@ -156,7 +159,7 @@ namespace ShifterApp.Platforms.Android.BluetoothWrapper.strategies
 
                         // A packet leaves the queue only once a decoded response validates against
                         // it; until then it stays at the head and is resent on timeout.
-                        if (packetToSend != null && responseReceived != null && packetToSend.ValidateResponse(responseReceived))
+                        if (packetToSend != null && checkedResponse != null && packetToSend.ValidateResponse(checkedResponse))
                         {
                             RemoveCurrentPacketFromList();
                             responseReceived = null;
@@ -184,10 +187,15 @@ namespace ShifterApp.Platforms.Android.BluetoothWrapper.strategies
 
                     }
                     // Raw data goes out one buffer per Writing pass, always on the AgRemote
-                    // stream, independent of the packet queue.
+                    // stream, independent of the packet queue. The head is read under the lock, so
+                    // a buffer that SendRawData is still adding is complete.
                     if (BytesList.Count > 0)
                     {
-                        byte[] data = BytesList[0];
+                        byte[] data;
+                        lock (syncObject)
+                        {
+                            data = BytesList[0];
+                        }
                         AgRemoteOutputStream?.Write(data, 0, data.Length);
                         lock (syncObject)
                         {
@@ -199,9 +207,9 @@ namespace ShifterApp.Platforms.Android.BluetoothWrapper.strategies
                     // Parse the entire responses and clear the buffer.
                     while (outputIufferIndex < inputBufferIndex || System.Math.Abs(outputIufferIndex - inputBufferIndex) > (READ_BLOCKS_COUNT / 2))
                     {
-                        // Cleared before each slot so the break below only fires for a response
-                        // decoded from this slot.
-                        responseReceived = null;
+                        // The checked response is cleared before each slot, so the break below only
+                        // fires for a response decoded since the check.
+                        System.Threading.Interlocked.CompareExchange(ref responseReceived, null, checkedResponse);
                         ProcessBufferData(inputBuffer[outputIufferIndex], inputBufferReadSizes[outputIufferIndex]);
                         outputIufferIndex = (outputIufferIndex + 1) % READ_BLOCKS_COUNT;
                         if (responseReceived != null)
@@ -448,7 +456,7 @@ namespace ShifterApp.Platforms.Android.BluetoothWrapper.strategies
                 {
                     socket?.Close();
                 }
-                catch (System.IO.IOException e)
+                catch (Java.IO.IOException e)
                 {
                     FileLoggerImp.Instance.LogAndFlush("there was an Error closing socket " + e.Message);
                 }
