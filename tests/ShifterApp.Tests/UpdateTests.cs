@@ -139,5 +139,8 @@ public class UpdateTests
         u.Send("answer OK");
         u.Pick("SHIFTER", 6, 9, 0, 0);
         Assert.Contains("Update now", u.Send("answer Downgrade"));
+        // Versions compare by number: 10.x is newer than 6.x.
+        u.Send("tap RemoveFile");
+        Assert.Contains("Update now", u.Pick("SHIFTER", 10, 0, 0, 0));
     }
 }

@@ -351,7 +351,8 @@ namespace Shifter.ViewModels
                     message = String.Format(ResourceLoader.Instance["Invalid_firmware_version_message"], hardwareInfo.VersionName);
                     AlertUtil.Instance.DisplayAlert(title, message, okText, null);
                 }
-                else if (String.Compare(HardwareInfo.VersionName, hardwareInfo.VersionName) == 1)
+                else if ((HardwareInfo.MajorVersion, HardwareInfo.MinorVersion, HardwareInfo.VersionBuild, HardwareInfo.VersionType)
+                    .CompareTo((hardwareInfo.MajorVersion, hardwareInfo.MinorVersion, hardwareInfo.VersionBuild, hardwareInfo.VersionType)) > 0)
                 {
 
                     ServiceHelper.GetService<IFileLogger>().LogAndFlush(TAG + "Selected Firmware file : Downgrade");
