@@ -199,7 +199,8 @@ namespace Shifter.ViewModels
 
         /// <summary>
         /// Row titles come from ResourceLoader, so the "ControllerType" and "Serial Number" checks
-        /// match only when the localized title has exactly that text.
+        /// match only when the localized title has exactly that text. The value is stored in the row
+        /// either way.
         /// </summary>
         private void SetInfoValue(InformationPageModel info, string value)
         {
@@ -244,6 +245,8 @@ namespace Shifter.ViewModels
             {
                 DeviceSerialNumber = "SN : " + value.Replace("\"", "");
             }
+
+            info.Value = value.Replace("\"", "");
         }
 
         /// <summary>
