@@ -25,6 +25,10 @@ namespace Shifter.ViewModels
             get => _selectedItem;
             set
             {
+                // The list view clears its selection (null) when the selected row is removed and
+                // inserted again; the chosen option is kept then.
+                if (value == null)
+                    return;
                 _selectedItem = value;
                 selectSortType(value);
                 OnPropertyChanged(nameof(SelectedItem));
