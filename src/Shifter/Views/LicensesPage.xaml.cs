@@ -629,7 +629,7 @@ public partial class LicensesPage : TBBasePage
     {
         TimeSpan span = expiryDate - startDate;
 
-        // A colour is assigned only for spans of exactly 30, 60 or 90 days.
+        // Spans of exactly 30, 60 or 90 days have their own colour; any other span is gray.
         if (span.Days == 30)
         {
             endDateColor = Color.FromArgb("#DA212C");
@@ -641,6 +641,10 @@ public partial class LicensesPage : TBBasePage
         else if (span.Days == 90)
         {
             endDateColor = Color.FromArgb("#FBAD26");
+        }
+        else
+        {
+            endDateColor = Colors.Gray;
         }
     }
 
