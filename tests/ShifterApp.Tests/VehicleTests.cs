@@ -92,9 +92,9 @@ public sealed class VehicleTests : IDisposable
         Assert.Contains("2.95  #Wheelbase", screen);
 
         screen = Run("tap Edit", "tap NameLayout", "answer OK My Magnum", "tap Next", "tap Next", "tap Next", "tap Next", "tap Finish");
-        // Finish pops the wizard and the summary; a stand-in that finishes navigation at once pops only the wizard.
-        if (screen.Contains("== VehicleSummaryPage"))
-            screen = phone.Send("tap CancelBtn");
+        // Finish returns to the summary, which shows what was saved.
+        Assert.Contains("My Magnum  #VehicleName", screen);
+        screen = phone.Send("tap CancelBtn");
         Assert.Contains("- My Magnum", screen);
         Assert.DoesNotContain("Case IH Magnum 340", screen);
     }

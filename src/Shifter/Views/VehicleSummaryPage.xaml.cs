@@ -94,8 +94,9 @@ public partial class VehicleSummaryPage : TBBasePage
 
        VehicleSummaryViewModel? viewModel = BindingContext as VehicleSummaryViewModel;
 
-        // The view model gets this page's vehicle before NewVehicle and NewVehicleModel are read
-        // below.
+        // The view model gets this page's vehicle, read again from the database so that an edit
+        // saved meanwhile shows, before NewVehicle and NewVehicleModel are read below.
+        this.vehicle = (Vehicle)vehicle.Get(vehicle.Id) ?? vehicle;
         viewModel?.UpdateVehicle(this.vehicle);
 
         if(viewModel != null)
