@@ -90,7 +90,7 @@ namespace Shifter.Views
             this.SetBinding(TBBasePage.IsActivityIndicatorLayoutProperty, "IsActivityIndicatorLayout");
             this.SetBinding(TBBasePage.IsActivityIndicatorProperty, "IsActivityIndicator");
             AutomationId = "UpdateFirmware";
-            Title = TranslateText("update_firmare");
+            Title = TranslateText("update_firmware");
             BindingContext = new UpdatePageViewModel();
 
             double smallFontSize = tabsSmallFontSize;
@@ -129,7 +129,7 @@ namespace Shifter.Views
             var backIconTap = new TapGestureRecognizer();
             backIconTap.Tapped += OnBackIconTapped;
             BackIcon.GestureRecognizers.Add(backIconTap);
-            NavigationLayout.Children.Add(BackIcon);
+            navigationGrid.Children.Add(BackIcon);
 
             UpdateText = new Label
             {
@@ -142,7 +142,7 @@ namespace Shifter.Views
                 VerticalTextAlignment = TextAlignment.Center
             };
             Grid.SetColumn(UpdateText, 1);
-            NavigationLayout.Children.Add(UpdateText);
+            navigationGrid.Children.Add(UpdateText);
             rootLayout.Children.Add(NavigationLayout);
 
             // Device header
