@@ -55,8 +55,8 @@ namespace Shifter.Views
 						TowHitchLayout.IsVisible = false;
 						ThreePointHitchLayout.IsVisible = false;
 						TrackSpacingLayout.IsVisible = false;
-						WheelbaseLabel.Text = wheelbaseNumbered + " (5)";
-						WidthLabel.Text = widthNumbered + " (6)";
+						WheelbaseLabel.Text = wheelbaseNumbered + " (4)";
+						WidthLabel.Text = widthNumbered + " (5)";
 						//Antenna image
 						this.VehicleAntennaSideView.Source = "floater_measurements_side_view";
 						this.VehicleAntennaTopView.Source = "floater_measurements_top_view";
@@ -228,8 +228,6 @@ namespace Shifter.Views
 						// is the same.
 						break;
 					}
-				// The hitch takes (4) while wheelbase and width take (6) and (7), so (5) is not
-				// used by these labels.
 				case VehicleType.RICE_TRANSPLANTER:
 					{
 
@@ -238,8 +236,8 @@ namespace Shifter.Views
 						SummaryThreePointHitchLabel.Text = ShifterApp.Translation.ResourceLoader.Instance["rear_axle_hitch"];
 						ThreePointHitchLabel.Text = SummaryThreePointHitchLabel.Text + " (4)";
 						TrackSpacingLayout.IsVisible = false;
-						WheelbaseLabel.Text = wheelbaseNumbered + " (6)";
-						WidthLabel.Text = widthNumbered + " (7)";
+						WheelbaseLabel.Text = wheelbaseNumbered + " (5)";
+						WidthLabel.Text = widthNumbered + " (6)";
 						//Antenna image
 						this.VehicleAntennaSideView.Source = "rice_planter_measurements_side_view";
 						this.VehicleAntennaTopView.Source = "rice_planter_measurements_top_view";
