@@ -181,7 +181,7 @@ public partial class VehicleSummaryPage : TBBasePage
             CreateValue("AntennaLeftRightOffset", "NewVehicle.AntennaLeftRightOffset", stringConverter),
             CreateUnit("m")));
 
-        AxleLabel = CreateCaption("IMUYawAngleLabel", "antenna_left_right_offset");
+        AxleLabel = CreateCaption("AxleLabel", null);
         SummaryAxleLayout = CreateRow(
             AxleLabel,
             CreateValue("AxleValue", "AxleValue", stringConverter),
