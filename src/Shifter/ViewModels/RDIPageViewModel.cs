@@ -79,15 +79,15 @@ namespace Shifter.ViewModels
             {
                 int cursorStopX = Convert.ToInt32(content.GetCursorX());
                 int cursorStopY = Convert.ToInt32(content.GetCursorY());
-                // A cursor past the end of the text is moved to the last character; with empty
-                // text this gives -1.
+                // A cursor past the end of the text is moved to the last character, or to the first
+                // column when the text is empty.
                 if (lineNum == LINE_ONE && Convert.ToInt32(content.GetCursorX()) >= DisplayLineOne.Length)
                 {
-                    cursorStopX = (DisplayLineOne.Length - 1);
+                    cursorStopX = Math.Max(DisplayLineOne.Length - 1, 0);
                 }
                 else if (lineNum == LINE_TWO && Convert.ToInt32(content.GetCursorX()) >= DisplayLineTwo.Length)
                 {
-                    cursorStopX = (DisplayLineTwo.Length - 1);
+                    cursorStopX = Math.Max(DisplayLineTwo.Length - 1, 0);
                 }
                 // Offset is one cell width plus 0.2 per character, e.g. column 3 with width 10
                 // gives 30.6.

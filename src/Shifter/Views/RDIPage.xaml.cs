@@ -122,7 +122,7 @@ public partial class RDIPage : TBBasePage
     void CursorView_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
     {
         var page = BindingContext as RDIPageViewModel;
-        if ((page != null) && (LabelOne != null) && (LabelTwo != null) && (LabelTwo.Text != null))
+        if ((page != null) && (LabelOne != null) && (LabelTwo != null) && !string.IsNullOrEmpty(LabelTwo.Text))
         {
             var cursorLine = page.GetCursorLine();
 
