@@ -22,6 +22,23 @@ public class UartTests
         return screen;
     }
 
+    /// <summary>Points the phone's daemon port at a listener of the test's own, taps the row and, once the app
+    /// connects, hands the listener to the check.</summary>
+    private static void WithOwnDaemon(Action<TcpListener> check)
+    {
+        var daemon = new TcpListener(IPAddress.Loopback, 0);
+        daemon.Start();
+        try
+        {
+            using var phone = new TestPhone(s => s["ports"] = new JsonObject { ["18120"] = ((IPEndPoint)daemon.LocalEndpoint).Port });
+            phone.StartToDeviceList();
+            phone.Send("tap " + Row);
+            Assert.True(Eventually(daemon.Pending));
+            check(daemon);
+        }
+        finally { daemon.Stop(); }
+    }
+
     [Fact]
     public void TheUartGroupListsEachProviderRowUnderItsTypesName()
     {
@@ -82,59 +99,39 @@ public class UartTests
     /// <summary>The daemon's side of the wire: control packets (the first names the serial, the last before data
     /// asks for the serial bytes), then each TSIP frame (DLE ... DLE ETX and the codec's two zeros) behind a data header.</summary>
     [Fact]
-    public void TheLinkOpensWithTheControlPacketThenSendsHeadedTsipFrames()
+    public void TheLinkOpensWithTheControlPacketThenSendsHeadedTsipFrames() => WithOwnDaemon(daemon =>
     {
-        var daemon = new TcpListener(IPAddress.Loopback, 0);
-        daemon.Start();
-        try
+        using var link = daemon.AcceptTcpClient();
+        link.ReceiveTimeout = 5000;
+        byte[] Read(int count) { var bytes = new byte[count]; link.GetStream().ReadExactly(bytes); return bytes; }
+        var packets = new List<(string Header, byte[] Body)>();
+        do
         {
-            using var phone = new TestPhone(s => s["ports"] = new JsonObject { ["18120"] = ((IPEndPoint)daemon.LocalEndpoint).Port });
-            phone.StartToDeviceList();
-            phone.Send("tap " + Row);
-            Assert.True(Eventually(daemon.Pending));
-            using var link = daemon.AcceptTcpClient();
-            link.ReceiveTimeout = 5000;
-            byte[] Read(int count) { var bytes = new byte[count]; link.GetStream().ReadExactly(bytes); return bytes; }
-            var packets = new List<(string Header, byte[] Body)>();
-            do
-            {
-                byte[] header = Read(16);
-                packets.Add((Convert.ToHexString(header), Read(BinaryPrimitives.ReadInt16BigEndian(header.AsSpan(10)))));
-            }
-            while (packets[^1].Header[16..20] == "0006");
-
-            Assert.All(packets, p => Assert.Matches("^A3A5832986753001.{8}5C5A7CD6$", p.Header));
-            Assert.Equal("00060068", packets[0].Header[16..24]);
-            Assert.Equal("5834R00123" + new string('\0', 22), Encoding.ASCII.GetString(packets[0].Body, 0, 32));
-            Assert.All(packets[^2].Body[32..], b => Assert.Equal(0, b));
-            byte[] frame = packets[^1].Body;
-            Assert.Equal(0x10, frame[0]);
-            Assert.Equal("10030000", Convert.ToHexString(frame[^4..]));
+            byte[] header = Read(16);
+            packets.Add((Convert.ToHexString(header), Read(BinaryPrimitives.ReadInt16BigEndian(header.AsSpan(10)))));
         }
-        finally { daemon.Stop(); }
-    }
+        while (packets[^1].Header[16..20] == "0006");
+
+        Assert.All(packets, p => Assert.Matches("^A3A5832986753001.{8}5C5A7CD6$", p.Header));
+        Assert.Equal("00060068", packets[0].Header[16..24]);
+        Assert.Equal("5834R00123" + new string('\0', 22), Encoding.ASCII.GetString(packets[0].Body, 0, 32));
+        Assert.All(packets[^2].Body[32..], b => Assert.Equal(0, b));
+        byte[] frame = packets[^1].Body;
+        Assert.Equal(0x10, frame[0]);
+        Assert.Equal("10030000", Convert.ToHexString(frame[^4..]));
+    });
 
     [Fact]
-    public void ALinkTheDaemonDropsIsOpenedAgainWithItsControlPacket()
+    public void ALinkTheDaemonDropsIsOpenedAgainWithItsControlPacket() => WithOwnDaemon(daemon =>
     {
-        var daemon = new TcpListener(IPAddress.Loopback, 0);
-        daemon.Start();
-        try
-        {
-            using var phone = new TestPhone(s => s["ports"] = new JsonObject { ["18120"] = ((IPEndPoint)daemon.LocalEndpoint).Port });
-            phone.StartToDeviceList();
-            phone.Send("tap " + Row);
-            Assert.True(Eventually(daemon.Pending));
-            daemon.AcceptTcpClient().Close();
-            Assert.True(SpinWait.SpinUntil(daemon.Pending, 7000));
-            using var link = daemon.AcceptTcpClient();
-            link.ReceiveTimeout = 5000;
-            var header = new byte[16];
-            link.GetStream().ReadExactly(header);
-            Assert.Equal("0006", Convert.ToHexString(header)[16..20]);
-        }
-        finally { daemon.Stop(); }
-    }
+        daemon.AcceptTcpClient().Close();
+        Assert.True(SpinWait.SpinUntil(daemon.Pending, 7000));
+        using var link = daemon.AcceptTcpClient();
+        link.ReceiveTimeout = 5000;
+        var header = new byte[16];
+        link.GetStream().ReadExactly(header);
+        Assert.Equal("0006", Convert.ToHexString(header)[16..20]);
+    });
 
     [Fact]
     public void ADaemonWithoutThatSerialClosesTheLinkAndNoReplyReachesThePage()
