@@ -77,8 +77,8 @@ namespace Shifter.Tsip
 		/// <summary>
 		/// Version byte placed at offset 4 of the heartbeat.
 		/// </summary>
-		public const byte FILED_COMPUTER_VERSION = 0x41;
-		public const byte FILED_COMPUTER_FIELD_STATE = 0x01;
+		public const byte FIELD_COMPUTER_VERSION = 0x41;
+		public const byte FIELD_COMPUTER_FIELD_STATE = 0x01;
 		public const byte FIELD_COMPUTER_CONTROL_STATE = 0x0B;
 		/// <summary>
 		/// Heartbeat length is set explicitly to this value rather than computed.

@@ -11,8 +11,8 @@ namespace Shifter.Tsip
             SetSubID(SUB_ID_EXTERNAL_DEVICE);
             SetPageID(PAGE_ID_FIELD_COMPUTER);
             SetCmdID(FIELD_COMPUTER_HEARTBEAT_CMD);
-            PutData(AP_CONFIG_DATA_OFFSET, FILED_COMPUTER_VERSION);
-            PutData(AP_CONFIG_DATA_OFFSET + 1, FILED_COMPUTER_FIELD_STATE);
+            PutData(AP_CONFIG_DATA_OFFSET, FIELD_COMPUTER_VERSION);
+            PutData(AP_CONFIG_DATA_OFFSET + 1, FIELD_COMPUTER_FIELD_STATE);
             // Length is fixed rather than derived from the two data bytes written above.
             SetLength(DATA_LENGTH);
             UpdateChecksum();

@@ -10,7 +10,7 @@ namespace Shifter.Tsip
         /// The default arrays are 17 bytes for line contents and 5 reserved bytes. SetLineContents
         /// and SetReserved store whatever array they are given without checking its length.
         /// </summary>
-        private const int LINE_CONTENT_LENGHT = 17;
+        private const int LINE_CONTENT_LENGTH = 17;
 
         private const int RESERVED_DATA_LENGTH = 5;
 
@@ -22,7 +22,7 @@ namespace Shifter.Tsip
 
         byte LineNumber;
 
-        byte[] LineContents = new byte[LINE_CONTENT_LENGHT];
+        byte[] LineContents = new byte[LINE_CONTENT_LENGTH];
 
         byte[] Reserved = new byte[RESERVED_DATA_LENGTH];
 
