@@ -18,8 +18,8 @@ namespace Shifter.Tsip
 			// Not retried, so a lost packet is not sent twice; resending a key press would repeat
 			// the action.
 			DoNotRetry = true;
-			SetID(0x8e);
-			SetSubID(0x8C);
+			SetID(RDI_REQ_ID);
+			SetSubID(REQ_SUB_ID);
 			SetPageID(0x00);
 			SetCmdID(keyCode);
 			int offset = 4;

@@ -24,9 +24,9 @@ namespace Shifter.Tsip
 
 	    public ManufacturingInfoPacket() : base()
 		{
-			SetID(0x8e);
-			SetSubID(0xa6);
-			SetPageID(0x08);
+			SetID(MANUFACT_INFO_REQ_PACKET_ID);
+			SetSubID(MANUFACT_INFO_REQ_SUB_ID);
+			SetPageID(MANUFACT_INFO_REQ_CONFIG_ID);
 
 			// Zero padding starts at index 3 since no command ID is set; 14 bytes fill indices 3
 			// to 16.
@@ -40,7 +40,7 @@ namespace Shifter.Tsip
 		public static bool IsValidResponse(TSIPPacket response)
 		{
 			bool result = false;
-			if (response.GetID() == 0x8f && response.GetSubID() == 0xa6 && response.GetPageID() == 0x08)
+			if (response.GetID() == MANUFACT_INFO_RESP_PACKET_ID && response.GetSubID() == MANUFACT_INFO_REQ_SUB_ID && response.GetPageID() == MANUFACT_INFO_REQ_CONFIG_ID)
 			{
 				result = true;
 			}

@@ -17,9 +17,9 @@ namespace Shifter.Tsip
 
 	    public ProductInfoPacket() : base()
 		{
-			SetID(0x8e);
-			SetSubID(0xa6);
-			SetPageID(0x26);
+			SetID(PRODUCT_INFO_REQ_PACKET_ID);
+			SetSubID(PRODUCT_INFO_REQ_SUB_ID);
+			SetPageID(PRODUCT_INFO_REQ_CONFIG_ID);
 
 			// Same padding as the manufacturing request: 14 zero bytes from index 3.
 			int offset = 3;
@@ -32,7 +32,7 @@ namespace Shifter.Tsip
 		public static bool IsValidResponse(TSIPPacket response)
 		{
 			bool result = false;
-			if (response.GetID() == 0x8f && response.GetSubID() == 0xa6 && response.GetPageID() == 0x26)
+			if (response.GetID() == PRODUCT_INFO_RESP_PACKET_ID && response.GetSubID() == PRODUCT_INFO_REQ_SUB_ID && response.GetPageID() == PRODUCT_INFO_REQ_CONFIG_ID)
 			{
 				result = true;
 			}

@@ -11,9 +11,9 @@ namespace Shifter.Tsip
 		public RDIOnOFFPacket(byte RDI_MODE) : base()
 		{
 			IgnoreReadTimeout = true;
-            SetID(0x8e);
-            SetSubID(0x8C);
-            SetPageID(0x03);
+            SetID(RDI_REQ_ID);
+            SetSubID(REQ_SUB_ID);
+            SetPageID(RDI_CONFIG_ID);
             SetCmdID(RDI_MODE);
             int offset = 4;
             PutData(offset++, (byte)0);
@@ -29,9 +29,9 @@ namespace Shifter.Tsip
         public static bool IsValidResponse(TSIPPacket response)
         {
             bool result = false;
-            if (response.GetID() == 0x8f &&
-                response.GetSubID() == 0x8C &&
-                response.GetPageID() == 0x03)
+            if (response.GetID() == RDI_RESP_ID &&
+                response.GetSubID() == REQ_SUB_ID &&
+                response.GetPageID() == RDI_CONFIG_ID)
             {
                 result = true;
             }

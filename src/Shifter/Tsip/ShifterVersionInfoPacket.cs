@@ -8,7 +8,7 @@ namespace Shifter.Tsip
 	public class ShifterVersionInfoPacket : TSIPPacket {
         public ShifterVersionInfoPacket() : base()
 		{
-			SetID(0x1f);
+			SetID(FIRMWARE_VERSION_REQ_PACKET_ID);
 			UpdateChecksum();
 		}
 
@@ -16,7 +16,7 @@ namespace Shifter.Tsip
 		{
 			bool result = false;
 			// Reply 0x45 must carry at least 11 bytes to be accepted.
-			if (response.GetID() == 0x45 && response.DataBuffer.Count >= 11)
+			if (response.GetID() == VERSION_RESP_PACKET_ID && response.DataBuffer.Count >= 11)
 			{
 				result = true;
 			}
