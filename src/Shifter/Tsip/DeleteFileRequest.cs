@@ -7,10 +7,10 @@ namespace Shifter.Tsip
 	{
 		public DeleteFileRequest(string filePath)
 		{
-			SetID(0x8e);
-			SetSubID(0x93);
-			SetPageID(0x15);
-			SetCmdID(0x03);
+			SetID(LICENSE_FILE_DELETE_REQ_ID);
+			SetSubID(LICENSE_FILE_DELETE_REQ_SUB_ID);
+			SetPageID(LICENSE_FILE_DELETE_REQ_PAGE_ID);
+			SetCmdID(LICENSE_FILE_DELETE_REQ_CMD_ID);
 			PutString(4, filePath);
 			// Path bytes are followed by a zero terminator; length is not updated here before the
 			// checksum.
@@ -22,7 +22,7 @@ namespace Shifter.Tsip
 		public static bool IsValidResponse(TSIPPacket response)
 		{
 			bool result = false;
-			if (response.GetID() == 0x8f && response.GetSubID() == 0x93 && response.GetPageID() == 0x15 && response.GetCmdID() == 0x03)
+			if (response.GetID() == LICENSE_RESP_ID && response.GetSubID() == LICENSE_FILE_DELETE_REQ_SUB_ID && response.GetPageID() == LICENSE_FILE_DELETE_REQ_PAGE_ID && response.GetCmdID() == LICENSE_FILE_DELETE_REQ_CMD_ID)
 			{
 				result = true;
 			}

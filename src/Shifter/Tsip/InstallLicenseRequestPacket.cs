@@ -10,10 +10,10 @@ namespace Shifter.Tsip
 	{
 		public InstallLicenseRequestPacket(string filePath)
 		{
-			SetID(0x8e);
-			SetSubID(0xa9);
-			SetPageID(0x01);
-			SetCmdID(0x05);
+			SetID(LICENSE_INSTALL_REQ_ID);
+			SetSubID(LICENSE_INSTALL_REQ_SUB_ID);
+			SetPageID(LICENSE_INSTALL_REQ_PAGE_ID);
+			SetCmdID(LICENSE_INSTALL_REQ_CMD_ID);
 			int offset = 4;
 			PutData(offset, (byte)filePath.Length);
 			offset++;
@@ -26,7 +26,7 @@ namespace Shifter.Tsip
 		public static bool IsValidResponse(TSIPPacket response)
 		{
 			bool result = false;
-			if (response.GetID() == 0x8f && response.GetSubID() == 0xa9 && response.GetPageID() == 0x01 && response.GetCmdID() == 0x05)
+			if (response.GetID() == LICENSE_RESP_ID && response.GetSubID() == LICENSE_INSTALL_REQ_SUB_ID && response.GetPageID() == LICENSE_INSTALL_REQ_PAGE_ID && response.GetCmdID() == LICENSE_INSTALL_REQ_CMD_ID)
 			{
 				result = true;
 			}

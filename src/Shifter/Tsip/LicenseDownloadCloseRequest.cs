@@ -7,12 +7,12 @@ namespace Shifter.Tsip
 		/// </summary>
 		public LicenseDownloadCloseRequest(long fileId)
 		{
-			SetID(0x8e);
-			SetSubID(0x93);
-			SetPageID(0x15);
-			SetCmdID(0x1);
+			SetID(LICENSE_DOWNLOAD_REQ_ID);
+			SetSubID(LICENSE_DOWNLOAD_REQ_SUB_ID);
+			SetPageID(LICENSE_DOWNLOAD_REQ_PAGE_ID);
+			SetCmdID(LICENSE_DOWNLOAD_REQ_CMD_ID);
 			int offset = 4;
-			PutData(offset++, (byte)3);
+			PutData(offset++, LICENSE_CLOSE_DOWNLOAD_REQ_SUB_CMD_ID);
 			PutUInt32(offset, fileId);
 			UpdateChecksum();
 			IgnoreReadTimeout = true;
@@ -22,7 +22,7 @@ namespace Shifter.Tsip
 		{
 			bool result = false;
 			// Reply is matched by the byte at index 4 being 2, not 3 as sent.
-			if (response.GetID() == 0x8f && response.GetSubID() == 0x93 && response.GetPageID() == 0x15 && response.GetCmdID() == 0x01 && response.GetByte(4) == 0x2)
+			if (response.GetID() == LICENSE_RESP_ID && response.GetSubID() == LICENSE_DOWNLOAD_REQ_SUB_ID && response.GetPageID() == LICENSE_DOWNLOAD_REQ_PAGE_ID && response.GetCmdID() == LICENSE_DOWNLOAD_REQ_CMD_ID && response.GetByte(4) == LICENSE_CLOSE_DOWNLOAD_RESP_SUB_CMD_ID)
 			{
 				result = true;
 			}

@@ -8,12 +8,12 @@ namespace Shifter.Tsip
 		/// </summary>
 		public LicenseDownloadContentRequest(long fileId, long offset, byte size)
 		{
-			SetID(0x8e);
-			SetSubID(0x93);
-			SetPageID(0x15);
-			SetCmdID(0x1);
+			SetID(LICENSE_DOWNLOAD_REQ_ID);
+			SetSubID(LICENSE_DOWNLOAD_REQ_SUB_ID);
+			SetPageID(LICENSE_DOWNLOAD_REQ_PAGE_ID);
+			SetCmdID(LICENSE_DOWNLOAD_REQ_CMD_ID);
 			int index = 4;
-			PutData(index++, (byte)2);
+			PutData(index++, LICENSE_CONTENT_DOWNLOAD_REQ_SUB_CMD_ID);
 			PutUInt32(index, fileId);
 			index += 4;
 			PutUInt32(index, offset);
@@ -26,7 +26,7 @@ namespace Shifter.Tsip
 		{
 			bool result = false;
 			// A content reply is identified by 1 at index 4.
-			if (response.GetID() == 0x8f && response.GetSubID() == 0x93 && response.GetPageID() == 0x15 && response.GetCmdID() == 0x01 && response.GetByte(4) == 0x1)
+			if (response.GetID() == LICENSE_RESP_ID && response.GetSubID() == LICENSE_DOWNLOAD_REQ_SUB_ID && response.GetPageID() == LICENSE_DOWNLOAD_REQ_PAGE_ID && response.GetCmdID() == LICENSE_DOWNLOAD_REQ_CMD_ID && response.GetByte(4) == LICENSE_CONTENT_DOWNLOAD_RESP_SUB_CMD_ID)
 			{
 				result = true;
 			}

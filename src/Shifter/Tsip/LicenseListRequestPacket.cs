@@ -7,10 +7,10 @@ namespace Shifter.Tsip
 	{
 		public LicenseListRequestPacket()
 		{
-			SetID(0x8e);
-			SetSubID(0xa9);
-			SetPageID(0x0a);
-			SetCmdID(0x01);
+			SetID(LICENSE_REQ_ID);
+			SetSubID(LICENSE_REQ_SUB_ID);
+			SetPageID(LICENSE_REQ_PAGE_ID);
+			SetCmdID(LICENSE_REQ_CMD_ID);
 			int offset = 4;
 			PutData(offset++, (byte)0x00);
 			PutData(offset++, (byte)0x00); // list on disk
@@ -22,7 +22,7 @@ namespace Shifter.Tsip
 		public static bool IsValidResponse(TSIPPacket response)
 		{
 			bool result = false;
-			if (response.GetID() == 0x8f && response.GetSubID() == 0xa9 && response.GetPageID() == 0x0a && response.GetCmdID() == 0x01)
+			if (response.GetID() == LICENSE_RESP_ID && response.GetSubID() == LICENSE_REQ_SUB_ID && response.GetPageID() == LICENSE_REQ_PAGE_ID && response.GetCmdID() == LICENSE_REQ_CMD_ID)
 			{
 				result = true;
 			}

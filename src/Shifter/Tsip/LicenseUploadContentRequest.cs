@@ -7,12 +7,12 @@ namespace Shifter.Tsip
 		/// </summary>
 		public LicenseUploadContentRequest(long fileId, long offset, byte[] data)
 		{
-			SetID(0x8e);
-			SetSubID(0x93);
-			SetPageID(0x15);
-			SetCmdID(0x2);
+			SetID(LICENSE_UPLOAD_REQ_ID);
+			SetSubID(LICENSE_UPLOAD_REQ_SUB_ID);
+			SetPageID(LICENSE_UPLOAD_REQ_PAGE_ID);
+			SetCmdID(LICENSE_UPLOAD_REQ_CMD_ID);
 			int index = 4;
-			PutData(index++, (byte)2);
+			PutData(index++, LICENSE_CONTENT_UPLOAD_REQ_SUB_CMD_ID);
 			PutUInt32(index, fileId);
 			index += 4;
 			PutUInt32(index, offset);
@@ -25,7 +25,7 @@ namespace Shifter.Tsip
 		public static bool IsValidResponse(TSIPPacket response)
 		{
 			bool result = false;
-			if (response.GetID() == 0x8f && response.GetSubID() == 0x93 && response.GetPageID() == 0x15 && response.GetCmdID() == 0x02 && response.GetByte(4) == 0x1)
+			if (response.GetID() == LICENSE_RESP_ID && response.GetSubID() == LICENSE_UPLOAD_REQ_SUB_ID && response.GetPageID() == LICENSE_UPLOAD_REQ_PAGE_ID && response.GetCmdID() == LICENSE_UPLOAD_REQ_CMD_ID && response.GetByte(4) == LICENSE_CONTENT_UPLOAD_RESP_SUB_CMD_ID)
 			{
 				result = true;
 			}
