@@ -82,9 +82,9 @@ namespace Shifter.Parser
         {
             // Handlers for packet ids 191, 69 and 143 are registered before each request, so
             // replies reach ProcessReceivedPacket.
-            ServiceHelper.GetService<ICommunication>().AddTsipHandler(191, this);
-            ServiceHelper.GetService<ICommunication>().AddTsipHandler(69, this);
-            ServiceHelper.GetService<ICommunication>().AddTsipHandler(143, this);
+            ServiceHelper.GetService<ICommunication>().AddTsipHandler(APBasePacket.AP_CONFIG_RESP_ID, this);
+            ServiceHelper.GetService<ICommunication>().AddTsipHandler(TSIPPacket.VERSION_RESP_PACKET_ID, this);
+            ServiceHelper.GetService<ICommunication>().AddTsipHandler(TSIPPacket.PRODUCT_INFO_RESP_PACKET_ID, this);
         }
 
         public void APGetTap(string tapCommand)
@@ -168,7 +168,7 @@ namespace Shifter.Parser
 
             if (APPrepareFileDownloadPacket.IsValidResponse(packet))
             {
-                AutopilotConfigFileSize = packet.GetInt(7);
+                AutopilotConfigFileSize = packet.GetInt(APPrepareFileDownloadPacket.FILE_SIZE_IDX);
                 // The chunk count rounds up, so a 500-byte file needs ceil(500 / 228) = 3 chunks.
                 // This count is used only for progress and logging.
                 TotalPacketCount = (int)Math.Ceiling(AutopilotConfigFileSize / (double)FILE_MAX_SIZE_UPLOAD);
@@ -206,7 +206,7 @@ namespace Shifter.Parser
 
         private void ProcessDownloadPacket(TSIPPacket packet)
         {
-            int currentPacketNumber = packet.GetShortInt(5);
+            int currentPacketNumber = packet.GetShortInt(APFileDownloadPacket.PACKET_NUMBER_IDX);
             // Progress is a fraction of the chunk count. For example, chunk 2 of 3 reports about
             // 0.667.
             UpdateProgressDelegate?.DynamicInvoke((double)currentPacketNumber / TotalPacketCount);

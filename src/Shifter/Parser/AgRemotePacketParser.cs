@@ -53,7 +53,7 @@ namespace Shifter.Parser
         {
             // The connection feature is set before the on/off packet is sent, in both directions.
             ServiceHelper.GetService<ICommunication>().SetConnectionFeature(onOff ? DependencyInterface.ConnectionFeature.AG_REMOTE: DependencyInterface.ConnectionFeature.NONE);
-            byte usageCode = onOff ? (byte)0x06 : (byte)0x00;
+            byte usageCode = onOff ? RDIOnOFFPacket.RDI_MODE_ON : RDIOnOFFPacket.RDI_MODE_OFF;
             RDIOnOFFPacket rdiPacket = new RDIOnOFFPacket(usageCode);
             
             ServiceHelper.GetService<ICommunication>().SendTSIPPacket(rdiPacket);

@@ -56,7 +56,7 @@ public class LicensePacketParser : TSIPCodec.ITSIPHandler
     private void InitConnInterface()
     {
         // Packet id 143 responses are routed to ProcessReceivedPacket.
-        ServiceHelper.GetService<ICommunication>().AddTsipHandler(143, this);
+        ServiceHelper.GetService<ICommunication>().AddTsipHandler(TSIPPacket.LICENSE_RESP_ID, this);
     }
 
     public void SetTSIPResponseDecoderDelegate(System.Delegate tsipDecoderDelegate)
