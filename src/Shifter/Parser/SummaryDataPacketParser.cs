@@ -256,12 +256,12 @@ namespace Shifter.Parser
             }
             ServiceHelper.GetService<IFileLogger>().LogAndFlush(TAG + " Request summary data by id " + accessId.ToString());
             // This stores the id that the next acdsudaid reply must echo.
-            SetID(ResourceLoader.Instance["AUTOCAL_SUMMARY_DATA_CURRENT_ACCESS_ID"], accessId);
+            SetCurrentAccessId(ResourceLoader.Instance["AUTOCAL_SUMMARY_DATA_CURRENT_ACCESS_ID"], accessId);
             // The value is sent with a leading space; int.Parse on the echoed reply tolerates it.
             APPacketParser.Instance.APSetTap("acdsudaid:", " " + accessId.ToString());
         }
 
-        private void SetID(string v, int accessId)
+        private void SetCurrentAccessId(string label, int accessId)
         {
             currentSummaryDataAccessId = accessId;
         }
@@ -427,8 +427,8 @@ namespace Shifter.Parser
                             // column and the source in the right. The fixed en-US culture keeps
                             // '.' as the decimal point, and "0.0#" shows one or two decimals: 5
                             // gives "5.0", 12.34 gives "12.34".
-                            var v = string.Format(new CultureInfo("en-US"), "{0:0.0#}", value.value) + " °";
-                            model.LeftData = ResourceLoader.Instance["AUTOCAL_SUMMARY_DATA_ESTIMATE"] + v;
+                            var estimate = string.Format(new CultureInfo("en-US"), "{0:0.0#}", value.value) + " °";
+                            model.LeftData = ResourceLoader.Instance["AUTOCAL_SUMMARY_DATA_ESTIMATE"] + estimate;
                             AppendAccuracyGrade(model, 1, value.accuracy);
                             model.RightData = ResourceLoader.Instance["AUTOCAL_SUMMARY_DATA_SOURCE"] + value.source;
                             dataList.Add(model);
@@ -474,8 +474,8 @@ namespace Shifter.Parser
                     case AutocalDiagnosticSummaryData.AUTO_CAL_DIAGNOSTICS_SUMMARY_DATA_MEASURED_ANG_ERR:
                         {
                             var model = new SummaryDataModel(ResourceLoader.Instance["AUTOCAL_SUMMARY_DATA_MEASURED_ANG_ERR"]);
-                            var v = string.Format(new CultureInfo("en-US"), "{0:0.0#}", value.value) + " %";
-                            model.LeftData = ResourceLoader.Instance["AUTOCAL_SUMMARY_DATA_ESTIMATE"] + v;
+                            var estimate = string.Format(new CultureInfo("en-US"), "{0:0.0#}", value.value) + " %";
+                            model.LeftData = ResourceLoader.Instance["AUTOCAL_SUMMARY_DATA_ESTIMATE"] + estimate;
                             AppendAccuracyGrade(model, 1, value.accuracy);
                             model.RightData = ResourceLoader.Instance["AUTOCAL_SUMMARY_DATA_SOURCE"] + value.source;
                             dataList.Add(model);
@@ -485,8 +485,8 @@ namespace Shifter.Parser
                     case AutocalDiagnosticSummaryData.AUTO_CAL_DIAGNOSTICS_SUMMARY_DATA_BEST_P_GAIN:
                         {
                             var model = new SummaryDataModel(ResourceLoader.Instance["AUTOCAL_SUMMARY_DATA_BEST_PGAIN"]);
-                            var v = string.Format(new CultureInfo("en-US"), "{0:0.0#}", value.value);
-                            model.LeftData = ResourceLoader.Instance["AUTOCAL_SUMMARY_DATA_ESTIMATE"] + v;
+                            var estimate = string.Format(new CultureInfo("en-US"), "{0:0.0#}", value.value);
+                            model.LeftData = ResourceLoader.Instance["AUTOCAL_SUMMARY_DATA_ESTIMATE"] + estimate;
                             AppendAccuracyGrade(model, 1, value.accuracy);
                             model.RightData = ResourceLoader.Instance["AUTOCAL_SUMMARY_DATA_SOURCE"] + value.source;
                             dataList.Add(model);
@@ -496,8 +496,8 @@ namespace Shifter.Parser
                     case AutocalDiagnosticSummaryData.AUTO_CAL_DIAGNOSTICS_SUMMARY_DATA_BEST_D_GAIN:
                         {
                             var model = new SummaryDataModel(ResourceLoader.Instance["AUTOCAL_SUMMARY_DATA_BEST_DGAIN"]);
-                            var v = string.Format(new CultureInfo("en-US"), "{0:0.0#}", value.value);
-                            model.LeftData = ResourceLoader.Instance["AUTOCAL_SUMMARY_DATA_ESTIMATE"] + v;
+                            var estimate = string.Format(new CultureInfo("en-US"), "{0:0.0#}", value.value);
+                            model.LeftData = ResourceLoader.Instance["AUTOCAL_SUMMARY_DATA_ESTIMATE"] + estimate;
                             AppendAccuracyGrade(model, 1, value.accuracy);
                             model.RightData = ResourceLoader.Instance["AUTOCAL_SUMMARY_DATA_SOURCE"] + value.source;
                             dataList.Add(model);
@@ -507,8 +507,8 @@ namespace Shifter.Parser
                     case AutocalDiagnosticSummaryData.AUTO_CAL_DIAGNOSTICS_SUMMARY_DATA_STEERING_OVERSHOOT:
                         {
                             var model = new SummaryDataModel(ResourceLoader.Instance["AUTOCAL_SUMMARY_DATA_STEERING_OVERSHOOT"]);
-                            var v = string.Format(new CultureInfo("en-US"), "{0:0.0#}", value.value) + " %";
-                            model.LeftData = ResourceLoader.Instance["AUTOCAL_SUMMARY_DATA_ESTIMATE"] + v;
+                            var estimate = string.Format(new CultureInfo("en-US"), "{0:0.0#}", value.value) + " %";
+                            model.LeftData = ResourceLoader.Instance["AUTOCAL_SUMMARY_DATA_ESTIMATE"] + estimate;
                             AppendAccuracyGrade(model, 1, value.accuracy);
                             model.RightData = ResourceLoader.Instance["AUTOCAL_SUMMARY_DATA_SOURCE"] + value.source;
                             dataList.Add(model);
@@ -526,8 +526,8 @@ namespace Shifter.Parser
                                 AutoCalSummaryData summaryDataLeft = summaryData[AutocalDiagnosticSummaryData.AUTO_CAL_DIAGNOSTICS_SUMMARY_DATA_SERVO_RESPONSE_DELAY_SS];
                                 if (summaryDataLeft != null)
                                 {
-                                    string v = string.Format(new CultureInfo("en-US"), "{0:0.0#}", summaryDataLeft.value) + " " + delayUnit;
-                                    model.LeftData = ResourceLoader.Instance["AUTOCAL_SUMMARY_DATA_SMALL"] + v;
+                                    string leftData = string.Format(new CultureInfo("en-US"), "{0:0.0#}", summaryDataLeft.value) + " " + delayUnit;
+                                    model.LeftData = ResourceLoader.Instance["AUTOCAL_SUMMARY_DATA_SMALL"] + leftData;
                                     AppendAccuracyGrade(model, 1, summaryDataLeft.accuracy);
                                     model.LeftData = model.LeftData + "\n" + ResourceLoader.Instance["AUTOCAL_SUMMARY_DATA_SOURCE"] + summaryDataLeft.source;
                                     addedKeys.Add(AutocalDiagnosticSummaryData.AUTO_CAL_DIAGNOSTICS_SUMMARY_DATA_SERVO_RESPONSE_DELAY_SS);
@@ -538,8 +538,8 @@ namespace Shifter.Parser
                                 AutoCalSummaryData summaryDataRight = summaryData[AutocalDiagnosticSummaryData.AUTO_CAL_DIAGNOSTICS_SUMMARY_DATA_SERVO_RESPONSE_DELAY_LS];
                                 if (summaryDataRight != null)
                                 {
-                                    string v = string.Format(new CultureInfo("en-US"), "{0:0.0#}", summaryDataRight.value) + " " + delayUnit;
-                                    model.RightData = ResourceLoader.Instance["AUTOCAL_SUMMARY_DATA_LARGE"] + v;
+                                    string rightData = string.Format(new CultureInfo("en-US"), "{0:0.0#}", summaryDataRight.value) + " " + delayUnit;
+                                    model.RightData = ResourceLoader.Instance["AUTOCAL_SUMMARY_DATA_LARGE"] + rightData;
                                     AppendAccuracyGrade(model, 2, summaryDataRight.accuracy);
                                     model.RightData = model.RightData + "\n" + ResourceLoader.Instance["AUTOCAL_SUMMARY_DATA_SOURCE"] + summaryDataRight.source;
                                     addedKeys.Add(AutocalDiagnosticSummaryData.AUTO_CAL_DIAGNOSTICS_SUMMARY_DATA_SERVO_RESPONSE_DELAY_LS);
@@ -552,8 +552,8 @@ namespace Shifter.Parser
                     case AutocalDiagnosticSummaryData.AUTO_CAL_DIAGNOSTICS_SUMMARY_DATA_WHEEL_MOTOR_ANGLE_PER_TURN:
                         {
                             var model = new SummaryDataModel(ResourceLoader.Instance["GUIDANCE_CALIBRATION_ANGLE_PER_TURN"]);
-                            var v = string.Format(new CultureInfo("en-US"), "{0:0.0#}", value.value) + " °";
-                            model.LeftData = ResourceLoader.Instance["AUTOCAL_SUMMARY_DATA_ESTIMATE"] + v;
+                            var estimate = string.Format(new CultureInfo("en-US"), "{0:0.0#}", value.value) + " °";
+                            model.LeftData = ResourceLoader.Instance["AUTOCAL_SUMMARY_DATA_ESTIMATE"] + estimate;
                             AppendAccuracyGrade(model, 1, value.accuracy);
                             model.RightData = ResourceLoader.Instance["AUTOCAL_SUMMARY_DATA_SOURCE"] + value.source;
                             dataList.Add(model);
@@ -563,8 +563,8 @@ namespace Shifter.Parser
                     case AutocalDiagnosticSummaryData.AUTO_CAL_DIAGNOSTICS_SUMMARY_DATA_WM_ANGLE_PER_TURN_DIFF_L_R:
                         {
                             var model = new SummaryDataModel(ResourceLoader.Instance["AUTOCAL_SUMMARY_DATA_WM_ANGLE_PER_TURN_DIFF"]);
-                            var v = string.Format(new CultureInfo("en-US"), "{0:0.0#}", value.value) + " °";
-                            model.LeftData = ResourceLoader.Instance["AUTOCAL_SUMMARY_DATA_ESTIMATE"] + v;
+                            var estimate = string.Format(new CultureInfo("en-US"), "{0:0.0#}", value.value) + " °";
+                            model.LeftData = ResourceLoader.Instance["AUTOCAL_SUMMARY_DATA_ESTIMATE"] + estimate;
                             AppendAccuracyGrade(model, 1, value.accuracy);
                             model.RightData = ResourceLoader.Instance["AUTOCAL_SUMMARY_DATA_SOURCE"] + value.source;
                             dataList.Add(model);
@@ -574,8 +574,8 @@ namespace Shifter.Parser
                     case AutocalDiagnosticSummaryData.AUTO_CAL_DIAGNOSTICS_SUMMARY_DATA_ROLL_OFFSET:
                         {
                             var model = new SummaryDataModel(ResourceLoader.Instance["AUTOCAL_SUMMARY_DATA_ROLL_OFFSET"]);
-                            var v = string.Format(new CultureInfo("en-US"), "{0:0.0#}", value.value);
-                            model.LeftData = ResourceLoader.Instance["AUTOCAL_SUMMARY_DATA_ESTIMATE"] + v;
+                            var estimate = string.Format(new CultureInfo("en-US"), "{0:0.0#}", value.value);
+                            model.LeftData = ResourceLoader.Instance["AUTOCAL_SUMMARY_DATA_ESTIMATE"] + estimate;
                             AppendAccuracyGrade(model, 1, value.accuracy);
                             model.RightData = ResourceLoader.Instance["AUTOCAL_SUMMARY_DATA_SOURCE"] + value.source;
                             dataList.Add(model);
