@@ -53,8 +53,8 @@ namespace Shifter.Parser
         {
             // The connection feature is set before the on/off packet is sent, in both directions.
             ServiceHelper.GetService<ICommunication>().SetConnectionFeature(onOff ? DependencyInterface.ConnectionFeature.AG_REMOTE: DependencyInterface.ConnectionFeature.NONE);
-            byte usageCode = onOff ? RDIOnOFFPacket.RDI_MODE_ON : RDIOnOFFPacket.RDI_MODE_OFF;
-            RDIOnOFFPacket rdiPacket = new RDIOnOFFPacket(usageCode);
+            byte rdiMode = onOff ? RDIOnOFFPacket.RDI_MODE_ON : RDIOnOFFPacket.RDI_MODE_OFF;
+            RDIOnOFFPacket rdiPacket = new RDIOnOFFPacket(rdiMode);
             
             ServiceHelper.GetService<ICommunication>().SendTSIPPacket(rdiPacket);
 
@@ -150,11 +150,11 @@ namespace Shifter.Parser
             // Packets that fail validation are ignored and never reach the delegate.
             if (isValid)
             {
-                TSIPRDIDisplayContent rDIDisplayContent = AgRemoteDataPacket.GetDisplayContent(packet);
+                TSIPRDIDisplayContent displayContent = AgRemoteDataPacket.GetDisplayContent(packet);
                 // DynamicInvoke passes one argument, so the delegate must take a single
                 // TSIPRDIDisplayContent. If Initialize was never called, pages are dropped without
                 // error.
-                DisplayContentDelegate?.DynamicInvoke(rDIDisplayContent);
+                DisplayContentDelegate?.DynamicInvoke(displayContent);
             }
         }
 

@@ -8,13 +8,13 @@ namespace Shifter.Tsip
 		/// <summary>
 		/// Mode value is sent as the command ID, for example 6 to turn RDI on and 0 to turn it off.
 		/// </summary>
-		public RDIOnOFFPacket(byte RDI_MODE) : base()
+		public RDIOnOFFPacket(byte rdiMode) : base()
 		{
 			IgnoreReadTimeout = true;
             SetID(RDI_REQ_ID);
             SetSubID(REQ_SUB_ID);
             SetPageID(RDI_CONFIG_ID);
-            SetCmdID(RDI_MODE);
+            SetCmdID(rdiMode);
             int offset = 4;
             PutData(offset++, (byte)0);
             PutData(offset++, (byte)0);

@@ -120,13 +120,13 @@ namespace Shifter.Tsip
         /// Returns the last complete packet found in this chunk, or null; every complete packet is
         /// also passed to the handlers.
         /// </summary>
-        public TSIPPacket Decode(byte[] data, int offset, int Length)
+        public TSIPPacket Decode(byte[] data, int offset, int length)
         {
             TSIPPacket decodedPacket = null;
 
             try
             {
-                for (int i = 0; i < Length; i++)
+                for (int i = 0; i < length; i++)
                 {
                     byte _byte = data[i + offset];
                     // Bytes before the opening DLE are dropped. Index 0 holds no payload, so the
@@ -162,9 +162,9 @@ namespace Shifter.Tsip
                                 // but the state is still reset.
                                 if (CurPacketLength >= 5)
                                 {
-                                    byte[] tmp = new byte[CurPacketLength - 1];
-                                    Array.ConstrainedCopy(InputPacket, 1, tmp, 0, (CurPacketLength - 1));
-                                    decodedPacket = new TSIPPacket(tmp);
+                                    byte[] packetData = new byte[CurPacketLength - 1];
+                                    Array.ConstrainedCopy(InputPacket, 1, packetData, 0, (CurPacketLength - 1));
+                                    decodedPacket = new TSIPPacket(packetData);
                                     PacketReceived(decodedPacket);
                                 }
                                 DataDLE = false;
