@@ -232,8 +232,7 @@ namespace Shifter.Parser
             }
             else if (currentPacketNumber == ExpectedPacketNumber)
             {
-                int currentPacketNumberSize = FILE_MAX_SIZE_UPLOAD;
-                FileUtil.Instance.WriteToFile(DownloadPath, packet.ExtractResponseData(), false, currentPacketNumberSize);
+                FileUtil.Instance.WriteToFile(DownloadPath, packet.ExtractResponseData(), false, FILE_MAX_SIZE_UPLOAD);
                 RequestDownloadPacket(currentPacketNumber + 1);
             }
             else

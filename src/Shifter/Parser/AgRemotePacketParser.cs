@@ -54,9 +54,7 @@ namespace Shifter.Parser
             // The connection feature is set before the on/off packet is sent, in both directions.
             ServiceHelper.GetService<ICommunication>().SetConnectionFeature(onOff ? DependencyInterface.ConnectionFeature.AG_REMOTE: DependencyInterface.ConnectionFeature.NONE);
             byte rdiMode = onOff ? RDIOnOFFPacket.RDI_MODE_ON : RDIOnOFFPacket.RDI_MODE_OFF;
-            RDIOnOFFPacket rdiPacket = new RDIOnOFFPacket(rdiMode);
-            
-            ServiceHelper.GetService<ICommunication>().SendTSIPPacket(rdiPacket);
+            ServiceHelper.GetService<ICommunication>().SendTSIPPacket(new RDIOnOFFPacket(rdiMode));
 
             if(onOff)
             {
@@ -145,10 +143,8 @@ namespace Shifter.Parser
 
         public void ProcessReceivedPacket(TSIPPacket packet)
         {
-            bool isValid = AgRemoteDataPacket.IsValidResponse(packet);
-
             // Packets that fail validation are ignored and never reach the delegate.
-            if (isValid)
+            if (AgRemoteDataPacket.IsValidResponse(packet))
             {
                 TSIPRDIDisplayContent displayContent = AgRemoteDataPacket.GetDisplayContent(packet);
                 // DynamicInvoke passes one argument, so the delegate must take a single

@@ -18,7 +18,7 @@ namespace Shifter.Tsip
 			index += 4;
 			PutUInt32(index, offset);
 			index += 4;
-			PutData(index++, (byte)size);
+			PutData(index++, size);
             UpdateChecksum();
 		}
 
