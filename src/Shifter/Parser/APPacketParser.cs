@@ -30,11 +30,11 @@ namespace Shifter.Parser
         /// <summary>
         /// A chunk with this number is always treated as the final one.
         /// </summary>
-        public const int XFR_LAST_PACKET_ID = 0xFFFF;
+        public const int XFR_LAST_PACKET_ID = APBasePacket.AP_FILE_TRANSFER_LAST_PACKET_ID;
         /// <summary>
         /// This is the number of file bytes carried by each download chunk.
         /// </summary>
-        public const int FILE_MAX_SIZE_UPLOAD = 228;
+        public const int FILE_MAX_SIZE_UPLOAD = APBasePacket.AP_FILE_TRANSFER_PACKET_SZ;
         private static APPacketParser instance;
         /// <summary>
         /// True means no transfer is running. It becomes false only after the controller replies to

@@ -11,7 +11,7 @@ namespace Shifter.Parser
     {
         #region fields
 
-        private const byte RDI_RESP_ID = 0x8F;
+        private const byte RDI_RESP_ID = TSIPPacket.RDI_RESP_ID;
 
         private System.Delegate? DisplayContentDelegate;
 

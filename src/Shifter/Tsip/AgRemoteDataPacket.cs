@@ -26,7 +26,7 @@ namespace Shifter.Tsip
 			SetSubID(REQ_SUB_ID);
 			SetPageID(RDI_DATA_PAGE_ID);
 			SetCmdID(0x00);
-			int offset = 4;
+			int offset = PACKET_DATA_IDX;
 			PutData(offset++, (byte)0);
 			PutData(offset++, (byte)0);
 			PutData(offset++, (byte)0);

@@ -11,10 +11,10 @@ namespace Shifter.Tsip
 			SetSubID(LICENSE_FILE_DELETE_REQ_SUB_ID);
 			SetPageID(LICENSE_FILE_DELETE_REQ_PAGE_ID);
 			SetCmdID(LICENSE_FILE_DELETE_REQ_CMD_ID);
-			PutString(4, filePath);
+			PutString(PACKET_DATA_IDX, filePath);
 			// Path bytes are followed by a zero terminator; length is not updated here before the
 			// checksum.
-			PutData(4 + filePath.Length, (byte)0x00); // add a null terminator at the end of the string
+			PutData(PACKET_DATA_IDX + filePath.Length, (byte)0x00); // add a null terminator at the end of the string
             UpdateChecksum();
 			IgnoreReadTimeout = true;
         }

@@ -14,7 +14,7 @@ namespace Shifter.Tsip
 			SetSubID(LICENSE_INSTALL_REQ_SUB_ID);
 			SetPageID(LICENSE_INSTALL_REQ_PAGE_ID);
 			SetCmdID(LICENSE_INSTALL_REQ_CMD_ID);
-			int offset = 4;
+			int offset = PACKET_DATA_IDX;
 			PutData(offset, (byte)filePath.Length);
 			offset++;
 			PutString(offset, filePath);

@@ -22,7 +22,7 @@ namespace Shifter.Tsip
 			SetSubID(REQ_SUB_ID);
 			SetPageID(0x00);
 			SetCmdID(keyCode);
-			int offset = 4;
+			int offset = PACKET_DATA_IDX;
 			PutData(offset++, (byte)0);
 			PutData(offset++, (byte)0);
 			PutData(offset++, (byte)0);

@@ -11,7 +11,7 @@ namespace Shifter.Tsip
 			SetSubID(LICENSE_DOWNLOAD_REQ_SUB_ID);
 			SetPageID(LICENSE_DOWNLOAD_REQ_PAGE_ID);
 			SetCmdID(LICENSE_DOWNLOAD_REQ_CMD_ID);
-			int offset = 4;
+			int offset = PACKET_DATA_IDX;
 			PutData(offset++, LICENSE_CLOSE_DOWNLOAD_REQ_SUB_CMD_ID);
 			PutUInt32(offset, fileId);
 			UpdateChecksum();
@@ -22,7 +22,7 @@ namespace Shifter.Tsip
 		{
 			bool result = false;
 			// Reply is matched by the byte at index 4 being 2, not 3 as sent.
-			if (response.GetID() == LICENSE_RESP_ID && response.GetSubID() == LICENSE_DOWNLOAD_REQ_SUB_ID && response.GetPageID() == LICENSE_DOWNLOAD_REQ_PAGE_ID && response.GetCmdID() == LICENSE_DOWNLOAD_REQ_CMD_ID && response.GetByte(4) == LICENSE_CLOSE_DOWNLOAD_RESP_SUB_CMD_ID)
+			if (response.GetID() == LICENSE_RESP_ID && response.GetSubID() == LICENSE_DOWNLOAD_REQ_SUB_ID && response.GetPageID() == LICENSE_DOWNLOAD_REQ_PAGE_ID && response.GetCmdID() == LICENSE_DOWNLOAD_REQ_CMD_ID && response.GetByte(PACKET_DATA_IDX) == LICENSE_CLOSE_DOWNLOAD_RESP_SUB_CMD_ID)
 			{
 				result = true;
 			}

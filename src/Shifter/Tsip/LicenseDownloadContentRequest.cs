@@ -12,7 +12,7 @@ namespace Shifter.Tsip
 			SetSubID(LICENSE_DOWNLOAD_REQ_SUB_ID);
 			SetPageID(LICENSE_DOWNLOAD_REQ_PAGE_ID);
 			SetCmdID(LICENSE_DOWNLOAD_REQ_CMD_ID);
-			int index = 4;
+			int index = PACKET_DATA_IDX;
 			PutData(index++, LICENSE_CONTENT_DOWNLOAD_REQ_SUB_CMD_ID);
 			PutUInt32(index, fileId);
 			index += 4;
@@ -26,7 +26,7 @@ namespace Shifter.Tsip
 		{
 			bool result = false;
 			// A content reply is identified by 1 at index 4.
-			if (response.GetID() == LICENSE_RESP_ID && response.GetSubID() == LICENSE_DOWNLOAD_REQ_SUB_ID && response.GetPageID() == LICENSE_DOWNLOAD_REQ_PAGE_ID && response.GetCmdID() == LICENSE_DOWNLOAD_REQ_CMD_ID && response.GetByte(4) == LICENSE_CONTENT_DOWNLOAD_RESP_SUB_CMD_ID)
+			if (response.GetID() == LICENSE_RESP_ID && response.GetSubID() == LICENSE_DOWNLOAD_REQ_SUB_ID && response.GetPageID() == LICENSE_DOWNLOAD_REQ_PAGE_ID && response.GetCmdID() == LICENSE_DOWNLOAD_REQ_CMD_ID && response.GetByte(PACKET_DATA_IDX) == LICENSE_CONTENT_DOWNLOAD_RESP_SUB_CMD_ID)
 			{
 				result = true;
 			}

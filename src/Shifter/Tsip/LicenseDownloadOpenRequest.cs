@@ -11,7 +11,7 @@ namespace Shifter.Tsip
 			SetSubID(LICENSE_DOWNLOAD_REQ_SUB_ID);
 			SetPageID(LICENSE_DOWNLOAD_REQ_PAGE_ID);
 			SetCmdID(LICENSE_DOWNLOAD_REQ_CMD_ID);
-			int index = 4;
+			int index = PACKET_DATA_IDX;
 			PutData(index++, LICENSE_OPEN_DOWNLOAD_REQ_SUB_CMD_ID);
 			PutString(index, filePath);
 			PutData(index + filePath.Length, (byte)0); // add a null terminator at the end of the string
@@ -22,7 +22,7 @@ namespace Shifter.Tsip
 		{
 			bool result = false;
 			// An open reply is identified by 0 at index 4.
-			if (response.GetID() == LICENSE_RESP_ID && response.GetSubID() == LICENSE_DOWNLOAD_REQ_SUB_ID && response.GetPageID() == LICENSE_DOWNLOAD_REQ_PAGE_ID && response.GetCmdID() == LICENSE_DOWNLOAD_REQ_CMD_ID && response.GetByte(4) == LICENSE_OPEN_DOWNLOAD_RESP_SUB_CMD_ID)
+			if (response.GetID() == LICENSE_RESP_ID && response.GetSubID() == LICENSE_DOWNLOAD_REQ_SUB_ID && response.GetPageID() == LICENSE_DOWNLOAD_REQ_PAGE_ID && response.GetCmdID() == LICENSE_DOWNLOAD_REQ_CMD_ID && response.GetByte(PACKET_DATA_IDX) == LICENSE_OPEN_DOWNLOAD_RESP_SUB_CMD_ID)
 			{
 				result = true;
 			}

@@ -11,7 +11,7 @@ namespace Shifter.Tsip
 			SetSubID(LICENSE_REQ_SUB_ID);
 			SetPageID(LICENSE_REQ_PAGE_ID);
 			SetCmdID(LICENSE_REQ_CMD_ID);
-			int offset = 4;
+			int offset = PACKET_DATA_IDX;
 			PutData(offset++, (byte)0x00);
 			PutData(offset++, (byte)0x00); // list on disk
 			PutData(offset++, (byte)0x00); // no paging

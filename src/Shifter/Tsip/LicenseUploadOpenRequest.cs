@@ -11,7 +11,7 @@ namespace Shifter.Tsip
 			SetSubID(LICENSE_UPLOAD_REQ_SUB_ID);
 			SetPageID(LICENSE_UPLOAD_REQ_PAGE_ID);
 			SetCmdID(LICENSE_UPLOAD_REQ_CMD_ID);
-			int index = 4;
+			int index = PACKET_DATA_IDX;
 			PutData(index++, LICENSE_OPEN_UPLOAD_REQ_SUB_CMD_ID);
 			PutString(index, filePath);
 			PutData(index + filePath.Length, (byte)0); // add a null terminator at the end of the string
@@ -21,7 +21,7 @@ namespace Shifter.Tsip
 		public static bool IsValidResponse(TSIPPacket response)
 		{
 			bool result = false;
-			if (response.GetID() == LICENSE_RESP_ID && response.GetSubID() == LICENSE_UPLOAD_REQ_SUB_ID && response.GetPageID() == LICENSE_UPLOAD_REQ_PAGE_ID && response.GetCmdID() == LICENSE_UPLOAD_REQ_CMD_ID && response.GetByte(4) == LICENSE_OPEN_UPLOAD_RESP_SUB_CMD_ID)
+			if (response.GetID() == LICENSE_RESP_ID && response.GetSubID() == LICENSE_UPLOAD_REQ_SUB_ID && response.GetPageID() == LICENSE_UPLOAD_REQ_PAGE_ID && response.GetCmdID() == LICENSE_UPLOAD_REQ_CMD_ID && response.GetByte(PACKET_DATA_IDX) == LICENSE_OPEN_UPLOAD_RESP_SUB_CMD_ID)
 			{
 				result = true;
 			}

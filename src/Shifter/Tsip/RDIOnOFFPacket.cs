@@ -15,7 +15,7 @@ namespace Shifter.Tsip
             SetSubID(REQ_SUB_ID);
             SetPageID(RDI_CONFIG_ID);
             SetCmdID(rdiMode);
-            int offset = 4;
+            int offset = PACKET_DATA_IDX;
             PutData(offset++, (byte)0);
             PutData(offset++, (byte)0);
             PutData(offset++, (byte)0);
