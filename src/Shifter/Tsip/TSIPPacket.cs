@@ -11,7 +11,7 @@ namespace Shifter.Tsip
     /// </summary>
     public class TSIPPacket
     {
-        public const byte EMPTY = (byte)0;
+        public const byte EMPTY = 0;
 
         public const int PACKET_ID_IDX = 0x00;
         public const int PACKET_SUB_ID_IDX = 0x01;
@@ -24,61 +24,61 @@ namespace Shifter.Tsip
 
         public const byte VERSION_RESP_PACKET_ID = 0x45;
 
-        public const byte PRODUCT_INFO_REQ_PACKET_ID = unchecked((byte)0x8E);
-        public const byte PRODUCT_INFO_REQ_SUB_ID = unchecked((byte)0xA6);
-        public const byte PRODUCT_INFO_REQ_CONFIG_ID = unchecked((byte)0x26);
-        public const byte PRODUCT_INFO_RESP_PACKET_ID = unchecked((byte)0x8F);
+        public const byte PRODUCT_INFO_REQ_PACKET_ID = 0x8E;
+        public const byte PRODUCT_INFO_REQ_SUB_ID = 0xA6;
+        public const byte PRODUCT_INFO_REQ_CONFIG_ID = 0x26;
+        public const byte PRODUCT_INFO_RESP_PACKET_ID = 0x8F;
 
-        public const byte MANUFACT_INFO_REQ_PACKET_ID = unchecked((byte)0x8E);
-        public const byte MANUFACT_INFO_REQ_SUB_ID = unchecked((byte)0xA6);
-        public const byte MANUFACT_INFO_REQ_CONFIG_ID = unchecked((byte)0x08);
-        public const byte MANUFACT_INFO_RESP_PACKET_ID = unchecked((byte)0x8F);
+        public const byte MANUFACT_INFO_REQ_PACKET_ID = 0x8E;
+        public const byte MANUFACT_INFO_REQ_SUB_ID = 0xA6;
+        public const byte MANUFACT_INFO_REQ_CONFIG_ID = 0x08;
+        public const byte MANUFACT_INFO_RESP_PACKET_ID = 0x8F;
 
-        public const byte RDI_REQ_ID = unchecked((byte)0x8E);
-        public const byte REQ_SUB_ID = unchecked((byte)0x8C);
-        public const byte RDI_CONFIG_ID = unchecked((byte)0x03);
-        public const byte RDI_RESP_ID = unchecked((byte)0x8F);
-        public const byte RESP_ID_IDX = unchecked((byte)0x00);
-        public const byte RESP_SUB_ID_IDX = unchecked((byte)0x01);
-        public const byte RESP_EXTENDED_SUB_ID_IDX = unchecked((byte)0x02);
+        public const byte RDI_REQ_ID = 0x8E;
+        public const byte REQ_SUB_ID = 0x8C;
+        public const byte RDI_CONFIG_ID = 0x03;
+        public const byte RDI_RESP_ID = 0x8F;
+        public const byte RESP_ID_IDX = 0x00;
+        public const byte RESP_SUB_ID_IDX = 0x01;
+        public const byte RESP_EXTENDED_SUB_ID_IDX = 0x02;
 
-        public const byte LICENSE_REQ_ID = unchecked((byte)0x8E);
-        public const byte LICENSE_REQ_SUB_ID = unchecked((byte)0xA9);
-        public const byte LICENSE_REQ_PAGE_ID = unchecked((byte)0x0A);
-        public const byte LICENSE_REQ_CMD_ID = unchecked((byte)0x01);
-        public const byte LICENSE_RESP_ID = unchecked((byte)0x8F);
+        public const byte LICENSE_REQ_ID = 0x8E;
+        public const byte LICENSE_REQ_SUB_ID = 0xA9;
+        public const byte LICENSE_REQ_PAGE_ID = 0x0A;
+        public const byte LICENSE_REQ_CMD_ID = 0x01;
+        public const byte LICENSE_RESP_ID = 0x8F;
 
-        public const byte LICENSE_UPLOAD_REQ_ID = unchecked((byte)0x8E);
-        public const byte LICENSE_UPLOAD_REQ_SUB_ID = unchecked((byte)0x93);
-        public const byte LICENSE_UPLOAD_REQ_PAGE_ID = unchecked((byte)0x15);
-        public const byte LICENSE_UPLOAD_REQ_CMD_ID = unchecked((byte)0x02);
-        public const byte LICENSE_OPEN_UPLOAD_REQ_SUB_CMD_ID = unchecked((byte)0x01);
-        public const byte LICENSE_CONTENT_UPLOAD_REQ_SUB_CMD_ID = unchecked((byte)0x02);
-        public const byte LICENSE_CLOSE_UPLOAD_REQ_SUB_CMD_ID = unchecked((byte)0x03);
-        public const byte LICENSE_OPEN_UPLOAD_RESP_SUB_CMD_ID = unchecked((byte)0x00);
-        public const byte LICENSE_CONTENT_UPLOAD_RESP_SUB_CMD_ID = unchecked((byte)0x01);
-        public const byte LICENSE_CLOSE_UPLOAD_RESP_SUB_CMD_ID = unchecked((byte)0x02);
+        public const byte LICENSE_UPLOAD_REQ_ID = 0x8E;
+        public const byte LICENSE_UPLOAD_REQ_SUB_ID = 0x93;
+        public const byte LICENSE_UPLOAD_REQ_PAGE_ID = 0x15;
+        public const byte LICENSE_UPLOAD_REQ_CMD_ID = 0x02;
+        public const byte LICENSE_OPEN_UPLOAD_REQ_SUB_CMD_ID = 0x01;
+        public const byte LICENSE_CONTENT_UPLOAD_REQ_SUB_CMD_ID = 0x02;
+        public const byte LICENSE_CLOSE_UPLOAD_REQ_SUB_CMD_ID = 0x03;
+        public const byte LICENSE_OPEN_UPLOAD_RESP_SUB_CMD_ID = 0x00;
+        public const byte LICENSE_CONTENT_UPLOAD_RESP_SUB_CMD_ID = 0x01;
+        public const byte LICENSE_CLOSE_UPLOAD_RESP_SUB_CMD_ID = 0x02;
 
-        public const byte LICENSE_INSTALL_REQ_ID = unchecked((byte)0x8E);
-        public const byte LICENSE_INSTALL_REQ_SUB_ID = unchecked((byte)0xA9);
-        public const byte LICENSE_INSTALL_REQ_PAGE_ID = unchecked((byte)0x01);
-        public const byte LICENSE_INSTALL_REQ_CMD_ID = unchecked((byte)0x05);
+        public const byte LICENSE_INSTALL_REQ_ID = 0x8E;
+        public const byte LICENSE_INSTALL_REQ_SUB_ID = 0xA9;
+        public const byte LICENSE_INSTALL_REQ_PAGE_ID = 0x01;
+        public const byte LICENSE_INSTALL_REQ_CMD_ID = 0x05;
 
-        public const byte LICENSE_FILE_DELETE_REQ_ID = unchecked((byte)0x8E);
-        public const byte LICENSE_FILE_DELETE_REQ_SUB_ID = unchecked((byte)0x93);
-        public const byte LICENSE_FILE_DELETE_REQ_PAGE_ID = unchecked((byte)0x15);
-        public const byte LICENSE_FILE_DELETE_REQ_CMD_ID = unchecked((byte)0x03);
+        public const byte LICENSE_FILE_DELETE_REQ_ID = 0x8E;
+        public const byte LICENSE_FILE_DELETE_REQ_SUB_ID = 0x93;
+        public const byte LICENSE_FILE_DELETE_REQ_PAGE_ID = 0x15;
+        public const byte LICENSE_FILE_DELETE_REQ_CMD_ID = 0x03;
 
-        public const byte LICENSE_DOWNLOAD_REQ_ID = unchecked((byte)0x8E);
-        public const byte LICENSE_DOWNLOAD_REQ_SUB_ID = unchecked((byte)0x93);
-        public const byte LICENSE_DOWNLOAD_REQ_PAGE_ID = unchecked((byte)0x15);
-        public const byte LICENSE_DOWNLOAD_REQ_CMD_ID = unchecked((byte)0x01);
-        public const byte LICENSE_OPEN_DOWNLOAD_REQ_SUB_CMD_ID = unchecked((byte)0x01);
-        public const byte LICENSE_CONTENT_DOWNLOAD_REQ_SUB_CMD_ID = unchecked((byte)0x02);
-        public const byte LICENSE_CLOSE_DOWNLOAD_REQ_SUB_CMD_ID = unchecked((byte)0x03);
-        public const byte LICENSE_OPEN_DOWNLOAD_RESP_SUB_CMD_ID = unchecked((byte)0x00);
-        public const byte LICENSE_CONTENT_DOWNLOAD_RESP_SUB_CMD_ID = unchecked((byte)0x01);
-        public const byte LICENSE_CLOSE_DOWNLOAD_RESP_SUB_CMD_ID = unchecked((byte)0x02);
+        public const byte LICENSE_DOWNLOAD_REQ_ID = 0x8E;
+        public const byte LICENSE_DOWNLOAD_REQ_SUB_ID = 0x93;
+        public const byte LICENSE_DOWNLOAD_REQ_PAGE_ID = 0x15;
+        public const byte LICENSE_DOWNLOAD_REQ_CMD_ID = 0x01;
+        public const byte LICENSE_OPEN_DOWNLOAD_REQ_SUB_CMD_ID = 0x01;
+        public const byte LICENSE_CONTENT_DOWNLOAD_REQ_SUB_CMD_ID = 0x02;
+        public const byte LICENSE_CLOSE_DOWNLOAD_REQ_SUB_CMD_ID = 0x03;
+        public const byte LICENSE_OPEN_DOWNLOAD_RESP_SUB_CMD_ID = 0x00;
+        public const byte LICENSE_CONTENT_DOWNLOAD_RESP_SUB_CMD_ID = 0x01;
+        public const byte LICENSE_CLOSE_DOWNLOAD_RESP_SUB_CMD_ID = 0x02;
 
         public List<byte> DataBuffer;
         public bool IgnoreReadTimeout;
