@@ -373,37 +373,37 @@ namespace Shifter.Database.Model
             return arr;
         }
 
-        public static int GetSeriesName(int manufactuererId, string seriesName)
+        public static int GetSeriesName(int manufacturerId, string seriesName)
         {
-            List<Persistables> persistabes = EquipmentDatabase.Instance.Query<Persistables>(
-        "SELECT * FROM manufacturer_series where series = ? and manufacturerId = " + manufactuererId, seriesName);
+            List<Persistables> persistables = EquipmentDatabase.Instance.Query<Persistables>(
+        "SELECT * FROM manufacturer_series where series = ? and manufacturerId = " + manufacturerId, seriesName);
 
             // -1 means no series with this name exists for the manufacturer. The series name is
             // passed as a parameter, while the manufacturer id is concatenated as an integer.
-            if (persistabes.Count > 0)
-                return persistabes[0]._id;
+            if (persistables.Count > 0)
+                return persistables[0]._id;
             else
                 return -1;
         }
-        public static int GetModelId(int typeId, int manufactuererId, int seriesId, string model, int optionId, int AutopilotPlaformOptionId)
+        public static int GetModelId(int typeId, int manufacturerId, int seriesId, string model, int optionId, int autopilotPlatformOptionId)
         {
-            List<Persistables> persistabes = EquipmentDatabase.Instance.Query<Persistables>(
-            "SELECT * FROM vehicle_model where manufacturerId = " + manufactuererId + " and seriesId = " + seriesId 
-                + " and vehicleTypeId = " + typeId + " and vehicleOptionId = " + optionId + " and autopilotPlatformOptionId = " + AutopilotPlaformOptionId + " and model = ?"
+            List<Persistables> persistables = EquipmentDatabase.Instance.Query<Persistables>(
+            "SELECT * FROM vehicle_model where manufacturerId = " + manufacturerId + " and seriesId = " + seriesId 
+                + " and vehicleTypeId = " + typeId + " and vehicleOptionId = " + optionId + " and autopilotPlatformOptionId = " + autopilotPlatformOptionId + " and model = ?"
                 + SelectionForNonRenamedVehicles + VehicleIsReleased, model);
             
             // -1 means no released, non-renamed model matches every field. When several rows
             // match, the first one returned is used.
-            if (persistabes.Count > 0)
-                return persistabes[0]._id;
+            if (persistables.Count > 0)
+                return persistables[0]._id;
             else
                 return -1;
         }
 
-        public static string[] GetVehicleModel(int typeId, int manufactuererId, int seriesId)
+        public static string[] GetVehicleModel(int typeId, int manufacturerId, int seriesId)
         {
             List<Persistables> persistables = EquipmentDatabase.Instance.Query<Persistables>(
-        "SELECT Distinct model FROM vehicle_model where manufacturerId = " + manufactuererId + " and seriesId = " + seriesId + " and vehicleTypeId = " + typeId + SelectionForNonRenamedVehicles + VehicleIsReleased);
+        "SELECT Distinct model FROM vehicle_model where manufacturerId = " + manufacturerId + " and seriesId = " + seriesId + " and vehicleTypeId = " + typeId + SelectionForNonRenamedVehicles + VehicleIsReleased);
 
             string[] arr = new string[persistables.Count];
             int index = 0;
@@ -470,22 +470,22 @@ namespace Shifter.Database.Model
 
         public static Persistables GetVehicleModelData(int modelId)
         {
-            List<Persistables> persistabes = EquipmentDatabase.Instance.Query<Persistables>(
+            List<Persistables> persistables = EquipmentDatabase.Instance.Query<Persistables>(
                 "SELECT * FROM vehicle_model where _id = " + modelId);
 
             // Returns null rather than throwing when the model id is unknown.
-            if (persistabes.Count > 0)
-                return persistabes[0];
+            if (persistables.Count > 0)
+                return persistables[0];
             else
                 return null;
         }
      
-        public static string[] GetVehicleSeries(int typeId, int manufactuererId)
+        public static string[] GetVehicleSeries(int typeId, int manufacturerId)
         {
             // DISTINCT keeps each seriesId once, and the names are then resolved from
             // manufacturer_series.
             List<Persistables> persistables = EquipmentDatabase.Instance.Query<Persistables>(
-        "SELECT Distinct seriesId FROM vehicle_model where vehicleTypeId = " + typeId + " and manufacturerId = " + manufactuererId  + SelectionForNonRenamedVehicles + VehicleIsReleased
+        "SELECT Distinct seriesId FROM vehicle_model where vehicleTypeId = " + typeId + " and manufacturerId = " + manufacturerId  + SelectionForNonRenamedVehicles + VehicleIsReleased
         );
 
             // Collect the _id values into a list
@@ -512,10 +512,10 @@ namespace Shifter.Database.Model
             return arr;
         }
 
-        public static List<EnumTable> GetVehicleOptions(int typeId, int manufactuererId, int seriesId, string model)
+        public static List<EnumTable> GetVehicleOptions(int typeId, int manufacturerId, int seriesId, string model)
         {
             List<Persistables> persistables = EquipmentDatabase.Instance.Query<Persistables>(
-        "SELECT vehicleOptionId FROM vehicle_model where manufacturerId = " + manufactuererId + " and seriesId = " + seriesId + " and vehicleTypeId = " + typeId + " and model = ?" + SelectionForNonRenamedVehicles + VehicleIsReleased, model);
+        "SELECT vehicleOptionId FROM vehicle_model where manufacturerId = " + manufacturerId + " and seriesId = " + seriesId + " and vehicleTypeId = " + typeId + " and model = ?" + SelectionForNonRenamedVehicles + VehicleIsReleased, model);
 
             // Collect the _id values into a list
             List<int> ids = new List<int>();
@@ -529,32 +529,32 @@ namespace Shifter.Database.Model
         }
         public static string GetName(int id, string tableName)
         {
-            List<Persistables> persistabes = EquipmentDatabase.Instance.Query<Persistables>(
+            List<Persistables> persistables = EquipmentDatabase.Instance.Query<Persistables>(
         "SELECT * FROM " + tableName + " where _id = " + id);
             // Returns null when no row in tableName has this id.
-            if (persistabes.Count > 0)
-                return persistabes[0].name;
+            if (persistables.Count > 0)
+                return persistables[0].name;
             else
                 return null;
         }
 
         public static int GetId(string name, string tableName)
         {
-            List<Persistables> persistabes = EquipmentDatabase.Instance.Query<Persistables>(
+            List<Persistables> persistables = EquipmentDatabase.Instance.Query<Persistables>(
                 "SELECT * FROM " + tableName + " where name = ? ", name + " ");
 
             // -1 means no row carries the padded name.
-            if (persistabes.Count > 0)
-                return persistabes[0]._id;
+            if (persistables.Count > 0)
+                return persistables[0]._id;
             else
                 return -1;
         }
-        public static List<EnumTable> GetAutopilotPlatformOptions(int typeId, int manufactuererId, int seriesId, string model, int optionId)
+        public static List<EnumTable> GetAutopilotPlatformOptions(int typeId, int manufacturerId, int seriesId, string model, int optionId)
         {
             // This query applies only the status filter and not the renamed filter, so renamed
             // rows can contribute platform options here.
             List<Persistables> persistables = EquipmentDatabase.Instance.Query<Persistables>(
-        "SELECT Distinct autopilotPlatformOptionId FROM vehicle_model where manufacturerId = " + manufactuererId + " and seriesId = " + seriesId + " and vehicleTypeId = " + typeId + " and vehicleOptionId = " + optionId + " and model = ?" + VehicleIsReleased, model);
+        "SELECT Distinct autopilotPlatformOptionId FROM vehicle_model where manufacturerId = " + manufacturerId + " and seriesId = " + seriesId + " and vehicleTypeId = " + typeId + " and vehicleOptionId = " + optionId + " and model = ?" + VehicleIsReleased, model);
             // Collect the _id values into a list
             List<int> ids = new List<int>();
             foreach (var persistable in persistables)
@@ -579,15 +579,15 @@ namespace Shifter.Database.Model
             return EquipmentDatabase.Instance.Insert(this) > 0;
         }
 
-        public static Persistables GetAutopilotProfile ( int typeId, int manufactuererId, int seriesId, string model, int optionId, int AutopilotPlaformOptionId)
+        public static Persistables GetAutopilotProfile ( int typeId, int manufacturerId, int seriesId, string model, int optionId, int autopilotPlatformOptionId)
         {
             // This overload does not filter on status. When several rows match, the first row
             // SQLite returns is used, and without ORDER BY that row is not fixed.
-            List<Persistables> persistabes = EquipmentDatabase.Instance.Query<Persistables>(
+            List<Persistables> persistables = EquipmentDatabase.Instance.Query<Persistables>(
                "SELECT * FROM vehicle_model where vehicleTypeId = " + typeId + " and seriesId = " + seriesId 
-               + " and autopilotPlatformOptionId = " + AutopilotPlaformOptionId + " and vehicleOptionId = ? and model = ? and manufacturerId = " + manufactuererId, optionId, model);
-            if (persistabes.Count > 0)
-                return persistabes[0];
+               + " and autopilotPlatformOptionId = " + autopilotPlatformOptionId + " and vehicleOptionId = ? and model = ? and manufacturerId = " + manufacturerId, optionId, model);
+            if (persistables.Count > 0)
+                return persistables[0];
             else 
                 return null;
         }
@@ -595,29 +595,29 @@ namespace Shifter.Database.Model
 
         public static Persistables GetAutopilotProfile(int modelId)
         {
-            List<Persistables> persistabes = EquipmentDatabase.Instance.Query<Persistables>(
+            List<Persistables> persistables = EquipmentDatabase.Instance.Query<Persistables>(
                 "SELECT * FROM vehicle_model where _id = " + modelId);
 
             // Returns null when the model id is unknown.
-            if (persistabes.Count > 0)
-                return persistabes[0];
+            if (persistables.Count > 0)
+                return persistables[0];
             else
                 return null;
         }
 
         public static string GetAutopilotProfileData(int profileId)
         {
-            List<Persistables> persistabes = EquipmentDatabase.Instance.Query<Persistables>(
+            List<Persistables> persistables = EquipmentDatabase.Instance.Query<Persistables>(
                "SELECT data FROM autopilot_profile where _id = " + profileId);
 
             // Returns null when no autopilot_profile row has this id.
-            if (persistabes.Count > 0)
-                return persistabes[0].data;
+            if (persistables.Count > 0)
+                return persistables[0].data;
             else
                 return null;
         }
 
-        public static int InsertAutopilotProfiele(string TableName, List<int> ids)
+        public static int InsertAutopilotProfile(string TableName, List<int> ids)
         {
             return -1;
         }
