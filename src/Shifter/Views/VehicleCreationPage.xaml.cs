@@ -247,7 +247,7 @@ public partial class VehicleCreationPage : TBBasePage {
             // make and name, so two series with the same name under one make cannot be told apart
             // here.
             VehicleSeries vs = new VehicleSeries();
-            vs.id = Vehicle.GetSeriesName((int)viewModel.NewVehicleModel.VehicleMake, result);
+            vs.id = Vehicle.GetSeriesId((int)viewModel.NewVehicleModel.VehicleMake, result);
             vs.makeId = (int)viewModel.NewVehicleModel.VehicleMake;
             vs.name = result;
             if (viewModel != null) {

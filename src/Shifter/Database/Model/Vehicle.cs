@@ -356,9 +356,9 @@ namespace Shifter.Database.Model
             // OTHER " and " DRAINAGE_MACHINE " are dropped. Every result is typed as VehicleType,
             // whatever tableName is.
             List<Persistables> enums = EquipmentDatabase.Instance.Query<Persistables>("SELECT name FROM " + tableName + " where name != ' OTHER ' and name != ' DRAINAGE_MACHINE '");
-            return ConvertToStringArray(typeof(VehicleType), enums);
+            return ConvertToEnumTables(typeof(VehicleType), enums);
         }
-        static List<EnumTable> ConvertToStringArray( Type type, List<Persistables> persistables)
+        static List<EnumTable> ConvertToEnumTables( Type type, List<Persistables> persistables)
         {
             List<EnumTable> arr = new List<EnumTable>(); 
             foreach(var persistable in persistables)
@@ -373,7 +373,7 @@ namespace Shifter.Database.Model
             return arr;
         }
 
-        public static int GetSeriesName(int manufacturerId, string seriesName)
+        public static int GetSeriesId(int manufacturerId, string seriesName)
         {
             List<Persistables> persistables = EquipmentDatabase.Instance.Query<Persistables>(
         "SELECT * FROM manufacturer_series where series = ? and manufacturerId = " + manufacturerId, seriesName);
@@ -570,7 +570,7 @@ namespace Shifter.Database.Model
             List<Persistables> secondPersistable =
                 EquipmentDatabase.Instance.Query<Persistables>(
                     "SELECT * FROM " + TableName + " where " + CreateSqlInClause("_id", ids));
-            return ConvertToStringArray( type, secondPersistable);
+            return ConvertToEnumTables( type, secondPersistable);
         }
 
         public bool InsertVehicle()
