@@ -189,7 +189,7 @@ namespace ShifterApp
             if (EquipmentDatabase.Instance.DoesTableExist("DBInfo") == false)
             {
                 EquipmentDatabase.Instance.CreateTable(typeof(DBInfo));
-                DBInfo.InsertOrUpdateDataseInfo();
+                DBInfo.InsertOrUpdateDatabaseInfo();
             }
         }
 

@@ -20,7 +20,7 @@ public class DBInfo : DatabaseBaseModel
     /// Resets the load flag to false and stamps the UTC time, inserting the row when none exists
     /// yet.
     /// </summary>
-    public static void InsertOrUpdateDataseInfo()
+    public static void InsertOrUpdateDatabaseInfo()
     {
         List<DBInfo>? DBInfoData = EquipmentDatabase.Instance.Query<DBInfo>("SELECT * FROM DBInfo WHERE Id = 1 ");
         if (DBInfoData != null)
@@ -54,7 +54,7 @@ public class DBInfo : DatabaseBaseModel
     }
 
     /// <summary>
-    /// Does nothing when the row is missing; InsertOrUpdateDataseInfo must run first.
+    /// Does nothing when the row is missing; InsertOrUpdateDatabaseInfo must run first.
     /// </summary>
     public static void SetDatabaseLoadStatus(bool status)
     {

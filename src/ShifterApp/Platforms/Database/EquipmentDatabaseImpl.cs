@@ -99,7 +99,7 @@ namespace ShifterApp.Platforms.Database
           EquipmentDatabase.Instance.CreateTable(typeof(DBInfo));
         }
 
-        DBInfo.InsertOrUpdateDataseInfo();
+        DBInfo.InsertOrUpdateDatabaseInfo();
 
         if (nextUpgradeVersion >= 2)
         {
