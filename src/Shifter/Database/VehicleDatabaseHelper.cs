@@ -14,7 +14,7 @@ public class VehicleDatabaseHelper
         return vehicleData != null && vehicleData.Any() ? vehicleData[0] : (Vehicle?)null;
     }
 
-    public void DeleteClient(int aVehicleId)
+    public void DeleteVehicle(int aVehicleId)
     {
         // Looks the row up first, so deleting an unknown id runs no statement at all.
         var aVehicle = GetVehicle(aVehicleId);
@@ -27,19 +27,19 @@ public class VehicleDatabaseHelper
     /// <summary>
     /// Relies on the insert filling in the auto-increment Id, which is then returned.
     /// </summary>
-    public long InsertClient(Vehicle aVehicle)
+    public long InsertVehicle(Vehicle aVehicle)
     {
         EquipmentDatabase.Instance.Insert(aVehicle);
         return aVehicle.Id;
     }
 
-    public long UpdateClient(Vehicle aVehicle)
+    public long UpdateVehicle(Vehicle aVehicle)
     {
         EquipmentDatabase.Instance.Update(aVehicle);
         return aVehicle.Id;
     }
 
-    internal List<Vehicle>? GetAllClient()
+    internal List<Vehicle>? GetAllVehicles()
     {
         return EquipmentDatabase.Instance.Query<Vehicle>("SELECT * FROM Vehicle");
     }
