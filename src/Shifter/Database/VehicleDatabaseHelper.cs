@@ -11,7 +11,7 @@ public class VehicleDatabaseHelper
     {
         List<Vehicle>? vehicleData = EquipmentDatabase.Instance.Query<Vehicle>("SELECT * FROM Vehicle WHERE Id = ?", aVehicleId);
         // Returns null when the query yields no row, so callers must handle an unknown id.
-        return vehicleData != null && vehicleData.Any() ? vehicleData[0] : (Vehicle?)null;
+        return vehicleData != null && vehicleData.Any() ? vehicleData[0] : null;
     }
 
     public void DeleteVehicle(int aVehicleId)

@@ -13,7 +13,7 @@ public class DBInfo : DatabaseBaseModel
     public override IDataModel Get(int Id)
     {
         List<DBInfo>? DBInfoData = EquipmentDatabase.Instance.Query<DBInfo>("SELECT * FROM DBInfo WHERE Id = ? ", Id);
-        return DBInfoData != null && DBInfoData.Any() ? DBInfoData[0] : (DBInfo)null;
+        return DBInfoData != null && DBInfoData.Any() ? DBInfoData[0] : null;
     }
 
     /// <summary>
