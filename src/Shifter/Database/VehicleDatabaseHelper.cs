@@ -20,7 +20,7 @@ public class VehicleDatabaseHelper
         var aVehicle = GetVehicle(aVehicleId);
         if (aVehicle != null)
         {
-            List<Vehicle>? vehicleData = EquipmentDatabase.Instance.Query<Vehicle>("DELETE FROM Vehicle WHERE Id = ?", aVehicleId);
+            EquipmentDatabase.Instance.Query<Vehicle>("DELETE FROM Vehicle WHERE Id = ?", aVehicleId);
         }
     }
 

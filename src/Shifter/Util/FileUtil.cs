@@ -191,10 +191,7 @@ namespace Shifter.Util
 
                 byte[] unicodeBytes = Encoding.Unicode.GetBytes(chars);
 
-                var unicodeString = Encoding.Unicode.GetString(unicodeBytes, 0, unicodeBytes.Length);
-
-                var contents = Encoding.UTF8.GetString(data, 0, data.Length);
-                contents = unicodeString;
+                var contents = Encoding.Unicode.GetString(unicodeBytes, 0, unicodeBytes.Length);
                 if (!string.IsNullOrEmpty(contents))
                 {
                     // Keeps only word characters, whitespace, quotes and . @ : + -. Unfilled zero
