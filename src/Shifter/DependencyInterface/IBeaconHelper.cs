@@ -20,7 +20,7 @@ namespace Shifter.DependencyInterface
         void DisconnectDevice();
         void SetPowerStateDelegate(Delegate powerStateDelegate);
         void SetBeaconInfoDelegate(Delegate beaconInfoDelegate);
-        void SetProgressDeleage(Delegate beaconProgressoDelegate);
+        void SetProgressDelegate(Delegate beaconProgressDelegate);
 
         bool IsNFCSupported();
         bool IsNFCOn();

@@ -18,7 +18,7 @@ namespace Shifter.DependencyInterface
         void KeepscreenON();
         void ShowPermissionActivity();
         bool IsNotificationListener();
-        void InitiService();
+        void InitService();
         void StopService();
         void UpdateFirmware(string uri);
         int GetNumCameras();

@@ -5,7 +5,7 @@ namespace Shifter.DependencyInterface
         /// <summary>
         /// Checks by package name. OpenApplication takes the same name plus an activity name.
         /// </summary>
-        bool IsPackageIsInstalled(string packageName);
+        bool IsPackageInstalled(string packageName);
         void OpenApplication(string packageName, string activityName);
     }
 }

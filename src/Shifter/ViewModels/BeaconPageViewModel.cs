@@ -305,12 +305,12 @@ namespace Shifter.ViewModels
         /// </summary>
         public void PageAppearing()
         {
-            DependencyService.Get<IBeaconHelper>().SetProgressDeleage(progressDelegate);
+            DependencyService.Get<IBeaconHelper>().SetProgressDelegate(progressDelegate);
             
         }
         public void PageDisappearing()
         {
-            DependencyService.Get<IBeaconHelper>().SetProgressDeleage(null);
+            DependencyService.Get<IBeaconHelper>().SetProgressDelegate(null);
         }
     }
    

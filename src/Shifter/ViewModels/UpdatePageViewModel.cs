@@ -150,7 +150,7 @@ namespace Shifter.ViewModels
                 }
                 else
                 {
-                    ServiceHelper.GetService<ICommonUtil>().InitiService();
+                    ServiceHelper.GetService<ICommonUtil>().InitService();
                 }
             }
         }
@@ -651,7 +651,7 @@ namespace Shifter.ViewModels
             switch (CurrentAlertType)
             {
                 case AlertType.NOTIFICATION_PERMISSION:
-                    ServiceHelper.GetService<ICommonUtil>().InitiService();
+                    ServiceHelper.GetService<ICommonUtil>().InitService();
                     break;
                 case AlertType.DOWNGRADE_FIRMWARE:
                     UpdateStarted();

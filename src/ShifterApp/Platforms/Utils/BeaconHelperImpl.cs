@@ -82,9 +82,9 @@ namespace ShifterApp.Platforms.Utils
                 nfcAdapter?.DisableReaderMode(Platform.CurrentActivity);
         }
 
-        public void SetProgressDeleage(Delegate beaconProgressoDelegate)
+        public void SetProgressDelegate(Delegate beaconProgressDelegate)
         {
-            progressDelegate = beaconProgressoDelegate;
+            progressDelegate = beaconProgressDelegate;
         }
 
         public void SetNFCStateDelegate(Delegate nfcStateDelegate)

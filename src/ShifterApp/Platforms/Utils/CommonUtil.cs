@@ -149,7 +149,7 @@ namespace ShifterApp.Platforms.Utils
         /// The settings screen only asks the user for listener access. The service is started at
         /// once either way, without waiting for the grant.
         /// </summary>
-        public void InitiService()
+        public void InitService()
         {
             if (!IsNotificationListener())
             {
