@@ -25,7 +25,7 @@ namespace Shifter.DependencyInterface
         bool IsNFCSupported();
         bool IsNFCOn();
         void ShowNFCEnableAlert();
-        void SetNFCStateDelegate(Delegate bluetoothStateDelegate);
+        void SetNFCStateDelegate(Delegate nfcStateDelegate);
         /// <summary>
         /// Beacon data as string key/value pairs, holding whatever the platform side last read.
         /// </summary>
@@ -38,9 +38,9 @@ namespace Shifter.DependencyInterface
         void SetAccStatisticsParams(IDictionary<string, string> accParams);
         void SetTransmitPower(string transmitPower);
         void SetAdvInterval(string advInterval);
-        void SetAccRMSInterval(string rmsInerval);
+        void SetAccRMSInterval(string rmsInterval);
         void SetAccMinMaxInterval(string minmaxInterval);
-        void SetAccMeterODR(string minmaxInterval);
-        void SetAccMeterFS(string minmaxInterval);
+        void SetAccMeterODR(string meterOdr);
+        void SetAccMeterFS(string meterFs);
     }
 }

@@ -10,7 +10,7 @@ namespace Shifter.DependencyInterface
     public interface  IBluetoothController
     {
         void SetBluetoothStateDelegate(Delegate bluetoothStateDelegate);
-        void SetBluetoothSearchDelegate(Delegate bluetoothStateDelegate);
+        void SetBluetoothSearchDelegate(Delegate bluetoothSearchDelegate);
         bool IsBluetoothOn();
         void TurnOnBluetooth();
         /// <summary>

@@ -11,7 +11,7 @@ namespace Shifter.DependencyInterface
     {
         bool IsBluetoothSupported();
         void SetBluetoothStateDelegate(Delegate bluetoothStateDelegate);
-        void SetBluetoothSearchDelegate(Delegate bluetoothStateDelegate);
+        void SetBluetoothSearchDelegate(Delegate bluetoothSearchDelegate);
         bool IsBluetoothOn();
         void TurnOnBluetooth();
         void RequestDiscoverable(int timeoutInSeconds);
@@ -27,6 +27,6 @@ namespace Shifter.DependencyInterface
         /// <summary>
         /// Takes an untyped Delegate, so a mismatched callback signature is caught only at runtime.
         /// </summary>
-        void SetUpdateFirmwareStateDelegate(Delegate updateFrimwareStateDelegate);
+        void SetUpdateFirmwareStateDelegate(Delegate updateFirmwareStateDelegate);
     }
 }
