@@ -12,7 +12,7 @@ namespace Shifter.Models
     {
         protected ICommunicationInterface _comms;
 
-        public DeviceType _DeviceType { set; get; }
+        public DeviceType DeviceType { set; get; }
         public string DeviceName { get; set; }
         public string MacAddress { get; set; }
         public string SerialNumber { get; set; }
@@ -34,7 +34,7 @@ namespace Shifter.Models
             DeviceName = deviceName;
             MacAddress = macAddress;
             SerialNumber = serialNumber;
-            _DeviceType = deviceType;
+            DeviceType = deviceType;
             IsPaired = isPairedDevice;
             IsConnected = false;
             IsBrimetoDevice = isBrimetoDevice;

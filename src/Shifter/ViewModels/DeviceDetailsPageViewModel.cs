@@ -131,7 +131,7 @@ namespace Shifter.ViewModels
             {
                 // Contains guards against adding the update action twice when this is called again
                 // for the same page.
-                if ((null != connectedDevice) && DeviceType.BLUETOOTH_DEVICE == connectedDevice._DeviceType && !ActionList.Contains(UpdateModel))
+                if ((null != connectedDevice) && DeviceType.BLUETOOTH_DEVICE == connectedDevice.DeviceType && !ActionList.Contains(UpdateModel))
                     ActionList.Add(UpdateModel);
             }
         }

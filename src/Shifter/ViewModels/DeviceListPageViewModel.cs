@@ -321,7 +321,7 @@ namespace Shifter.ViewModels
             ShowProgress(ResourceLoader.Instance["waiting_for_response"], false);
             // Only Bluetooth devices are connected here; for other device types only the selection
             // is stored and progress is shown.
-            if (_SelectedDevice._DeviceType == DeviceType.BLUETOOTH_DEVICE)
+            if (_SelectedDevice.DeviceType == DeviceType.BLUETOOTH_DEVICE)
             {
                 ServiceHelper.GetService<IBluetoothManager>().ConnectToDevice(_SelectedDevice);
             }

@@ -82,7 +82,7 @@ public partial class APConfigPage : TBBasePage
     public override void PageBroughtToTop()
     {
         if (ConnectedDevice == null
-            || (ConnectedDevice._DeviceType == DeviceType.BLUETOOTH_DEVICE
+            || (ConnectedDevice.DeviceType == DeviceType.BLUETOOTH_DEVICE
             && !ServiceHelper.GetService<IBluetoothManager>().IsBluetoothOn()))
         {
             NavigateToRootPage();

@@ -152,7 +152,7 @@ namespace Shifter.Views
             if (App.PageStack.Peek().Equals(this)) PageBroughtToTop();
 
             //if the device gets disconnected, just navigate to the root page
-            if (ConnectedDevice == null || (ConnectedDevice._DeviceType == DeviceType.BLUETOOTH_DEVICE && !ServiceHelper.GetService<IBluetoothManager>().IsBluetoothOn()))
+            if (ConnectedDevice == null || (ConnectedDevice.DeviceType == DeviceType.BLUETOOTH_DEVICE && !ServiceHelper.GetService<IBluetoothManager>().IsBluetoothOn()))
             {
                 NavigateToRootPage();
             }

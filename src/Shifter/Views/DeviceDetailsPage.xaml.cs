@@ -230,7 +230,7 @@ public partial class DeviceDetailsPage : TBBasePage, TSIPCodec.ITSIPHandler
 
         // With no device, or a Bluetooth device while Bluetooth is off, the page returns to root before
         // IsWaiting is cleared or the toolbar item is added.
-        if (ConnectedDevice == null || (ConnectedDevice._DeviceType == DeviceType.BLUETOOTH_DEVICE && !ServiceHelper.GetService<IBluetoothManager>().IsBluetoothOn()))
+        if (ConnectedDevice == null || (ConnectedDevice.DeviceType == DeviceType.BLUETOOTH_DEVICE && !ServiceHelper.GetService<IBluetoothManager>().IsBluetoothOn()))
         {
             NavigateToRootPage();
             return;

@@ -81,7 +81,7 @@ public partial class DeviceInfoPage : TBBasePage, ITSIPHandler
     APPacketParser.Instance.GetOptions();
 
     // With no device, or with Bluetooth off for a Bluetooth device, return to the root page.
-    if (ConnectedDevice == null || (ConnectedDevice._DeviceType == DeviceType.BLUETOOTH_DEVICE && !ServiceHelper.GetService<IBluetoothManager>().IsBluetoothOn()))
+    if (ConnectedDevice == null || (ConnectedDevice.DeviceType == DeviceType.BLUETOOTH_DEVICE && !ServiceHelper.GetService<IBluetoothManager>().IsBluetoothOn()))
     {
       NavigateToRootPage();
       return;

@@ -770,7 +770,7 @@ public partial class LicensesPage : TBBasePage
     {
         // Returns to the root page when there is no device, or when the device uses Bluetooth and
         // Bluetooth is off.
-        if (ConnectedDevice == null || ((ConnectedDevice._DeviceType == DeviceType.BLUETOOTH_DEVICE) && !ServiceHelper.GetService<IBluetoothManager>().IsBluetoothOn()))
+        if (ConnectedDevice == null || ((ConnectedDevice.DeviceType == DeviceType.BLUETOOTH_DEVICE) && !ServiceHelper.GetService<IBluetoothManager>().IsBluetoothOn()))
         {
             NavigateToRootPage();
             return;

@@ -69,7 +69,7 @@ public partial class RDIPage : TBBasePage
 
     public override void PageBroughtToTop()
     {
-        var devType = ConnectedDevice != null ? ConnectedDevice._DeviceType : DeviceType.UNKNOWN_DEVICE;
+        var devType = ConnectedDevice != null ? ConnectedDevice.DeviceType : DeviceType.UNKNOWN_DEVICE;
 
         #if ANDROID
         if (DeviceInfo.Idiom == DeviceIdiom.Phone)
@@ -108,7 +108,7 @@ public partial class RDIPage : TBBasePage
         base.OnDisappearing();
         if (ConnectedDevice != null)
         {
-            AgRemotePacketParser.Instance.UnlockRDI(false, ConnectedDevice._DeviceType);
+            AgRemotePacketParser.Instance.UnlockRDI(false, ConnectedDevice.DeviceType);
         }
 
         #if ANDROID

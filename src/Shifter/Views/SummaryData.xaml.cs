@@ -66,7 +66,7 @@ public partial class SummaryData : TBBasePage
         }
         // With no device, or a Bluetooth device while Bluetooth is off, the page leaves for the
         // root instead of loading data.
-        if ((ConnectedDevice == null) || (ConnectedDevice._DeviceType == DeviceType.BLUETOOTH_DEVICE && !ServiceHelper.GetService<IBluetoothManager>().IsBluetoothOn()))
+        if ((ConnectedDevice == null) || (ConnectedDevice.DeviceType == DeviceType.BLUETOOTH_DEVICE && !ServiceHelper.GetService<IBluetoothManager>().IsBluetoothOn()))
         {
             NavigateToRootPage();
         }

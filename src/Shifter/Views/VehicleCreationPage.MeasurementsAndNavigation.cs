@@ -429,7 +429,7 @@ public partial class VehicleCreationPage : TBBasePage
         // Leaves the page when no device is connected, or when a Bluetooth device is connected but
         // Bluetooth is off.
         if (ConnectedDevice == null
-          || (ConnectedDevice._DeviceType == DeviceType.BLUETOOTH_DEVICE && !ServiceHelper.GetService<IBluetoothManager>().IsBluetoothOn()))
+          || (ConnectedDevice.DeviceType == DeviceType.BLUETOOTH_DEVICE && !ServiceHelper.GetService<IBluetoothManager>().IsBluetoothOn()))
         {
             NavigateToRootPage();
             return;

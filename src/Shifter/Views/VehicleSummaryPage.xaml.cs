@@ -86,7 +86,7 @@ public partial class VehicleSummaryPage : TBBasePage
     {
         // A missing device, or a Bluetooth device while Bluetooth is off, counts as disconnected.
         // The page returns to the root and stops before touching the view model.
-        if ((ConnectedDevice == null) || (ConnectedDevice._DeviceType == DeviceType.BLUETOOTH_DEVICE && !ServiceHelper.GetService<IBluetoothManager>().IsBluetoothOn()))
+        if ((ConnectedDevice == null) || (ConnectedDevice.DeviceType == DeviceType.BLUETOOTH_DEVICE && !ServiceHelper.GetService<IBluetoothManager>().IsBluetoothOn()))
         {
             NavigateToRootPage();
             return;

@@ -34,7 +34,7 @@ namespace ShifterApp.Platforms.Utils
                 return;
             }
 
-            DeviceType deviceType = selectedDevice._DeviceType;
+            DeviceType deviceType = selectedDevice.DeviceType;
 
             switch (deviceType)
             {
@@ -61,7 +61,7 @@ namespace ShifterApp.Platforms.Utils
             if(selectedDevice == null)
                 return DeviceType.UNKNOWN_DEVICE;
             
-            return selectedDevice._DeviceType;
+            return selectedDevice.DeviceType;
         }
 
         public void SetConnectionStateDelegate(System.Delegate connectionStateDelegate)
