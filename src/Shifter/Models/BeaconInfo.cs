@@ -14,6 +14,6 @@ public class BeaconInfo
 	public string Alias { get; set; }
 	public IDictionary<string, string> Url { get; set; }
 	public IDictionary<string, string> AccParams { get; set; }
-	public IDictionary<string, string> AccSatistics { get; set; }
+	public IDictionary<string, string> AccStatistics { get; set; }
 	public IDictionary<string, string> ActivityParams { get; set; }
 }

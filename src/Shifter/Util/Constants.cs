@@ -84,7 +84,7 @@ namespace Shifter.Util
         public const string Vehicle = "Vehicle";
 
         //App Central
-        public const string AppCenteralPackage = "com.brimeto.vending";
+        public const string AppCentralPackage = "com.brimeto.vending";
         public const string ActivityName = "com.brimeto.vending.licensing.LicenseActivity";
 
         //License Management page constants
@@ -174,7 +174,7 @@ namespace Shifter.Util
         /// These labels use the unit's own tap names, so the spelling must stay exactly as the unit
         /// expects.
         /// </summary>
-        public const string AUTOPILOT_AUTO_CAL_ENGEGED_TAP = "ROSystemState";
+        public const string AUTOPILOT_AUTO_CAL_ENGAGED_TAP = "ROSystemState";
         public const string AUTOPILOT_AUTO_CAL_SPEED_TAP = "ROSpeed";
         public const string AUTOPILOT_AUTO_CAL_MEASURED_STEERING_ANGLE_TAP = "ROMeasSteeringAngleScaled";
         public const string AUTOPILOT_AUTO_CAL_PERCENTAGE_COMPLETE_TAP = "acdpc";
@@ -268,8 +268,8 @@ namespace Shifter.Util
         public const string AdvInterval = "advinterval";
         public const string ACC_FS = "accFs";
         public const string ACC_ODR = "accOdr";
-        public const string ACC_Satistics_RMS_Interval = "accrmsinterval";
-        public const string ACC_Satistics_Min_Max_Interval = "accminmaxinterval";
+        public const string ACC_Statistics_RMS_Interval = "accrmsinterval";
+        public const string ACC_Statistics_Min_Max_Interval = "accminmaxinterval";
         public const string Activity_Debounce = "activityDebounce";
         public const string Activity_KeepActive = "activityKeepActive";
         public const string Activity_Threshold = "activityThs";
@@ -296,8 +296,8 @@ namespace Shifter.Util
         /// </summary>
         public const string SET_ACC_FS = "fullscale";
         public const string SET_ACC_ODR = "odr";
-        public const string SET_ACC_Satistics_RMS_Interval = "rmsinterval";
-        public const string SET_ACC_Satistics_Min_Max_Interval = "minmaxinterval";
+        public const string SET_ACC_Statistics_RMS_Interval = "rmsinterval";
+        public const string SET_ACC_Statistics_Min_Max_Interval = "minmaxinterval";
         public const string SET_Activity_Debounce = "debounce";
         public const string SET_Activity_KeepActive = "keepactive";
         public const string SET_Activity_Threshold = "threshold";

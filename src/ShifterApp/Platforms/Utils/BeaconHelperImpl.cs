@@ -125,12 +125,12 @@ namespace ShifterApp.Platforms.Utils
 
         public void SetAccRMSInterval(string rmsInerval)
         {
-            configuration[Constants.ACC_Satistics_RMS_Interval] = rmsInerval;
+            configuration[Constants.ACC_Statistics_RMS_Interval] = rmsInerval;
         }
 
         public void SetAccMinMaxInterval(string minmaxInterval)
         {
-            configuration[Constants.ACC_Satistics_Min_Max_Interval] = minmaxInterval;
+            configuration[Constants.ACC_Statistics_Min_Max_Interval] = minmaxInterval;
         }
 
         public void SetAccMeterODR(string minmaxInterval)
