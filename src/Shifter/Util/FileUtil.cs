@@ -133,16 +133,16 @@ namespace Shifter.Util
             return (bytes / 1024f) / 1024f;
         }
 
-        public string ReadAPFile(PickedItemDetails uri)
+        public string ReadAPFile(PickedItemDetails pickedFile)
         {
             StringBuilder vdbBuilder = new StringBuilder();
             char[] buffer = new char[1024];
 
             // A match on the extension of either the URI or the file name is enough.
-            if (uri.FileUri.EndsWith(".vdb") || uri.FileName.EndsWith(".vdb") || uri.FileUri.EndsWith(".cfg") || uri.FileName.EndsWith(".cfg"))
+            if (pickedFile.FileUri.EndsWith(".vdb") || pickedFile.FileName.EndsWith(".vdb") || pickedFile.FileUri.EndsWith(".cfg") || pickedFile.FileName.EndsWith(".cfg"))
             {
                 using (StreamReader reader = new StreamReader(
-                ServiceHelper.GetService<IFileExplorer>().GetStream(uri.FileUri, "r")
+                ServiceHelper.GetService<IFileExplorer>().GetStream(pickedFile.FileUri, "r")
                 ))
                 {
                     while (reader.Peek() >= 0)

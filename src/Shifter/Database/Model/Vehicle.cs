@@ -335,11 +335,11 @@ namespace Shifter.Database.Model
             return EquipmentDatabase.Instance.Update(this) > 0;
         }
 
-        public static List<EnumTable> GetVehicleManufacturers(int vehicleId)
+        public static List<EnumTable> GetVehicleManufacturers(int vehicleTypeId)
         {
             // DISTINCT keeps each manufacturer once before the names are looked up by id.
             List<Persistables> persistables = EquipmentDatabase.Instance.Query<Persistables>(
-        "SELECT Distinct manufacturerId FROM vehicle_model where vehicleTypeId = " + vehicleId + VehicleIsReleased + SelectionForNonRenamedVehicles);
+        "SELECT Distinct manufacturerId FROM vehicle_model where vehicleTypeId = " + vehicleTypeId + VehicleIsReleased + SelectionForNonRenamedVehicles);
 
             // Collect the _id values into a list
             List<int> ids = new List<int>();
