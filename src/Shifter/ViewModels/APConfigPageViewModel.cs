@@ -115,7 +115,7 @@ namespace Shifter.ViewModels
         /// </summary>
         private bool IsSnackbarShown = false;
         private TSIPResponseDelegate tsipResponseDelegate;
-        private UpdateProgressDelegate udpateProgressDelegate;
+        private UpdateProgressDelegate updateProgressDelegate;
         /// <summary>
         /// The delegates are built once and kept in fields, so the same instances are registered on
         /// each appearance.
@@ -125,7 +125,7 @@ namespace Shifter.ViewModels
             NameEntryText = "";
             ValueEntryText = "";
             tsipResponseDelegate = new TSIPResponseDelegate(DecodeTSIPResponse);
-            udpateProgressDelegate = new UpdateProgressDelegate(UpdateProgress);
+            updateProgressDelegate = new UpdateProgressDelegate(UpdateProgress);
             GetTapCommand = new Command(GetTap);
             SetTapCommand = new Command(SetTap);
             DownloadConfigCommand = new Command(DownloadConfig);
@@ -145,8 +145,8 @@ namespace Shifter.ViewModels
         public void PageAppearing()
         {
             APPacketParser.Instance.SetTSIPResponseDecoderDelegate(tsipResponseDelegate);
-            APPacketParser.Instance.SetUpdateProgressDelegate(udpateProgressDelegate);
-            VDBUploadPacketParser.Instance.SetUpdateProgressDelegate(udpateProgressDelegate);
+            APPacketParser.Instance.SetUpdateProgressDelegate(updateProgressDelegate);
+            VDBUploadPacketParser.Instance.SetUpdateProgressDelegate(updateProgressDelegate);
             VDBUploadPacketParser.Instance.SetProgressDelegate(progressDelegate);
             Shifter.Parser.APPacketParser.Instance.SetProgressDelegate(progressDelegate);
            

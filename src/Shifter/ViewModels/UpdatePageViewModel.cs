@@ -78,7 +78,7 @@ namespace Shifter.ViewModels
         ICommand ViewLogsCommand;
 
         ProgressDelegate progressDelegate;
-        UpdateFrimwareStateDelegate updateFrimwareStateDelegate;
+        UpdateFrimwareStateDelegate updateFirmwareStateDelegate;
 
         String _HardwareModel;
         String _DeviceSerialNumber;
@@ -135,7 +135,7 @@ namespace Shifter.ViewModels
             RetryCommand = new Command(Retry);
             ViewLogsCommand = new Command(GetLogs);
             this.progressDelegate = CallbackNewProgressAvailable;
-            this.updateFrimwareStateDelegate = UpdateFrimwareStateChanged;
+            this.updateFirmwareStateDelegate = UpdateFirmwareStateChanged;
             // The notification based progress tracking is only wired up when the UI language is
             // English. Every other language ends on the language warning layout rather than on
             // progress.
@@ -292,7 +292,7 @@ namespace Shifter.ViewModels
         /// as failed. In both outcomes the delegate is cleared, so it fires at most once per
         /// update.
         /// </summary>
-        public void UpdateFrimwareStateChanged(bool isAllowed, string selectedDevice)
+        public void UpdateFirmwareStateChanged(bool isAllowed, string selectedDevice)
         {
             if (!isAllowed)
             {
@@ -659,7 +659,7 @@ namespace Shifter.ViewModels
                 case AlertType.CONFRIMATION_MESSAGE:
                     // The device state delegate must be registered before UpdateFirmware starts,
                     // so that a wrong device selection is reported back to this page.
-                    ServiceHelper.GetService<IBluetoothManager>().SetUpdateFirmwareStateDelegate(updateFrimwareStateDelegate);
+                    ServiceHelper.GetService<IBluetoothManager>().SetUpdateFirmwareStateDelegate(updateFirmwareStateDelegate);
                     CancelText = String.Format(ResourceLoader.Instance["firmware_update_cannot_cancel"], "\n", DeviceName);
                     OnPropertyChanged(nameof(CancelText));
                     ServiceHelper.GetService<ICommonUtil>().UpdateFirmware(PickedItemObj.FileUri);
