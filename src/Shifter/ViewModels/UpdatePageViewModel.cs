@@ -116,7 +116,7 @@ namespace Shifter.ViewModels
             }
         }
 
-        private HardwareInfo hardwareInfo;
+        private HardwareInfo fileHardwareInfo;
 
         private bool isDowngrade;
 
@@ -166,9 +166,9 @@ namespace Shifter.ViewModels
             var positive = ResourceLoader.Instance["Allow"];
             var negative = ResourceLoader.Instance["Deny"];
             CurrentAlertType = AlertType.NOTIFICATION_PERMISSION;
-            bool alert = await AlertUtil.Instance.DisplayAlert(title, message, positive, negative);
+            bool accepted = await AlertUtil.Instance.DisplayAlert(title, message, positive, negative);
             isPermissionActivityLaunched = false;
-            if (alert)
+            if (accepted)
             {
                 PositiveButtonClicked();
             }
@@ -279,8 +279,8 @@ namespace Shifter.ViewModels
             // PositiveButtonClicked dispatches on CurrentAlertType, so this must be set before the
             // alert is awaited.
             CurrentAlertType = AlertType.CONFRIMATION_MESSAGE;
-            bool alert = await AlertUtil.Instance.DisplayAlert(title, message, positive, null);
-            if (alert)
+            bool accepted = await AlertUtil.Instance.DisplayAlert(title, message, positive, null);
+            if (accepted)
             {
                 PositiveButtonClicked();
             }
@@ -321,14 +321,14 @@ namespace Shifter.ViewModels
             }
             else
             {
-                hardwareInfo = FileUtil.Instance.ReadImageFile(PickedItemObj.FileUri, PickedItemObj.FileName);
+                fileHardwareInfo = FileUtil.Instance.ReadImageFile(PickedItemObj.FileUri, PickedItemObj.FileName);
                 var okText = ResourceLoader.Instance["Ok"];
                 var downgradeText = ResourceLoader.Instance["Downgrade"];
                 var cancelText = ResourceLoader.Instance["Cancel"];
                 string title, message;
               
                 // A null result means the image header could not be read.
-                if (hardwareInfo == null)
+                if (fileHardwareInfo == null)
                 {
                     ServiceHelper.GetService<IFileLogger>().LogAndFlush(TAG + "Selected Firmware file : InValid");
                     title = ResourceLoader.Instance["Invalid_file_title"];
@@ -337,31 +337,31 @@ namespace Shifter.ViewModels
                     // still showing.
                     AlertUtil.Instance.DisplayAlert(title, message, okText, null);
                 }
-                else if (!hardwareInfo.hardwareModel.Equals(GetHardwareModel()))
+                else if (!fileHardwareInfo.hardwareModel.Equals(GetHardwareModel()))
                 {
                     ServiceHelper.GetService<IFileLogger>().LogAndFlush(TAG + "Selected Firmware file : InValid Hardware");
                     title = ResourceLoader.Instance["Invalid_firmware_file_title"];
                     message = String.Format(ResourceLoader.Instance["Invalid_firmware_file_message"], PickedItemObj.FileName, HardwareModel);
                     AlertUtil.Instance.DisplayAlert(title, message, okText, null);
                 }
-                else if (hardwareInfo.VersionName.Equals(HardwareInfo.VersionName))
+                else if (fileHardwareInfo.VersionName.Equals(HardwareInfo.VersionName))
                 {
                     ServiceHelper.GetService<IFileLogger>().LogAndFlush(TAG + "Selected Firmware file : Existing Version");
                     title = ResourceLoader.Instance["Invalid_firmware_version_title"];
-                    message = String.Format(ResourceLoader.Instance["Invalid_firmware_version_message"], hardwareInfo.VersionName);
+                    message = String.Format(ResourceLoader.Instance["Invalid_firmware_version_message"], fileHardwareInfo.VersionName);
                     AlertUtil.Instance.DisplayAlert(title, message, okText, null);
                 }
                 else if ((HardwareInfo.MajorVersion, HardwareInfo.MinorVersion, HardwareInfo.VersionBuild, HardwareInfo.VersionType)
-                    .CompareTo((hardwareInfo.MajorVersion, hardwareInfo.MinorVersion, hardwareInfo.VersionBuild, hardwareInfo.VersionType)) > 0)
+                    .CompareTo((fileHardwareInfo.MajorVersion, fileHardwareInfo.MinorVersion, fileHardwareInfo.VersionBuild, fileHardwareInfo.VersionType)) > 0)
                 {
 
                     ServiceHelper.GetService<IFileLogger>().LogAndFlush(TAG + "Selected Firmware file : Downgrade");
                     title = ResourceLoader.Instance["Downgrade_firmware_file_title"];
-                    message = String.Format(ResourceLoader.Instance["Downgrade_firmware_file_message"], HardwareInfo.VersionName, hardwareInfo.VersionName);
+                    message = String.Format(ResourceLoader.Instance["Downgrade_firmware_file_message"], HardwareInfo.VersionName, fileHardwareInfo.VersionName);
                     
                     CurrentAlertType = AlertType.DOWNGRADE_FIRMWARE;
-                    bool alert = await AlertUtil.Instance.DisplayAlert(title, message, downgradeText, cancelText);
-                    if (alert)
+                    bool accepted = await AlertUtil.Instance.DisplayAlert(title, message, downgradeText, cancelText);
+                    if (accepted)
                     {
                         PositiveButtonClicked();
                     }
