@@ -119,25 +119,25 @@ namespace Shifter.ViewModels
         /// </summary>
         void RemoveDuplicateDevices()
         {   
-            bool result = false;
+            bool isDuplicate = false;
             DeviceModel deviceFound = null;
             foreach (DeviceModel devicePaired in PairedDevicesList)
             {
-                foreach (DeviceModel deviceFoundss in DevicesFoundList)
+                foreach (DeviceModel discoveredDevice in DevicesFoundList)
                 {
-                    if (devicePaired.GetMacAddress().Equals(deviceFoundss.GetMacAddress()))
+                    if (devicePaired.GetMacAddress().Equals(discoveredDevice.GetMacAddress()))
                     {
-                        result = true;
-                        deviceFound = deviceFoundss;
+                        isDuplicate = true;
+                        deviceFound = discoveredDevice;
                         break;
                     }
                 }
                 // The removal runs after the inner loop has ended, because removing from
                 // DevicesFoundList while enumerating it would throw.
-                if (result && DevicesFoundList.Contains(deviceFound))
+                if (isDuplicate && DevicesFoundList.Contains(deviceFound))
                 {
                     DevicesFoundList.Remove(deviceFound);
-                    result = false;
+                    isDuplicate = false;
                 }
             }
         }
