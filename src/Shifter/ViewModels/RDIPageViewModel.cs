@@ -57,18 +57,18 @@ namespace Shifter.ViewModels
             int lineNum = content.GetLineNumber();
             if (lineNum == LINE_ONE)
             {
-                String mLineContent = content.GetDisplayContent();
+                String lineContent = content.GetDisplayContent();
                 // NUL padding is removed so the shown text and its length match the visible
                 // characters.
-                mLineContent = mLineContent.Replace("\0", "");
-                DisplayLineOne = mLineContent;
+                lineContent = lineContent.Replace("\0", "");
+                DisplayLineOne = lineContent;
                 debugLineOne = "Line No : " + content.GetLineNumber() + " X: " + content.GetCursorX() + " Y: " + content.GetCursorY();
             }
             else if (lineNum == LINE_TWO)
             {
-                String mLineContent = content.GetDisplayContent();
-                mLineContent = mLineContent.Replace("\0", "");
-                DisplayLineTwo = mLineContent;
+                String lineContent = content.GetDisplayContent();
+                lineContent = lineContent.Replace("\0", "");
+                DisplayLineTwo = lineContent;
                 debugLineTwo = "\nLine No : " + content.GetLineNumber() + " X: : " + content.GetCursorX() + " Y: " + content.GetCursorY();
             }
             else //invalid line
