@@ -20,7 +20,7 @@ namespace Shifter.ViewModels
         private string _HardwareModel;
         private string _DeviceSerialNumber;
         private string _FWVersion;
-        private string _SelectedAdvInterl;
+        private string _SelectedAdvInterval;
 
         public ObservableCollection<InformationPageModel> BeaconInfoList { get; set; }
         public BeaconPageViewModel()
@@ -82,29 +82,29 @@ namespace Shifter.ViewModels
                 OnPropertyChanged("BeaconModel");
             }
         }
-        public string SelectedAdvInterl
+        public string SelectedAdvInterval
         {
             get
             {
-                return _SelectedAdvInterl;
+                return _SelectedAdvInterval;
             }
             set
             {
                 // Change notice is raised only when the value actually changes, which avoids loops
                 // in two-way bindings.
-                if(_SelectedAdvInterl != value)
+                if(_SelectedAdvInterval != value)
                 {
-                    _SelectedAdvInterl = value;
-                    OnPropertyChanged("SelectedAdvInterl");
+                    _SelectedAdvInterval = value;
+                    OnPropertyChanged("SelectedAdvInterval");
                 }
             }
         }
 
-        public void SetBeconModel(DeviceModel beaconModel)
+        public void SetBeaconModel(DeviceModel beaconModel)
         {
             BeaconModel = beaconModel;
         }
-        public DeviceModel GetBeconModel()
+        public DeviceModel GetBeaconModel()
         {
             return BeaconModel;
         }
@@ -113,27 +113,27 @@ namespace Shifter.ViewModels
         /// swapped for a new collection, so bindings must rebind to BeaconInfoList and not keep a
         /// reference to the old instance.
         /// </summary>
-        public void BeaconInfoListChanged(IDictionary<string, string> _BeaconInfo) 
+        public void BeaconInfoListChanged(IDictionary<string, string> beaconInfo) 
         {
            
-                foreach (string param in _BeaconInfo.Keys)
+                foreach (string param in beaconInfo.Keys)
                 {
-                    UpdateInfoListItem(GetDisplayParamName(param), _BeaconInfo[param]);
+                    UpdateInfoListItem(GetDisplayParamName(param), beaconInfo[param]);
                 // Key matching here is case-sensitive; "FWVersion" would still get a row but would
                 // not update the header.
                 if (param.Equals("fwversion"))
                     {
-                        FWVersion = _BeaconInfo[param];
+                        FWVersion = beaconInfo[param];
                    }
                     if (param.Equals("beaconId"))
                     {
-                        DeviceSerialNumber = "SN : "+_BeaconInfo[param];
+                        DeviceSerialNumber = "SN : "+beaconInfo[param];
                     }
                   
                     if (param.Equals("mac"))
                     {
                         // The header becomes the localized beacon label followed by the MAC.
-                        HardwareModel = ResourceLoader.Instance["beacon"] + " " + _BeaconInfo[param];
+                        HardwareModel = ResourceLoader.Instance["beacon"] + " " + beaconInfo[param];
                     }
                 }
             List<InformationPageModel> beaconInfoList = BeaconInfoList.OrderBy(beacon => beacon.ParameterName).ToList();
