@@ -467,17 +467,17 @@ namespace Shifter.ViewModels
                     }
                     else
                     {
-                        int iminMinor = 0;
+                        int imuMinor = 0;
                         try
                         {
-                            iminMinor = Convert.ToInt32(IMUVersion[1].Trim());
+                            imuMinor = Convert.ToInt32(IMUVersion[1].Trim());
                         }
                         catch (Exception e)
                         {
                             ServiceHelper.GetService<IFileLogger>().LogAndFlush(" Error in Min version " + e.Message);
                         }
 
-                        value = IMUVersion[0] + "." + string.Format("{0:D2}", iminMinor);
+                        value = IMUVersion[0] + "." + string.Format("{0:D2}", imuMinor);
                     }
                 }
             }
@@ -510,9 +510,9 @@ namespace Shifter.ViewModels
         /// <summary>
         /// True only when every slot is non-empty; an empty array would also return true.
         /// </summary>
-        private bool HasData(string[] arr)
+        private bool HasData(string[] parts)
         {
-            foreach (string value in arr)
+            foreach (string value in parts)
             {
                 if (string.IsNullOrEmpty(value))
                 {
