@@ -15,7 +15,7 @@ namespace Shifter.ViewModels
         /// <summary>
         /// Position of the option currently selected; -1 until one has been chosen.
         /// </summary>
-        int index = -1;
+        int selectedIndex = -1;
         bool _isSelected;
         public ObservableCollection<LicenseSortModel> LicenseSortList { get; set; }
 
@@ -65,23 +65,23 @@ namespace Shifter.ViewModels
         public void selectSortType(LicenseSortModel value)
         {
             value.setIsSelected(true);
-            if (index != -1)
+            if (selectedIndex != -1)
             {
-                LicenseSortModel prevValue = LicenseSortList[index];
+                LicenseSortModel prevValue = LicenseSortList[selectedIndex];
                 if (!prevValue.LicenseSortType.Equals(value.LicenseSortType))
                 {
                     // Each changed item is removed and inserted again at the same index so the
                     // list raises a change and the row redraws.
                     prevValue.setIsSelected(false);
-                    LicenseSortList.RemoveAt(index);
-                    LicenseSortList.Insert(index, prevValue);
+                    LicenseSortList.RemoveAt(selectedIndex);
+                    LicenseSortList.Insert(selectedIndex, prevValue);
                 }
             }
             // Looked up by reference, so value must be an item of LicenseSortList or IndexOf
             // returns -1 and RemoveAt throws.
-            index = LicenseSortList.IndexOf(value);
-            LicenseSortList.RemoveAt(index);
-            LicenseSortList.Insert(index, value);
+            selectedIndex = LicenseSortList.IndexOf(value);
+            LicenseSortList.RemoveAt(selectedIndex);
+            LicenseSortList.Insert(selectedIndex, value);
         }
     }
 }
