@@ -15,11 +15,11 @@ namespace Shifter.ViewModels
             set { _AppVersion = value; OnPropertyChanged("AppVersion"); }
         }
 
-        public bool _DeviceType;
-        public bool DeviceType
+        public bool _IsNotTrimbleDevice;
+        public bool IsNotTrimbleDevice
         {
-            get { return _DeviceType; }
-            set { _DeviceType = value; OnPropertyChanged("DeviceType"); }
+            get { return _IsNotTrimbleDevice; }
+            set { _IsNotTrimbleDevice = value; OnPropertyChanged("IsNotTrimbleDevice"); }
         }
 
         public AboutPageViewModel()
@@ -35,7 +35,7 @@ namespace Shifter.ViewModels
             // still sets the flag. The flag is only set true here and never cleared.
             if (!DeviceInfo.Manufacturer.Equals("Trimble"))
             {
-                DeviceType = true;
+                IsNotTrimbleDevice = true;
             }
         }
 
