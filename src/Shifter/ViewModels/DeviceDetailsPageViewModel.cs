@@ -74,10 +74,10 @@ namespace Shifter.ViewModels
         DeviceModel connectedDevice;
         TSIPResponseDelegate tsipResponseDelegate;
         /// <summary>
-        /// UpdateModel and VehicleModel are created only on Android; on other platforms they stay
+        /// UpdateAction and VehicleAction are created only on Android; on other platforms they stay
         /// null, so every use of them is guarded by the same platform check.
         /// </summary>
-        DeviceDetailActionModel LicenseModel, UpdateModel, AgRemoteModel, AutoPilotModel, VehicleModel;
+        DeviceDetailActionModel LicenseAction, UpdateAction, AgRemoteAction, AutoPilotAction, VehicleAction;
 
         public DeviceDetailsPageViewModel()
         {
@@ -85,16 +85,16 @@ namespace Shifter.ViewModels
 
             // The first argument is the action id; the order of the list follows the Add calls,
             // not the id.
-            LicenseModel = new DeviceDetailActionModel(1, TabsFontIconSymbols.License, ResourceLoader.Instance["licenses"], true);
-            AgRemoteModel = new DeviceDetailActionModel(3, TabsFontIconSymbols.Configuration, ResourceLoader.Instance["agremote"], true);
+            LicenseAction = new DeviceDetailActionModel(1, TabsFontIconSymbols.License, ResourceLoader.Instance["licenses"], true);
+            AgRemoteAction = new DeviceDetailActionModel(3, TabsFontIconSymbols.Configuration, ResourceLoader.Instance["agremote"], true);
             // Autopilot starts disabled and is enabled by SetAPAvailable or when an autopilot
             // config response arrives.
-            AutoPilotModel = new DeviceDetailActionModel(4, TabsFontIconSymbols.AutoPilot, ResourceLoader.Instance["autopilot"], false);
+            AutoPilotAction = new DeviceDetailActionModel(4, TabsFontIconSymbols.AutoPilot, ResourceLoader.Instance["autopilot"], false);
 
             if (DeviceInfo.Platform == DevicePlatform.Android)
             {
-                UpdateModel = new DeviceDetailActionModel(2, TabsFontIconSymbols.UpdateFirmware, ResourceLoader.Instance["update_firmware"], true);
-                VehicleModel = new DeviceDetailActionModel(5, TabsFontIconSymbols.Vehicle, ResourceLoader.Instance["vehicle"], false);
+                UpdateAction = new DeviceDetailActionModel(2, TabsFontIconSymbols.UpdateFirmware, ResourceLoader.Instance["update_firmware"], true);
+                VehicleAction = new DeviceDetailActionModel(5, TabsFontIconSymbols.Vehicle, ResourceLoader.Instance["vehicle"], false);
             }
 
             InfoList = new ObservableCollection<InformationPageModel>();
@@ -104,14 +104,14 @@ namespace Shifter.ViewModels
             InfoList.Add(new InformationPageModel(ResourceLoader.Instance["serial_number"], "--"));
 
             ActionList = new ObservableCollection<DeviceDetailActionModel>();
-            ActionList.Add(LicenseModel);
-            ActionList.Add(AgRemoteModel);
-            ActionList.Add(AutoPilotModel);
+            ActionList.Add(LicenseAction);
+            ActionList.Add(AgRemoteAction);
+            ActionList.Add(AutoPilotAction);
 
             // Firmware update is not added here; SetDeviceInfo adds it later, only for Bluetooth
             // connections.
             if (DeviceInfo.Platform == DevicePlatform.Android)
-                ActionList.Add(VehicleModel);
+                ActionList.Add(VehicleAction);
 
             HardwareInfo = new HardwareInfo();
         }
@@ -131,17 +131,17 @@ namespace Shifter.ViewModels
             {
                 // Contains guards against adding the update action twice when this is called again
                 // for the same page.
-                if ((null != connectedDevice) && DeviceType.BLUETOOTH_DEVICE == connectedDevice._DeviceType && !ActionList.Contains(UpdateModel))
-                    ActionList.Add(UpdateModel);
+                if ((null != connectedDevice) && DeviceType.BLUETOOTH_DEVICE == connectedDevice._DeviceType && !ActionList.Contains(UpdateAction))
+                    ActionList.Add(UpdateAction);
             }
         }
 
         public void SetAPAvailable(Boolean isEnabled)
         {
-            AutoPilotModel.IsEnabled = isEnabled;
+            AutoPilotAction.IsEnabled = isEnabled;
             
             if (DeviceInfo.Platform == DevicePlatform.Android)
-                VehicleModel.IsEnabled = isEnabled;
+                VehicleAction.IsEnabled = isEnabled;
         }
 
         delegate void TSIPResponseDelegate(TSIPPacket packet);
@@ -162,20 +162,20 @@ namespace Shifter.ViewModels
 
         public bool IsAPAvailable()
         {
-            return AutoPilotModel.IsEnabled;
+            return AutoPilotAction.IsEnabled;
         }
 
         /// <summary>
         /// Maps a controller parameter name to the localized row title it belongs to; an empty
         /// result means the parameter is ignored. The value argument is not used here.
         /// </summary>
-        private string GetInfoString(string responseString, string value)
+        private string GetInfoString(string paramName, string value)
         {
-            if (responseString.Equals("HWType"))
+            if (paramName.Equals("HWType"))
             {
                 return ResourceLoader.Instance["controller_type"];
             }
-            if (responseString.Equals("OptionsSerialNum"))
+            if (paramName.Equals("OptionsSerialNum"))
             {
                 return ResourceLoader.Instance["serial_number"];
             }
@@ -330,9 +330,9 @@ namespace Shifter.ViewModels
                 // A config response ends any pending progress indicator and proves autopilot is
                 // present, so the autopilot and vehicle actions become available.
                 DismissProgress();
-                AutoPilotModel.IsEnabled = true;
+                AutoPilotAction.IsEnabled = true;
                 if (DeviceInfo.Platform == DevicePlatform.Android)
-                    VehicleModel.IsEnabled = true;
+                    VehicleAction.IsEnabled = true;
                 tsipData = packet.ExtractResponseData();
                 paramString = Encoding.UTF8.GetString(tsipData, 0, tsipData.Length);
             }
