@@ -277,14 +277,14 @@ namespace Shifter.ViewModels
                 {
                     // Command id 0 marks a get reply and 1 a set reply. Replies containing ERROR
                     // still fill the value box but show no snackbar.
-                    if (!IsSnackbarShown && !splittedResult[1].Contains("ERROR") && packet.GetCmdID() == 0) 
+                    if (!IsSnackbarShown && !splittedResult[1].Contains("ERROR") && packet.GetCmdID() == APBasePacket.AP_CONFIG_REQ_CMD_ID) 
                     {
                         IsSnackbarShown = true;
                         ShowSnackBar(ResourceLoader.Instance["value_received"]);
                     }
 
 
-                    else if (!IsSnackbarShown && !splittedResult[1].Contains("ERROR") && packet.GetCmdID() == 1)
+                    else if (!IsSnackbarShown && !splittedResult[1].Contains("ERROR") && packet.GetCmdID() == APBasePacket.AP_CONFIG_STORE_CMD_ID)
                     {
                         ShowSnackBar(ResourceLoader.Instance["config_set"]);
                         IsSnackbarShown = true;
