@@ -102,7 +102,7 @@ namespace Shifter.ViewModels
             APPacketParser.Instance.APSetTap("aly:", "  " + ConvertToEnglish(SelectedVehicle.AntennaLeftRightOffset));
             // The height is always sent as negative whatever sign is stored. For example, 2.5 or
             // -2.5 both become -2.5.
-            APPacketParser.Instance.APSetTap("alz:", "  " + ConvertToEnglish((Math.Abs((float)SelectedVehicle.AntennaHeight) * (-1))));
+            APPacketParser.Instance.APSetTap("alz:", "  " + ConvertToEnglish((Math.Abs(SelectedVehicle.AntennaHeight) * (-1))));
             APPacketParser.Instance.APSetTap("iay:", "  " + ConvertToEnglish(SelectedVehicle.PrimaryIMUYaw));
             APPacketParser.Instance.APSetTap("iap:", " " + ConvertToEnglish(SelectedVehicle.PrimaryIMUPitch));
             APPacketParser.Instance.APSetTap("iar:", " " + ConvertToEnglish(SelectedVehicle.PrimaryIMURoll));
@@ -171,13 +171,13 @@ namespace Shifter.ViewModels
             switch (referencePoint)
             {
                 case AntennaReferencePoint.FRONT_AXLE:
-                    value = (float)SelectedVehicle.FrontAxleToAntenna;
+                    value = SelectedVehicle.FrontAxleToAntenna;
                     break;
                 case AntennaReferencePoint.CENTER_OF_ROTATION:
-                    value = (float)SelectedVehicle.CenterOfRotation;
+                    value = SelectedVehicle.CenterOfRotation;
                     break;
                 case AntennaReferencePoint.REAR_AXLE:
-                    value = (float)SelectedVehicle.RearAxleToAntenna;
+                    value = SelectedVehicle.RearAxleToAntenna;
                     break;
                 default:
                     break;
