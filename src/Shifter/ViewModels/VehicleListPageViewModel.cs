@@ -195,10 +195,10 @@ namespace Shifter.ViewModels
         private void SelectVehicle(bool isSelected)
         {
             ServiceHelper.GetService<IFileLogger>().LogAndFlush(TAG + "After VDB Uploaded result " + isSelected.ToString());
-            foreach (Vehicle s in Vehicle.GetVehicles())
+            foreach (Vehicle vehicle in Vehicle.GetVehicles())
             {
-                s.IsSelected = false;
-                s.UpdateVehicle();
+                vehicle.IsSelected = false;
+                vehicle.UpdateVehicle();
             }
             SelectedVehicle.IsSelected = isSelected;
             SelectedVehicle.UpdateVehicle();
