@@ -136,8 +136,7 @@ namespace Shifter.ViewModels
                         HardwareModel = ResourceLoader.Instance["beacon"] + " " + beaconInfo[param];
                     }
                 }
-            List<InformationPageModel> beaconInfoList = BeaconInfoList.OrderBy(beacon => beacon.ParameterName).ToList();
-            BeaconInfoList = new ObservableCollection<InformationPageModel>(beaconInfoList);
+            BeaconInfoList = new ObservableCollection<InformationPageModel>(BeaconInfoList.OrderBy(beacon => beacon.ParameterName).ToList());
             OnPropertyChanged("BeaconInfoList");
            
         }
