@@ -115,7 +115,7 @@ namespace Shifter.ViewModels
         /// </summary>
         private bool IsSnackbarShown = false;
         private TSIPResponseDelegate tsipResponseDelegate;
-        private UpdateProgressDelegate udpateProgressDelegate;
+        private UpdateProgressDelegate updateProgressDelegate;
         /// <summary>
         /// The delegates are built once and kept in fields, so the same instances are registered on
         /// each appearance.
@@ -125,7 +125,7 @@ namespace Shifter.ViewModels
             NameEntryText = "";
             ValueEntryText = "";
             tsipResponseDelegate = new TSIPResponseDelegate(DecodeTSIPResponse);
-            udpateProgressDelegate = new UpdateProgressDelegate(UpdateProgress);
+            updateProgressDelegate = new UpdateProgressDelegate(UpdateProgress);
             GetTapCommand = new Command(GetTap);
             SetTapCommand = new Command(SetTap);
             DownloadConfigCommand = new Command(DownloadConfig);
@@ -145,8 +145,8 @@ namespace Shifter.ViewModels
         public void PageAppearing()
         {
             APPacketParser.Instance.SetTSIPResponseDecoderDelegate(tsipResponseDelegate);
-            APPacketParser.Instance.SetUpdateProgressDelegate(udpateProgressDelegate);
-            VDBUploadPacketParser.Instance.SetUpdateProgressDelegate(udpateProgressDelegate);
+            APPacketParser.Instance.SetUpdateProgressDelegate(updateProgressDelegate);
+            VDBUploadPacketParser.Instance.SetUpdateProgressDelegate(updateProgressDelegate);
             VDBUploadPacketParser.Instance.SetProgressDelegate(progressDelegate);
             Shifter.Parser.APPacketParser.Instance.SetProgressDelegate(progressDelegate);
            
@@ -277,14 +277,14 @@ namespace Shifter.ViewModels
                 {
                     // Command id 0 marks a get reply and 1 a set reply. Replies containing ERROR
                     // still fill the value box but show no snackbar.
-                    if (!IsSnackbarShown && !splittedResult[1].Contains("ERROR") && packet.GetCmdID() == 0) 
+                    if (!IsSnackbarShown && !splittedResult[1].Contains("ERROR") && packet.GetCmdID() == APBasePacket.AP_CONFIG_REQ_CMD_ID) 
                     {
                         IsSnackbarShown = true;
                         ShowSnackBar(ResourceLoader.Instance["value_received"]);
                     }
 
 
-                    else if (!IsSnackbarShown && !splittedResult[1].Contains("ERROR") && packet.GetCmdID() == 1)
+                    else if (!IsSnackbarShown && !splittedResult[1].Contains("ERROR") && packet.GetCmdID() == APBasePacket.AP_CONFIG_STORE_CMD_ID)
                     {
                         ShowSnackBar(ResourceLoader.Instance["config_set"]);
                         IsSnackbarShown = true;
