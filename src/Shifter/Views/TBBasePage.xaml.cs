@@ -180,11 +180,11 @@ public abstract partial class TBBasePage : ContentPage
     {
         if (BindingContext is TBBasePageViewModel baseVM && baseVM.IsAllowBackPress)
         {
-            PreformBack();
+            PerformBack();
         }
         return true;
     }
-    public async void PreformBack()
+    public async void PerformBack()
     {
         // Guards PopAsync against an empty navigation stack. This is async void, so an exception
         // thrown by the pop is not observed by the caller.
