@@ -13,21 +13,21 @@ public partial class DeviceInfoPage : TBBasePage, ITSIPHandler
 {
   private DeviceModel? ConnectedDevice;
   private bool IsAutopilotEnabled;
-  public DeviceInfoPage(DeviceModel? connectedDevice, bool isAutopoiltEnabled)
+  public DeviceInfoPage(DeviceModel? connectedDevice, bool isAutopilotEnabled)
 	{
     InitializeComponent();
     ConnectedDevice = connectedDevice;
     // The XAML BindingContext is created by InitializeComponent, so this cast must follow it. If
     // it fails, only the page keeps the flag and device.
-    var view = BindingContext as DeviceInfoPageViewModel;
+    var viewModel = BindingContext as DeviceInfoPageViewModel;
 
-    if (view != null)
+    if (viewModel != null)
     {
-      view.IsAutopilotEnabled = isAutopoiltEnabled;
-      view.setConnectedDevice(ConnectedDevice);
+      viewModel.IsAutopilotEnabled = isAutopilotEnabled;
+      viewModel.setConnectedDevice(ConnectedDevice);
     }
     
-    IsAutopilotEnabled = isAutopoiltEnabled; 
+    IsAutopilotEnabled = isAutopilotEnabled; 
   }
 
   private void NavigateToRootPage()
