@@ -120,9 +120,9 @@ public partial class LandingPage : FlyoutPage
         }
     }
 
-    public void SetNavigationBar(bool isOpacity)
+    public void SetNavigationBar(bool isDisabled)
     {
-        if (isOpacity)
+        if (isDisabled)
         {
             (Detail as NavigationPage).IsEnabled = false;
         }
