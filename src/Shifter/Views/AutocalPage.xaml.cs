@@ -62,7 +62,7 @@ namespace Shifter.Views
             FWVersion = fwVersion;
             // The delegates are created once and kept in fields, so the same instances are handed
             // to the parser each time the page comes to the top.
-            tapValueDelegate = new TapValueDelegate(TapValuechanged);
+            tapValueDelegate = new TapValueDelegate(TapValueChanged);
             progressDelegate = new ProgressDelegate(ProgressValueChanged);
             calibrationFinishDelegate = new CalibrationFinishDelegate(CalibrationFinished);
         }
@@ -113,7 +113,7 @@ namespace Shifter.Views
         /// Applies only the keys present in this update, so a partial packet leaves the other
         /// readings unchanged.
         /// </summary>
-        private void TapValuechanged(IDictionary<string, string> UpdatedValues)
+        private void TapValueChanged(IDictionary<string, string> UpdatedValues)
         {
             ServiceHelper.GetService<IFileLogger>().LogAndFlush("AutocalPage.xaml.cs " + UpdatedValues.Count.ToString());
             AutocalPageViewModel model = BindingContext as AutocalPageViewModel;
