@@ -121,17 +121,17 @@ public partial class RDIPage : TBBasePage
 
     void CursorView_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
     {
-        var page = BindingContext as RDIPageViewModel;
-        if ((page != null) && (LabelOne != null) && (LabelTwo != null) && !string.IsNullOrEmpty(LabelTwo.Text))
+        var viewModel = BindingContext as RDIPageViewModel;
+        if ((viewModel != null) && (LabelOne != null) && (LabelTwo != null) && !string.IsNullOrEmpty(LabelTwo.Text))
         {
-            var cursorLine = page.GetCursorLine();
+            var cursorLine = viewModel.GetCursorLine();
 
             // Set cursor position
             var xPos = (cursorLine == 0)   ? LabelOne.X : LabelTwo.X;
             var yPos = ((cursorLine == 0)) ? LabelOne.Y : LabelTwo.Y;
             LabelTwo.VerticalTextAlignment = TextAlignment.Center;
 
-            var blockCursor = (page.GetCursorMode() == Convert.ToInt32((byte)AgRemotePacketParser.CursorMode.Blink));
+            var blockCursor = (viewModel.GetCursorMode() == Convert.ToInt32((byte)AgRemotePacketParser.CursorMode.Blink));
 
             // adjust underline cursor position to match distance below text as well as slightly less than height of text
             if (blockCursor)
@@ -146,17 +146,16 @@ public partial class RDIPage : TBBasePage
             var cursorHeight = (blockCursor) ? LabelOne.FontSize : 3;
 
             var cursorX = LabelTwo.Width / LabelTwo.Text.Length;
-            page.UpdateBlockCursorWidth(cursorX);
+            viewModel.UpdateBlockCursorWidth(cursorX);
             AbsoluteLayout.SetLayoutBounds(CursorView, new Rect(xPos, yPos, (int)cursorX, cursorHeight));
         }
 
         if (e.PropertyName.Equals(BoxView.IsVisibleProperty.PropertyName))
         {
             this.AbortAnimation("CursorAnimation");
-            var vm = page;
-            if (vm != null && vm.IsCursorVisible)
+            if (viewModel != null && viewModel.IsCursorVisible)
             {
-                if ((vm.GetCursorMode() == 0x01) || (vm.GetCursorMode() == 0x03))
+                if ((viewModel.GetCursorMode() == 0x01) || (viewModel.GetCursorMode() == 0x03))
                 {
                     CursorAnimation.Commit(this, "CursorAnimation", 16, 600, Easing.Linear, (v, c) =>
                         CursorView.Opacity = 0,
