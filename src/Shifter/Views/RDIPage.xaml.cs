@@ -131,7 +131,7 @@ public partial class RDIPage : TBBasePage
             var yPos = ((cursorLine == 0)) ? LabelOne.Y : LabelTwo.Y;
             LabelTwo.VerticalTextAlignment = TextAlignment.Center;
 
-            var blockCursor = (viewModel.GetCursorMode() == Convert.ToInt32((byte)AgRemotePacketParser.CursorMode.Blink));
+            var blockCursor = (viewModel.GetCursorMode() == (byte)AgRemotePacketParser.CursorMode.Blink);
 
             // adjust underline cursor position to match distance below text as well as slightly less than height of text
             if (blockCursor)
