@@ -93,7 +93,7 @@ public partial class RDIPage : TBBasePage
 
             if (vm != null && vm.IsCursorVisible)
             {
-                if ((vm.GetCursorMode() == 0x01) || (vm.GetCursorMode() == 0x03))
+                if ((vm.GetCursorMode() == (byte)AgRemotePacketParser.CursorMode.Blink) || (vm.GetCursorMode() == 0x03))
                 {
                     CursorAnimation.Commit(this, "CursorAnimation", 16, 600, Easing.Linear, (v, c) =>
                         CursorView.Opacity = 0,
@@ -155,7 +155,7 @@ public partial class RDIPage : TBBasePage
             this.AbortAnimation("CursorAnimation");
             if (viewModel != null && viewModel.IsCursorVisible)
             {
-                if ((viewModel.GetCursorMode() == 0x01) || (viewModel.GetCursorMode() == 0x03))
+                if ((viewModel.GetCursorMode() == (byte)AgRemotePacketParser.CursorMode.Blink) || (viewModel.GetCursorMode() == 0x03))
                 {
                     CursorAnimation.Commit(this, "CursorAnimation", 16, 600, Easing.Linear, (v, c) =>
                         CursorView.Opacity = 0,
