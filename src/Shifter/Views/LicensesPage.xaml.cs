@@ -411,11 +411,11 @@ public partial class LicensesPage : TBBasePage
         DismissProgress();
         // NewItems is null for removals and resets. An empty list then reaches UpdateView, which
         // clears the grid.
-        var obj = e.NewItems;
+        var newItems = e.NewItems;
         IList<LicenseModel> list = new List<LicenseModel>();
-        if (obj != null && obj.Count > 0)
+        if (newItems != null && newItems.Count > 0)
         {
-            foreach (LicenseModel license in obj)
+            foreach (LicenseModel license in newItems)
             {
                 ServiceHelper.GetService<IFileLogger>().LogAndFlush("License name updated in updateview : " + license.LicenseName);
                 ServiceHelper.GetService<IFileLogger>().LogAndFlush("License code updated in updateview : " + license.LicenseCode);
