@@ -526,7 +526,7 @@ public partial class LicensesPage : TBBasePage
             TextColor = Colors.DarkSlateGray,
             FontAttributes = FontAttributes.Bold,
             LineBreakMode = LineBreakMode.WordWrap,
-            FontSize = (double)18,
+            FontSize = 18,
             AutomationId = "licenseTitle"
         };
 
@@ -537,7 +537,7 @@ public partial class LicensesPage : TBBasePage
             VerticalOptions = LayoutOptions.FillAndExpand,
             TextColor = Colors.DarkSlateGray,
             LineBreakMode = LineBreakMode.WordWrap,
-            FontSize = (double)16,
+            FontSize = 16,
             AutomationId = "licenseType"
         };
 
@@ -550,7 +550,7 @@ public partial class LicensesPage : TBBasePage
             TextColor = startDateColor,
             LineBreakMode = LineBreakMode.WordWrap,
             AutomationId = "licenseStartDate",
-            FontSize = (double)16
+            FontSize = 16
         };
 
         Label licenseExpiryDate = new Label
@@ -561,7 +561,7 @@ public partial class LicensesPage : TBBasePage
             TextColor = endDateColor,
             LineBreakMode = LineBreakMode.WordWrap,
             AutomationId = "licenseEndDate",
-            FontSize = (double)16
+            FontSize = 16
         };
 
         licenseView.Children.Add(licenseName);
