@@ -581,7 +581,7 @@ namespace Shifter.Views
         private static string TranslateText(string key)
         {
             // ProvideValue gets a null service provider, so the extension must not depend on one.
-            return (string)((IMarkupExtension)new TranslateExtension { Text = key }).ProvideValue(null);
+            return (string)new TranslateExtension { Text = key }.ProvideValue(null);
         }
 
         private object LookupResource(string key)
