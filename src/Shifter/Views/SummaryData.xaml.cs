@@ -92,7 +92,6 @@ public partial class SummaryData : TBBasePage
         SummaryDataPacketParser.Instance.SetSummaryDataDelegate(summaryDataDelegate);
         SummaryDataPacketParser.Instance.InitializeSummaryData();
         summaryDataList = SummaryDataPacketParser.Instance.GetSummaryDataValues();
-        SummaryDataViewModel? viewModel = BindingContext as SummaryDataViewModel;
     }
 
     public override void PagePoppedFromStack()
