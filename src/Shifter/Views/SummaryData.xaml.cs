@@ -38,10 +38,10 @@ public partial class SummaryData : TBBasePage
         summaryDataDelegate = new SummaryDataDelegate(SummaryDataListChanged);
     }
 
-    void SummaryDataListChanged(List<SummaryDataModel> summaryDataModel)
+    void SummaryDataListChanged(List<SummaryDataModel> summaryDataModels)
     {
         SummaryDataViewModel? viewModel = BindingContext as SummaryDataViewModel;
-        viewModel?.SummaryDataListChanged(summaryDataModel);
+        viewModel?.SummaryDataListChanged(summaryDataModels);
     }
 
     private void NavigateToRootPage()
@@ -99,5 +99,5 @@ public partial class SummaryData : TBBasePage
 
     }
 
-    private delegate void SummaryDataDelegate(List<SummaryDataModel> summaryDataModel);
+    private delegate void SummaryDataDelegate(List<SummaryDataModel> summaryDataModels);
 }
