@@ -8,7 +8,7 @@ namespace Shifter.Views;
 public partial class VehicleSummaryPage : TBBasePage
 {
     private StackLayout RootLayout, HeaderLayout, DeviceInfoLayout, SummaryLayout, IMUYawLayout, SummaryAxleLayout, SummaryTowHitchLayout,
-        SummaryThreePointHitchLayout, SumamryTrackSpacingLayout;
+        SummaryThreePointHitchLayout, SummaryTrackSpacingLayout;
     private Image DeviceIcon;
     private Label ControllerType, SerialNumber, AxleLabel, SummaryTowHitchLabel, SummaryThreePointHitchLabel, SummaryTrackSpacingLabel;
     private Grid DataLayout, ButtonLayout;
@@ -217,12 +217,12 @@ public partial class VehicleSummaryPage : TBBasePage
         SummaryLayout.Children.Add(SummaryThreePointHitchLayout);
 
         SummaryTrackSpacingLabel = CreateCaption("SummaryTrackSpacingLabel", "track_spacing");
-        SumamryTrackSpacingLayout = CreateRow(
+        SummaryTrackSpacingLayout = CreateRow(
             SummaryTrackSpacingLabel,
             CreateValue("TrackSpacing", "NewVehicle.TrackSpacing", stringConverter),
             CreateUnit("m"));
-        SumamryTrackSpacingLayout.IsVisible = false;
-        SummaryLayout.Children.Add(SumamryTrackSpacingLayout);
+        SummaryTrackSpacingLayout.IsVisible = false;
+        SummaryLayout.Children.Add(SummaryTrackSpacingLayout);
 
         scrollView.Content = SummaryLayout;
         DataLayout.Children.Add(scrollView);

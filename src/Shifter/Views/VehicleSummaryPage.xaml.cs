@@ -139,31 +139,31 @@ public partial class VehicleSummaryPage : TBBasePage
                 this.SummaryThreePointHitchLabel.Text = ResourceLoader.Instance["front_axel_attachment_point"];
 
                 this.SummaryTowHitchLayout.IsVisible = false;
-                this.SumamryTrackSpacingLayout.IsVisible = false;
+                this.SummaryTrackSpacingLayout.IsVisible = false;
                 break;
             case VehicleType.FLOATER:
                 this.SummaryTowHitchLayout.IsVisible = false;
                 this.SummaryThreePointHitchLayout.IsVisible = false;
-                this.SumamryTrackSpacingLayout.IsVisible = false;
+                this.SummaryTrackSpacingLayout.IsVisible = false;
                 break;
             case VehicleType.HARVESTER:
                 this.SummaryThreePointHitchLayout.IsVisible = true;
                 this.SummaryThreePointHitchLabel.Text = ResourceLoader.Instance["front_axel_attachment_point"];
 
                 this.SummaryTowHitchLayout.IsVisible = false;
-                this.SumamryTrackSpacingLayout.IsVisible = false;
+                this.SummaryTrackSpacingLayout.IsVisible = false;
                 break;
             case VehicleType.SPRAYER:
                 this.SummaryTowHitchLayout.IsVisible = false;
                 this.SummaryThreePointHitchLayout.IsVisible = true;
-                this.SumamryTrackSpacingLayout.IsVisible = false;
+                this.SummaryTrackSpacingLayout.IsVisible = false;
                 break;
             case VehicleType.SWATHER_WINDROWER:
                 this.SummaryThreePointHitchLayout.IsVisible = true;
                 this.SummaryThreePointHitchLabel.Text = ResourceLoader.Instance["front_axel_attachment_point"];
 
                 this.SummaryTowHitchLayout.IsVisible = false;
-                this.SumamryTrackSpacingLayout.IsVisible = false;
+                this.SummaryTrackSpacingLayout.IsVisible = false;
                 break;
             case VehicleType.TRACTOR_2WD_MFWD:
                 this.SummaryTowHitchLayout.IsVisible = true;
@@ -172,7 +172,7 @@ public partial class VehicleSummaryPage : TBBasePage
                 this.SummaryThreePointHitchLayout.IsVisible = true;
                 this.SummaryThreePointHitchLabel.Text = ResourceLoader.Instance["rear_axle_hitch"];
 
-                this.SumamryTrackSpacingLayout.IsVisible = false;
+                this.SummaryTrackSpacingLayout.IsVisible = false;
                 break;
             case VehicleType.TRACTOR_4WD:
                 this.SummaryTowHitchLayout.IsVisible = true;
@@ -181,7 +181,7 @@ public partial class VehicleSummaryPage : TBBasePage
                 this.SummaryThreePointHitchLayout.IsVisible = true;
                 this.SummaryThreePointHitchLabel.Text = ResourceLoader.Instance["front_axle_hitch"];
 
-                this.SumamryTrackSpacingLayout.IsVisible = false;
+                this.SummaryTrackSpacingLayout.IsVisible = false;
                 break;
             case VehicleType.TRACTOR_TRACKED:
                 this.SummaryTowHitchLayout.IsVisible = true;
@@ -190,21 +190,21 @@ public partial class VehicleSummaryPage : TBBasePage
                 this.SummaryThreePointHitchLayout.IsVisible = true;
                 this.SummaryThreePointHitchLabel.Text = ResourceLoader.Instance["center_hitch"];
 
-                this.SumamryTrackSpacingLayout.IsVisible = false;
+                this.SummaryTrackSpacingLayout.IsVisible = false;
                 break;
             case VehicleType.TRUCK:
-                this.SumamryTrackSpacingLayout.IsVisible = false;
+                this.SummaryTrackSpacingLayout.IsVisible = false;
                 this.SummaryTowHitchLayout.IsVisible = false;
                 this.SummaryThreePointHitchLayout.IsVisible = false;
                 break;
             case VehicleType.DRAINAGE_MACHINE:
-                this.SumamryTrackSpacingLayout.IsVisible = true;
+                this.SummaryTrackSpacingLayout.IsVisible = true;
 
                 this.SummaryTowHitchLayout.IsVisible = false;
                 this.SummaryThreePointHitchLayout.IsVisible = false;
                 break;
             case VehicleType.RICE_TRANSPLANTER:
-                this.SumamryTrackSpacingLayout.IsVisible = false;
+                this.SummaryTrackSpacingLayout.IsVisible = false;
 
                 this.SummaryTowHitchLayout.IsVisible = false;
                 this.SummaryThreePointHitchLayout.IsVisible = true;
