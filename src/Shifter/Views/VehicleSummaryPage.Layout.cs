@@ -10,7 +10,7 @@ public partial class VehicleSummaryPage : TBBasePage
     private StackLayout RootLayout, HeaderLayout, DeviceInfoLayout, SummaryLayout, IMUYawLayout, SummaryAxleLayout, SummaryTowHitchLayout,
         SummaryThreePointHitchLayout, SummaryTrackSpacingLayout;
     private Image DeviceIcon;
-    private Label ControllerType, SerialNumber, AxleLabel, SummaryTowHitchLabel, SummaryThreePointHitchLabel, SummaryTrackSpacingLabel;
+    private Label VehicleNameLabel, VehicleTypeLabel, AxleLabel, SummaryTowHitchLabel, SummaryThreePointHitchLabel, SummaryTrackSpacingLabel;
     private Grid DataLayout, ButtonLayout;
     private Button Cancel, Delete, Edit;
 
@@ -80,12 +80,12 @@ public partial class VehicleSummaryPage : TBBasePage
             Margin = new Thickness(16, 0, 0, 0),
             Orientation = StackOrientation.Vertical
         };
-        ControllerType = new Label { AutomationId = "VehicleName", TextColor = Colors.White };
-        ControllerType.SetBinding(Label.TextProperty, "NewVehicle.Name");
-        DeviceInfoLayout.Children.Add(ControllerType);
-        SerialNumber = new Label { TextColor = Colors.White, AutomationId = "VehicleType" };
-        SerialNumber.SetBinding(Label.TextProperty, new Binding("NewVehicleModel.Type", converter: valueConverter));
-        DeviceInfoLayout.Children.Add(SerialNumber);
+        VehicleNameLabel = new Label { AutomationId = "VehicleName", TextColor = Colors.White };
+        VehicleNameLabel.SetBinding(Label.TextProperty, "NewVehicle.Name");
+        DeviceInfoLayout.Children.Add(VehicleNameLabel);
+        VehicleTypeLabel = new Label { TextColor = Colors.White, AutomationId = "VehicleType" };
+        VehicleTypeLabel.SetBinding(Label.TextProperty, new Binding("NewVehicleModel.Type", converter: valueConverter));
+        DeviceInfoLayout.Children.Add(VehicleTypeLabel);
         HeaderLayout.Children.Add(DeviceInfoLayout);
         RootLayout.Children.Add(HeaderLayout);
 
