@@ -101,12 +101,12 @@ public partial class VehicleSummaryPage : TBBasePage
 
         if(viewModel != null)
         {
-            AntennaReferencePoint _Axle = VehicleUtil.GetAntennaReferencePoint(viewModel.NewVehicleModel.Type,
+            AntennaReferencePoint antennaReferencePoint = VehicleUtil.GetAntennaReferencePoint(viewModel.NewVehicleModel.Type,
                 viewModel.NewVehicle.GetVehicleSubTypeId());
 
             // There is no default case. Any other reference point leaves AxleLabel's text and
             // AxleValue as they were.
-            switch(_Axle)
+            switch(antennaReferencePoint)
             {
                 case AntennaReferencePoint.FRONT_AXLE:
                     AxleLabel.Text = ResourceLoader.Instance["front_axel_to_antenna"];
