@@ -28,13 +28,13 @@ public partial class VehicleSummaryPage : TBBasePage
     /// ProgressDelegate may be null. Notices are then skipped, because every call uses the
     /// null-conditional operator.
     /// </summary>
-    public VehicleSummaryPage(Vehicle vehicle, DeviceModel connectedDevice, Delegate ProgressDelegate)
+    public VehicleSummaryPage(Vehicle vehicle, DeviceModel connectedDevice, Delegate progressDelegate)
 	{
 		InitializeComponent();
         
 		this.vehicle = vehicle;
         ConnectedDevice = connectedDevice;
-        this.ProgressDelegate = ProgressDelegate;
+        this.ProgressDelegate = progressDelegate;
     }
 
 
