@@ -241,13 +241,13 @@ public partial class VehicleCreationPage : TBBasePage
         }
         if (HasVdbValue("alx", vdbDataContent))
         {
-            float referncePointValue = GetVdbValueAsFloat("alx", vdbDataContent, 0f);
-            antennareferencepoint = referncePointValue;
+            float referencePointValue = GetVdbValueAsFloat("alx", vdbDataContent, 0f);
+            antennaReferencePointValue = referencePointValue;
             // The reference point must be resolved before the next call. Its switch decides which
             // axle field receives the value, and a null reference point stores it only in
             // AxleValue.
-            antenntaReferncePoint = GetAntennaReferencePoint(viewModel.NewVehicleModel.Type, viewModel.NewVehicle.GetVehicleSubTypeId());
-            SetAntennaReferencePointValue(referncePointValue);
+            antennaReferencePoint = GetAntennaReferencePoint(viewModel.NewVehicleModel.Type, viewModel.NewVehicle.GetVehicleSubTypeId());
+            SetAntennaReferencePointValue(referencePointValue);
         }
         if (HasVdbValue("vwi", vdbDataContent))
         {
@@ -287,9 +287,9 @@ public partial class VehicleCreationPage : TBBasePage
     /// </summary>
     private void SetAntennaReferencePointValue(float value)
     {
-        if (antenntaReferncePoint != null)
+        if (antennaReferencePoint != null)
         {
-            switch (antenntaReferncePoint)
+            switch (antennaReferencePoint)
             {
                 case AntennaReferencePoint.FRONT_AXLE:
                     AxleLabel.Text = Instance["front_axel_to_antenna"];
@@ -321,9 +321,9 @@ public partial class VehicleCreationPage : TBBasePage
     /// </summary>
     private void SetAntennaReferencePointViewmodelValue()
     {
-        if (antenntaReferncePoint != null)
+        if (antennaReferencePoint != null)
         {
-            switch (antenntaReferncePoint)
+            switch (antennaReferencePoint)
             {
                 case AntennaReferencePoint.FRONT_AXLE:
                     AxleLabel.Text = Instance["front_axel_to_antenna"];

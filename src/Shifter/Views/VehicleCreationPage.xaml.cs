@@ -20,12 +20,12 @@ public partial class VehicleCreationPage : TBBasePage {
     public string oldName = null;
     VehicleCreationViewModel viewModel = null;
     public PAGES CurrentPage;
-    private float antennareferencepoint;
+    private float antennaReferencePointValue;
     SelectVehicleDelegate selectVehicleDelegate;
     private bool isAutoPilotProfile;
     private Vehicle currentVehicle;
     private DeviceModel ConnectedDevice;
-    private AntennaReferencePoint? antenntaReferncePoint;
+    private AntennaReferencePoint? antennaReferencePoint;
     private string ok;
     private string cancel;
     private string vdbDataContent;
@@ -106,7 +106,7 @@ public partial class VehicleCreationPage : TBBasePage {
         SetVehicleMeasurementImage(viewModel.NewVehicleModel.Type);
 
         // figure out antenna
-        antenntaReferncePoint = VehicleUtil.GetAntennaReferencePoint(viewModel.NewVehicleModel.Type,
+        antennaReferencePoint = VehicleUtil.GetAntennaReferencePoint(viewModel.NewVehicleModel.Type,
             viewModel.NewVehicle.GetVehicleSubTypeId());
         SetAntennaReferencePointViewmodelValue();
 
