@@ -65,10 +65,10 @@ public partial class VehicleCreationPage : TBBasePage
                 {
                     SelectionWarning.IsVisible = false;
                     AutopilotWarning.IsVisible = false;
-                    AutopilotPlatformOptions o = (AutopilotPlatformOptions)EnumTable.GetEnum(autopilotPlatformOptions, action);
+                    AutopilotPlatformOptions platformOption = (AutopilotPlatformOptions)EnumTable.GetEnum(autopilotPlatformOptions, action);
                     // The platform must be assigned before the model id is built, because the cast
                     // in that call reads it back.
-                    viewModel.NewVehicleModel.AutopilotPlatformOptions = o;
+                    viewModel.NewVehicleModel.AutopilotPlatformOptions = platformOption;
                     viewModel.NewVehicle.ModelId = Vehicle.GetModelId((int)viewModel.NewVehicleModel.Type, (int)viewModel.NewVehicleModel.VehicleMake,
                         viewModel.NewVehicleModel.VehicleSeries.id, viewModel.NewVehicleModel.Model,
                         (int)viewModel.NewVehicleModel.VehicleOptions, (int)viewModel.NewVehicleModel.AutopilotPlatformOptions);
@@ -373,21 +373,21 @@ public partial class VehicleCreationPage : TBBasePage
         // Each popup installs a fresh completion source, so only the most recently shown popup can
         // deliver a value to its awaiting handler.
         SetFilePickerTask(new TaskCompletionSource<string>());
-        EntryPopup ep = new EntryPopup(title, value, entryPopupStyle, new string[] { ok, cancel })
+        EntryPopup entryPopup = new EntryPopup(title, value, entryPopupStyle, new string[] { ok, cancel })
         {
             MinValue = minValue,
             MaxValue = maxValue,
             SubText = subText,
             Unit = unit,
         };
-        ep.PopupClosed += PopupClosed;
-        ep.Show();
+        entryPopup.PopupClosed += PopupClosed;
+        entryPopup.Show();
         return GetPickedItemTask().Task;
     }
     /// <summary>
     /// call back from the popup
     /// </summary>
-    public void PopupClosed(object o, EntryPopupClosedArgs closedArgs)
+    public void PopupClosed(object sender, EntryPopupClosedArgs closedArgs)
     {
         // Only the OK button completes the pending task. Any other button leaves it uncompleted,
         // so a handler's code after its await runs only after OK.

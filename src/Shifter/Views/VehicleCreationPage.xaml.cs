@@ -171,14 +171,14 @@ public partial class VehicleCreationPage : TBBasePage {
             NameLayout.IsEnabled = false;
             Next.IsEnabled = false;
 
-            VehicleType temp = (VehicleType)EnumTable.GetEnum(VehicleTypes, result);
+            VehicleType vehicleType = (VehicleType)EnumTable.GetEnum(VehicleTypes, result);
             if (viewModel != null) {
-                viewModel.NewVehicle.Type = ConvertionUtil.ConvertEnumToString(temp);
-                viewModel.NewVehicleModel.Type = temp;
+                viewModel.NewVehicle.Type = ConvertionUtil.ConvertEnumToString(vehicleType);
+                viewModel.NewVehicleModel.Type = vehicleType;
                 // manufacture and model can be selected
             }
 
-            SetVehicleMeasurementImage(temp);
+            SetVehicleMeasurementImage(vehicleType);
 
             MakeLayout.IsEnabled = true;
         }
@@ -186,8 +186,8 @@ public partial class VehicleCreationPage : TBBasePage {
 
     async void OnVehicleManufacturerTapped(object sender, EventArgs e)
     {
-        var VehicleManufatures = Vehicle.GetVehicleManufacturers((int)viewModel.NewVehicleModel.Type);
-        string result = await DisplayActionSheet(ResourceLoader.Instance["vehicle_make"], cancel, null, EnumTable.ConvertString(VehicleManufatures));
+        var vehicleManufacturers = Vehicle.GetVehicleManufacturers((int)viewModel.NewVehicleModel.Type);
+        string result = await DisplayActionSheet(ResourceLoader.Instance["vehicle_make"], cancel, null, EnumTable.ConvertString(vehicleManufacturers));
         if (result != null && !result.Equals(cancel)) {
             // Same cascade as the type picker, one level down: the type is kept and everything
             // from make onward is cleared.
@@ -210,9 +210,9 @@ public partial class VehicleCreationPage : TBBasePage {
             NameLayout.IsEnabled = false;
             Next.IsEnabled = false;
 
-            Manufacturer manu = (Manufacturer)EnumTable.GetEnum(VehicleManufatures, result);
+            Manufacturer manufacturer = (Manufacturer)EnumTable.GetEnum(vehicleManufacturers, result);
             if (viewModel != null) {
-                viewModel.NewVehicleModel.VehicleMake = manu;
+                viewModel.NewVehicleModel.VehicleMake = manufacturer;
             }
 
             SeriesLayout.IsEnabled = true;
@@ -246,12 +246,12 @@ public partial class VehicleCreationPage : TBBasePage {
             // The series is rebuilt from the chosen display name: its id comes from a lookup by
             // make and name, so two series with the same name under one make cannot be told apart
             // here.
-            VehicleSeries vs = new VehicleSeries();
-            vs.id = Vehicle.GetSeriesName((int)viewModel.NewVehicleModel.VehicleMake, result);
-            vs.makeId = (int)viewModel.NewVehicleModel.VehicleMake;
-            vs.name = result;
+            VehicleSeries series = new VehicleSeries();
+            series.id = Vehicle.GetSeriesName((int)viewModel.NewVehicleModel.VehicleMake, result);
+            series.makeId = (int)viewModel.NewVehicleModel.VehicleMake;
+            series.name = result;
             if (viewModel != null) {
-                viewModel.NewVehicleModel.VehicleSeries = vs;
+                viewModel.NewVehicleModel.VehicleSeries = series;
             }
             ModelLayout.IsEnabled = true;
         }
