@@ -372,7 +372,7 @@ public partial class VehicleCreationPage : TBBasePage
     {
         // Each popup installs a fresh completion source, so only the most recently shown popup can
         // deliver a value to its awaiting handler.
-        SetFilePickerTask(new TaskCompletionSource<string>());
+        SetEntryPopupTask(new TaskCompletionSource<string>());
         EntryPopup entryPopup = new EntryPopup(title, value, entryPopupStyle, new string[] { ok, cancel })
         {
             MinValue = minValue,
@@ -382,7 +382,7 @@ public partial class VehicleCreationPage : TBBasePage
         };
         entryPopup.PopupClosed += PopupClosed;
         entryPopup.Show();
-        return GetPickedItemTask().Task;
+        return GetEntryPopupTask().Task;
     }
     /// <summary>
     /// call back from the popup
@@ -394,22 +394,22 @@ public partial class VehicleCreationPage : TBBasePage
         if (closedArgs.Button.ToUpper() == ok)
         {
             ServiceHelper.GetService<IFileLogger>().LogAndFlush(TAG + "POPUP value entered " + closedArgs.Text);
-            PickedFileTaskCompletion?.TrySetResult(closedArgs.Text);
+            EntryPopupTaskCompletion?.TrySetResult(closedArgs.Text);
         }
     }
     /// <summary>
-    /// SetFilePickerTask
+    /// SetEntryPopupTask
     /// </summary>
-    public void SetFilePickerTask(TaskCompletionSource<string> taskSource)
+    public void SetEntryPopupTask(TaskCompletionSource<string> taskSource)
     {
-        PickedFileTaskCompletion = taskSource;
+        EntryPopupTaskCompletion = taskSource;
     }
     /// <summary>
-    /// GetPickedItemTask
+    /// GetEntryPopupTask
     /// </summary>
-    public TaskCompletionSource<string> GetPickedItemTask()
+    public TaskCompletionSource<string> GetEntryPopupTask()
     {
-        return PickedFileTaskCompletion;
+        return EntryPopupTaskCompletion;
     }
     /// <summary>
     /// SetEntryPopValues

@@ -44,7 +44,7 @@ public partial class VehicleCreationPage : TBBasePage {
         cancel = ResourceLoader.Instance["Cancel"];
     }
 
-    TaskCompletionSource<string> PickedFileTaskCompletion;
+    TaskCompletionSource<string> EntryPopupTaskCompletion;
 
     /// <summary>
     /// Page for editing an existing vehicle
