@@ -40,7 +40,7 @@ namespace Shifter.Views
         private BeaconInfoDelegate beaconInfoDelegate;
         private NFCStateDelegate nfcStateDelegate;
 
-        private bool isDataLodaed = false;
+        private bool isDataLoaded = false;
 
         private enum SelectedTab { 
             DETAILS,
@@ -331,7 +331,7 @@ namespace Shifter.Views
             if ((advInterval != null && !advInterval.Equals(_BeaconInfo["advinterval"]))
                || (IsRMSValueChanged())
                || (IsMinMaxValueChanged())
-               || (IsACcOdrValueChanged())
+               || (IsAccOdrValueChanged())
                || (IsAccFSValueChanged())
                || (txPower != null && !txPower.Equals(_BeaconInfo["txpower"])))
             {
@@ -353,7 +353,7 @@ namespace Shifter.Views
             return (minmaxInterval != null && !minmaxInterval.Equals(_BeaconInfo["accminmaxinterval"]));
         }
 
-        bool IsACcOdrValueChanged()
+        bool IsAccOdrValueChanged()
         {
             return (meterOdr != null && !meterOdr.Equals(_BeaconInfo["accOdr"]));
         }
@@ -392,11 +392,11 @@ namespace Shifter.Views
                 // Pickers are filled and their handlers attached only once, on the first beacon
                 // update; later updates reuse them, so attaching handlers again would make each
                 // selection run its handler several times.
-                if (!isDataLodaed)
+                if (!isDataLoaded)
                 {
                     this.InitPickerValues();
                     
-                    isDataLodaed = true;
+                    isDataLoaded = true;
                     UpdateLayoutUI();
                 }
 
@@ -547,7 +547,7 @@ namespace Shifter.Views
             // Runs every picker handler again so SetConfigLabel and the helper operation reflect
             // pending configuration once that tab is shown. Before data has loaded, the pickers
             // have no items.
-            if(isDataLodaed)
+            if(isDataLoaded)
             {
                 AdvIntervalPickerValueChanged(this, null);
                 TransmitPickerValueChanged(this, null);
@@ -630,7 +630,7 @@ namespace Shifter.Views
 
         public void UpdateLayoutUI()
         {
-            if(!isDataLodaed)
+            if(!isDataLoaded)
             {
                 NoResultLabel.IsVisible = true;
                 DetailsDataLayout.IsVisible = false;
@@ -655,7 +655,7 @@ namespace Shifter.Views
 
         /// <summary>
         /// Order matters: the operation goes back to "Read Status" and the delegate is cleared
-        /// before the disconnect, so no late update reaches this page. isDataLodaed is reset so a
+        /// before the disconnect, so no late update reaches this page. isDataLoaded is reset so a
         /// new visit shows the no-result view until new data arrives.
         /// </summary>
         public override void PagePoppedFromStack()
@@ -666,7 +666,7 @@ namespace Shifter.Views
                 DependencyService.Get<IBeaconHelper>().SetOperation("Read Status");
             }
 
-            isDataLodaed = false;
+            isDataLoaded = false;
             DependencyService.Get<IBeaconHelper>().SetBeaconInfoDelegate(null);
             
             ShifterApp.Helpers.ServiceHelper.GetService<IConnection>().SetSelectedDevice(null);
