@@ -383,12 +383,12 @@ namespace Shifter.Views
         }
         #region Interface Delegates
 
-        public void BeaconInfoListChanged(IDictionary<string, string> _BeaconInfo)
+        public void BeaconInfoListChanged(IDictionary<string, string> beaconInfo)
         {
             var viewModel = BindingContext as BeaconPageViewModel;
             if (viewModel != null)
             {
-                viewModel.BeaconInfoListChanged(_BeaconInfo);
+                viewModel.BeaconInfoListChanged(beaconInfo);
                 // Pickers are filled and their handlers attached only once, on the first beacon
                 // update; later updates reuse them, so attaching handlers again would make each
                 // selection run its handler several times.
@@ -402,20 +402,20 @@ namespace Shifter.Views
 
                 // The field is set only after the pickers are built, so handlers fired during
                 // setup see a null _BeaconInfo and UpdateUI leaves SetConfigLabel hidden.
-                this._BeaconInfo = _BeaconInfo;
+                this._BeaconInfo = beaconInfo;
 
                 // Applies the device values to the pickers on every update, not only the first, so
                 // edits that have not been written are replaced by what the beacon reports.
-                Preloads(_BeaconInfo);
+                Preloads(beaconInfo);
             }
         }
 
-        private void Preloads(IDictionary<String, String> _BeaconInfo)
+        private void Preloads(IDictionary<String, String> beaconInfo)
        {
              // Setting IsToggled from code raises the switch's toggled event only when the value
              // changes; UpdatePowerUI is called again at the end of this method so the power label
              // is correct either way.
-             OperationSwitch.IsToggled = _BeaconInfo["powermode"].Equals("On") ? true : false;
+             OperationSwitch.IsToggled = beaconInfo["powermode"].Equals("On") ? true : false;
 
             // Fields reported as "N/A" leave their cached value and picker untouched; the
             // fallbacks below then pick a default so the picker is never left empty.
@@ -423,46 +423,46 @@ namespace Shifter.Views
 
             // Each cached value is set before the picker index, so the change handler fired by the
             // index change finds an equal value and does not send it to the helper again.
-            if (!_BeaconInfo["advinterval"].Equals(To_Be_Excluded))
+            if (!beaconInfo["advinterval"].Equals(To_Be_Excluded))
             {
-                advInterval = _BeaconInfo["advinterval"];
+                advInterval = beaconInfo["advinterval"];
                 // Convert.ToInt32 throws on text that is not a number other than "N/A"; a number
                 // missing from the options gives -1, which the fallbacks below replace.
-                AdvIntervalPicker.SelectedIndex = Array.IndexOf(ADV_INT_OPTIONS_MS, Convert.ToInt32(_BeaconInfo["advinterval"]));
+                AdvIntervalPicker.SelectedIndex = Array.IndexOf(ADV_INT_OPTIONS_MS, Convert.ToInt32(beaconInfo["advinterval"]));
             }
 
 
-            if (!_BeaconInfo["accrmsinterval"].Equals(To_Be_Excluded))
+            if (!beaconInfo["accrmsinterval"].Equals(To_Be_Excluded))
             {
-                rmsInterval = _BeaconInfo["accrmsinterval"];
-                RMSPicker.SelectedIndex = Array.IndexOf(ACC_RMS_INTERVAL_OPTIONS_S, Convert.ToInt32(_BeaconInfo["accrmsinterval"]));
+                rmsInterval = beaconInfo["accrmsinterval"];
+                RMSPicker.SelectedIndex = Array.IndexOf(ACC_RMS_INTERVAL_OPTIONS_S, Convert.ToInt32(beaconInfo["accrmsinterval"]));
             }
 
-            if (!_BeaconInfo["accminmaxinterval"].Equals(To_Be_Excluded))
+            if (!beaconInfo["accminmaxinterval"].Equals(To_Be_Excluded))
             {
-                minmaxInterval = _BeaconInfo["accminmaxinterval"];
-                MinMaxPicker.SelectedIndex = Array.IndexOf(ACC_MINMAX_INTERVAL_OPTIONS_S, Convert.ToInt32(_BeaconInfo["accminmaxinterval"]));
+                minmaxInterval = beaconInfo["accminmaxinterval"];
+                MinMaxPicker.SelectedIndex = Array.IndexOf(ACC_MINMAX_INTERVAL_OPTIONS_S, Convert.ToInt32(beaconInfo["accminmaxinterval"]));
             }
 
 
-            if (!_BeaconInfo["accOdr"].Equals(To_Be_Excluded))
+            if (!beaconInfo["accOdr"].Equals(To_Be_Excluded))
             {
-                meterOdr = _BeaconInfo["accOdr"];
-                ODRPicker.SelectedIndex = Array.IndexOf(ACC_ODR_OPTIONS_HZ, Convert.ToInt32(_BeaconInfo["accOdr"]));
+                meterOdr = beaconInfo["accOdr"];
+                ODRPicker.SelectedIndex = Array.IndexOf(ACC_ODR_OPTIONS_HZ, Convert.ToInt32(beaconInfo["accOdr"]));
             }
 
             
-            if (!_BeaconInfo["accFs"].Equals(To_Be_Excluded))
+            if (!beaconInfo["accFs"].Equals(To_Be_Excluded))
             {
-                meterFs = _BeaconInfo["accFs"];
-                FSPicker.SelectedIndex = Array.IndexOf(ACC_FS_OPTIONS_G, Convert.ToInt32(_BeaconInfo["accFs"]));
+                meterFs = beaconInfo["accFs"];
+                FSPicker.SelectedIndex = Array.IndexOf(ACC_FS_OPTIONS_G, Convert.ToInt32(beaconInfo["accFs"]));
             }
 
 
-            if (!_BeaconInfo["txpower"].Equals(To_Be_Excluded))
+            if (!beaconInfo["txpower"].Equals(To_Be_Excluded))
             {
-                txPower = _BeaconInfo["txpower"];
-                TransmitPicker.SelectedIndex = Array.IndexOf(TX_POWER_OPTIONS_DBM, Convert.ToInt32(_BeaconInfo["txpower"]));
+                txPower = beaconInfo["txpower"];
+                TransmitPicker.SelectedIndex = Array.IndexOf(TX_POWER_OPTIONS_DBM, Convert.ToInt32(beaconInfo["txpower"]));
             }
 
 
