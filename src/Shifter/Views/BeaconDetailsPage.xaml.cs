@@ -3,6 +3,7 @@ using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
 using Shifter.DependencyInterface;
 using System;
+using Shifter.Util;
 using Shifter.ViewModels;
 
 namespace Shifter.Views
@@ -472,33 +473,33 @@ namespace Shifter.Views
             // cached value stays null, the pending flag is not raised.
             if (AdvIntervalPicker.SelectedIndex == -1)
             {
-                AdvIntervalPicker.SelectedIndex = Array.IndexOf(ADV_INT_OPTIONS_MS, 1500);
+                AdvIntervalPicker.SelectedIndex = Array.IndexOf(ADV_INT_OPTIONS_MS, Constants.DEFAULT_ADV_INTERVAL_MS);
             }
 
             if (RMSPicker.SelectedIndex == -1)
             {
-                RMSPicker.SelectedIndex = Array.IndexOf(ACC_RMS_INTERVAL_OPTIONS_S, 1);
+                RMSPicker.SelectedIndex = Array.IndexOf(ACC_RMS_INTERVAL_OPTIONS_S, Constants.DEFAULT_RMS_INTERVAL_S);
             }
 
             if (MinMaxPicker.SelectedIndex == -1)
             {
-                MinMaxPicker.SelectedIndex = Array.IndexOf(ACC_MINMAX_INTERVAL_OPTIONS_S, 1);
+                MinMaxPicker.SelectedIndex = Array.IndexOf(ACC_MINMAX_INTERVAL_OPTIONS_S, Constants.DEFAULT_MINMAX_INTERVAL_S);
             }
 
 
             if (TransmitPicker.SelectedIndex == -1)
             {
-                TransmitPicker.SelectedIndex = Array.IndexOf(TX_POWER_OPTIONS_DBM, 4);
+                TransmitPicker.SelectedIndex = Array.IndexOf(TX_POWER_OPTIONS_DBM, Constants.DEFAULT_TX_POWER_DBM);
             }
 
             if (ODRPicker.SelectedIndex == -1)
             {
-                ODRPicker.SelectedIndex = Array.IndexOf(ACC_ODR_OPTIONS_HZ, 1);
+                ODRPicker.SelectedIndex = Array.IndexOf(ACC_ODR_OPTIONS_HZ, Constants.DEFAULT_ODR_INTERVAL_HZ);
             }
 
             if (FSPicker.SelectedIndex == -1)
             {
-                FSPicker.SelectedIndex = Array.IndexOf(ACC_FS_OPTIONS_G, 2);
+                FSPicker.SelectedIndex = Array.IndexOf(ACC_FS_OPTIONS_G, Constants.DEFAULT_FS_INTERVAL_G);
             }
 
             // Both labels are refreshed after the picker and switch are set, since the helper
