@@ -91,7 +91,7 @@ public partial class BeaconDetailsPage : TBBasePage
         this.SetBinding(TBBasePage.UpdateProgressProperty, new Binding("UpdateProgress"));
         this.SetBinding(TBBasePage.IsActivityIndicatorLayoutProperty, new Binding("IsActivityIndicatorLayout"));
         this.SetBinding(TBBasePage.IsActivityIndicatorProperty, new Binding("IsActivityIndicator"));
-        this.Title = (string)((IMarkupExtension)new TranslateExtension { Text = "beacon_details_page" }).ProvideValue(null);
+        this.Title = (string)new TranslateExtension { Text = "beacon_details_page" }.ProvideValue(null);
         this.AutomationId = "Beacon Details";
         this.Resources = resources;
         this.BindingContext = viewModel;
@@ -128,14 +128,14 @@ public partial class BeaconDetailsPage : TBBasePage
         TabLayout.VerticalOptions = LayoutOptions.Fill;
         TabLayout.BackgroundColor = Colors.LightGray;
         DetailsBtn.AutomationId = "Details";
-        DetailsBtn.Text = (string)((IMarkupExtension)new TranslateExtension { Text = "beacon_details" }).ProvideValue(null);
+        DetailsBtn.Text = (string)new TranslateExtension { Text = "beacon_details" }.ProvideValue(null);
         DetailsBtn.Clicked += DetailsBtn_Clicked;
         DetailsBtn.BackgroundColor = Colors.LightGray;
         AbsoluteLayout.SetLayoutBounds(DetailsBtn, new Rect(0.0, 0.0, 0.5, 60.0));
         AbsoluteLayout.SetLayoutFlags(DetailsBtn, AbsoluteLayoutFlags.WidthProportional);
         TabLayout.Children.Add(DetailsBtn);
         ConfigBtn.AutomationId = "Configuration";
-        ConfigBtn.Text = (string)((IMarkupExtension)new TranslateExtension { Text = "configuration" }).ProvideValue(null);
+        ConfigBtn.Text = (string)new TranslateExtension { Text = "configuration" }.ProvideValue(null);
         ConfigBtn.Clicked += ConfigBtn_Clicked;
         ConfigBtn.BackgroundColor = Colors.LightGray;
         AbsoluteLayout.SetLayoutBounds(ConfigBtn, new Rect(1.0, 0.0, 0.5, 60.0));
@@ -148,7 +148,7 @@ public partial class BeaconDetailsPage : TBBasePage
         TabLayout.Children.Add(Selector);
         RootLayout.Children.Add(TabLayout);
 
-        NoResultLabel.Text = (string)((IMarkupExtension)new TranslateExtension { Text = "place_beacon" }).ProvideValue(null);
+        NoResultLabel.Text = (string)new TranslateExtension { Text = "place_beacon" }.ProvideValue(null);
         NoResultLabel.HorizontalTextAlignment = TextAlignment.Center;
         NoResultLabel.HorizontalOptions = LayoutOptions.CenterAndExpand;
         NoResultLabel.VerticalOptions = LayoutOptions.CenterAndExpand;
@@ -163,7 +163,7 @@ public partial class BeaconDetailsPage : TBBasePage
         PowerDataLayout.Padding = new Thickness(16.0, 8.0, 8.0, 8.0);
         PowerDataLayout.Orientation = StackOrientation.Horizontal;
         PowerMode.AutomationId = "PowerMode";
-        PowerMode.Text = (string)((IMarkupExtension)new TranslateExtension { Text = "beacon_power" }).ProvideValue(null);
+        PowerMode.Text = (string)new TranslateExtension { Text = "beacon_power" }.ProvideValue(null);
         PowerMode.FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label));
         PowerMode.TextColor = Colors.Black;
         PowerMode.HorizontalOptions = LayoutOptions.FillAndExpand;
@@ -177,7 +177,7 @@ public partial class BeaconDetailsPage : TBBasePage
         PowerDataLayout.Children.Add(OperationSwitch);
         DetailsDataLayout.Children.Add(PowerDataLayout);
         SetpowerLabel.AutomationId = "PlaceBeacon";
-        SetpowerLabel.Text = (string)((IMarkupExtension)new TranslateExtension { Text = "place_beacon_set_power" }).ProvideValue(null);
+        SetpowerLabel.Text = (string)new TranslateExtension { Text = "place_beacon_set_power" }.ProvideValue(null);
         SetpowerLabel.HorizontalTextAlignment = TextAlignment.Center;
         SetpowerLabel.HorizontalOptions = LayoutOptions.Center;
         SetpowerLabel.VerticalOptions = LayoutOptions.End;
@@ -229,7 +229,7 @@ public partial class BeaconDetailsPage : TBBasePage
         Grid.SetRow(AdvInterval, 0);
         Grid.SetColumn(AdvInterval, 0);
         AdvInterval.AutomationId = "AdvIntervalLabel";
-        AdvInterval.Text = (string)((IMarkupExtension)new TranslateExtension { Format = "(ms)", Text = "adv_interval" }).ProvideValue(null);
+        AdvInterval.Text = (string)new TranslateExtension { Format = "(ms)", Text = "adv_interval" }.ProvideValue(null);
         AdvInterval.FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label));
         AdvInterval.TextColor = Colors.Black;
         AdvInterval.HorizontalOptions = LayoutOptions.FillAndExpand;
@@ -247,7 +247,7 @@ public partial class BeaconDetailsPage : TBBasePage
         Grid.SetRow(TransmitPower, 1);
         Grid.SetColumn(TransmitPower, 0);
         TransmitPower.AutomationId = "TransmitPower";
-        TransmitPower.Text = (string)((IMarkupExtension)new TranslateExtension { Format = "(dBm)", Text = "transmit_power" }).ProvideValue(null);
+        TransmitPower.Text = (string)new TranslateExtension { Format = "(dBm)", Text = "transmit_power" }.ProvideValue(null);
         TransmitPower.FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label));
         TransmitPower.TextColor = Colors.Black;
         TransmitPower.HorizontalOptions = LayoutOptions.FillAndExpand;
@@ -265,7 +265,7 @@ public partial class BeaconDetailsPage : TBBasePage
         Grid.SetRow(ACCRMSInterval, 2);
         Grid.SetColumn(ACCRMSInterval, 0);
         ACCRMSInterval.AutomationId = "AccRMSIntervalLabel";
-        ACCRMSInterval.Text = (string)((IMarkupExtension)new TranslateExtension { Format = "(s)", Text = "acc_rms" }).ProvideValue(null);
+        ACCRMSInterval.Text = (string)new TranslateExtension { Format = "(s)", Text = "acc_rms" }.ProvideValue(null);
         ACCRMSInterval.FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label));
         ACCRMSInterval.TextColor = Colors.Black;
         ACCRMSInterval.VerticalOptions = LayoutOptions.Center;
@@ -283,7 +283,7 @@ public partial class BeaconDetailsPage : TBBasePage
 
         Grid.SetRow(AccMinMaxInterval, 3);
         Grid.SetColumn(AccMinMaxInterval, 0);
-        AccMinMaxInterval.Text = (string)((IMarkupExtension)new TranslateExtension { Format = "(s)", Text = "acc_min_max" }).ProvideValue(null);
+        AccMinMaxInterval.Text = (string)new TranslateExtension { Format = "(s)", Text = "acc_min_max" }.ProvideValue(null);
         AccMinMaxInterval.FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label));
         AccMinMaxInterval.AutomationId = "AccMinMaxLabel";
         AccMinMaxInterval.TextColor = Colors.Black;
@@ -301,7 +301,7 @@ public partial class BeaconDetailsPage : TBBasePage
 
         Grid.SetRow(AccMeterODR, 4);
         Grid.SetColumn(AccMeterODR, 0);
-        AccMeterODR.Text = (string)((IMarkupExtension)new TranslateExtension { Format = "(Hz)", Text = "acc_meter_odr" }).ProvideValue(null);
+        AccMeterODR.Text = (string)new TranslateExtension { Format = "(Hz)", Text = "acc_meter_odr" }.ProvideValue(null);
         AccMeterODR.FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label));
         AccMeterODR.TextColor = Colors.Black;
         AccMeterODR.VerticalOptions = LayoutOptions.Center;
@@ -318,7 +318,7 @@ public partial class BeaconDetailsPage : TBBasePage
         Grid.SetRow(AccMeterFs, 5);
         Grid.SetColumn(AccMeterFs, 0);
         AccMeterFs.AutomationId = "AccMeterLabel";
-        AccMeterFs.Text = (string)((IMarkupExtension)new TranslateExtension { Format = "(G)", Text = "acc_meter_fs" }).ProvideValue(null);
+        AccMeterFs.Text = (string)new TranslateExtension { Format = "(G)", Text = "acc_meter_fs" }.ProvideValue(null);
         AccMeterFs.FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label));
         AccMeterFs.TextColor = Colors.Black;
         AccMeterFs.VerticalOptions = LayoutOptions.Center;
@@ -339,7 +339,7 @@ public partial class BeaconDetailsPage : TBBasePage
         SetConfigLabel.HorizontalTextAlignment = TextAlignment.Center;
         SetConfigLabel.HorizontalOptions = LayoutOptions.CenterAndExpand;
         SetConfigLabel.VerticalOptions = LayoutOptions.EndAndExpand;
-        SetConfigLabel.Text = (string)((IMarkupExtension)new TranslateExtension { Text = "place_beacon_configure" }).ProvideValue(null);
+        SetConfigLabel.Text = (string)new TranslateExtension { Text = "place_beacon_configure" }.ProvideValue(null);
         SetConfigLabel.FontSize = 20.0;
         SetConfigLabel.TextColor = Colors.Red;
         SetConfigLabel.IsVisible = true;
