@@ -200,7 +200,7 @@ public partial class BeaconDetailsPage : TBBasePage
         BeaconInfoListView.AutomationId = "BeconInfoList";
         BeaconInfoListView.SeparatorVisibility = SeparatorVisibility.Default;
         var itemTemplate = new DataTemplate();
-        var templateLoader = new cm();
+        var templateLoader = new BeaconInfoTemplateLoader();
         templateLoader.parentValues = new object[] { itemTemplate, BeaconInfoListView, DetailsDataLayout, RootLayout, this };
         templateLoader.root = this;
         itemTemplate.LoadTemplate = templateLoader.LoadDataTemplate;
@@ -351,7 +351,7 @@ public partial class BeaconDetailsPage : TBBasePage
     /// <summary>
     /// Loads the rows of BeaconInfoListView: the parameter name and its value side by side.
     /// </summary>
-    private class cm
+    private class BeaconInfoTemplateLoader
     {
         public object[] parentValues;
         public BeaconDetailsPage root;
