@@ -7,7 +7,7 @@ namespace Shifter.Views;
 
 public partial class VehicleSummaryPage : TBBasePage
 {
-    private StackLayout RootLayout, HeaderLayout, DeviceInfoLayout, SummaryLayout, IMUYawLayout, SummaryAxleLayout, SummaryTowHitchLayout,
+    private StackLayout RootLayout, HeaderLayout, VehicleInfoLayout, SummaryLayout, IMUYawLayout, SummaryAxleLayout, SummaryTowHitchLayout,
         SummaryThreePointHitchLayout, SummaryTrackSpacingLayout;
     private Image DeviceIcon;
     private Label VehicleNameLabel, VehicleTypeLabel, AxleLabel, SummaryTowHitchLabel, SummaryThreePointHitchLabel, SummaryTrackSpacingLabel;
@@ -75,18 +75,18 @@ public partial class VehicleSummaryPage : TBBasePage
             AutomationId = "DeviceIcon"
         };
         HeaderLayout.Children.Add(DeviceIcon);
-        DeviceInfoLayout = new StackLayout
+        VehicleInfoLayout = new StackLayout
         {
             Margin = new Thickness(16, 0, 0, 0),
             Orientation = StackOrientation.Vertical
         };
         VehicleNameLabel = new Label { AutomationId = "VehicleName", TextColor = Colors.White };
         VehicleNameLabel.SetBinding(Label.TextProperty, "NewVehicle.Name");
-        DeviceInfoLayout.Children.Add(VehicleNameLabel);
+        VehicleInfoLayout.Children.Add(VehicleNameLabel);
         VehicleTypeLabel = new Label { TextColor = Colors.White, AutomationId = "VehicleType" };
         VehicleTypeLabel.SetBinding(Label.TextProperty, new Binding("NewVehicleModel.Type", converter: valueConverter));
-        DeviceInfoLayout.Children.Add(VehicleTypeLabel);
-        HeaderLayout.Children.Add(DeviceInfoLayout);
+        VehicleInfoLayout.Children.Add(VehicleTypeLabel);
+        HeaderLayout.Children.Add(VehicleInfoLayout);
         RootLayout.Children.Add(HeaderLayout);
 
         DataLayout = new Grid
