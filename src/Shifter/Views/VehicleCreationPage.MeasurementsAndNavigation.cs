@@ -556,8 +556,7 @@ public partial class VehicleCreationPage : TBBasePage
         else if (CurrentPage == PAGES.MEASUREMENTS)
         {
             CurrentPage = PAGES.SUMMARY;
-            string finish = Instance["finish"];
-            Next.Text = finish;
+            Next.Text = Instance["finish"];
             MeasurementsLayout.IsVisible = false;
             SummaryLayout.IsVisible = true;
         }
