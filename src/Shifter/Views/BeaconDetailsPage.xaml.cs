@@ -3,6 +3,7 @@ using Microsoft.Maui.Controls;
 using Microsoft.Maui.Graphics;
 using Shifter.DependencyInterface;
 using System;
+using Shifter.Util;
 using Shifter.ViewModels;
 
 namespace Shifter.Views
@@ -40,7 +41,7 @@ namespace Shifter.Views
         private BeaconInfoDelegate beaconInfoDelegate;
         private NFCStateDelegate nfcStateDelegate;
 
-        private bool isDataLodaed = false;
+        private bool isDataLoaded = false;
 
         private enum SelectedTab { 
             DETAILS,
@@ -331,7 +332,7 @@ namespace Shifter.Views
             if ((advInterval != null && !advInterval.Equals(_BeaconInfo["advinterval"]))
                || (IsRMSValueChanged())
                || (IsMinMaxValueChanged())
-               || (IsACcOdrValueChanged())
+               || (IsAccOdrValueChanged())
                || (IsAccFSValueChanged())
                || (txPower != null && !txPower.Equals(_BeaconInfo["txpower"])))
             {
@@ -353,7 +354,7 @@ namespace Shifter.Views
             return (minmaxInterval != null && !minmaxInterval.Equals(_BeaconInfo["accminmaxinterval"]));
         }
 
-        bool IsACcOdrValueChanged()
+        bool IsAccOdrValueChanged()
         {
             return (meterOdr != null && !meterOdr.Equals(_BeaconInfo["accOdr"]));
         }
@@ -383,39 +384,39 @@ namespace Shifter.Views
         }
         #region Interface Delegates
 
-        public void BeaconInfoListChanged(IDictionary<string, string> _BeaconInfo)
+        public void BeaconInfoListChanged(IDictionary<string, string> beaconInfo)
         {
             var viewModel = BindingContext as BeaconPageViewModel;
             if (viewModel != null)
             {
-                viewModel.BeaconInfoListChanged(_BeaconInfo);
+                viewModel.BeaconInfoListChanged(beaconInfo);
                 // Pickers are filled and their handlers attached only once, on the first beacon
                 // update; later updates reuse them, so attaching handlers again would make each
                 // selection run its handler several times.
-                if (!isDataLodaed)
+                if (!isDataLoaded)
                 {
                     this.InitPickerValues();
                     
-                    isDataLodaed = true;
+                    isDataLoaded = true;
                     UpdateLayoutUI();
                 }
 
                 // The field is set only after the pickers are built, so handlers fired during
                 // setup see a null _BeaconInfo and UpdateUI leaves SetConfigLabel hidden.
-                this._BeaconInfo = _BeaconInfo;
+                this._BeaconInfo = beaconInfo;
 
                 // Applies the device values to the pickers on every update, not only the first, so
                 // edits that have not been written are replaced by what the beacon reports.
-                Preloads(_BeaconInfo);
+                Preloads(beaconInfo);
             }
         }
 
-        private void Preloads(IDictionary<String, String> _BeaconInfo)
+        private void Preloads(IDictionary<String, String> beaconInfo)
        {
              // Setting IsToggled from code raises the switch's toggled event only when the value
              // changes; UpdatePowerUI is called again at the end of this method so the power label
              // is correct either way.
-             OperationSwitch.IsToggled = _BeaconInfo["powermode"].Equals("On") ? true : false;
+             OperationSwitch.IsToggled = beaconInfo["powermode"].Equals("On") ? true : false;
 
             // Fields reported as "N/A" leave their cached value and picker untouched; the
             // fallbacks below then pick a default so the picker is never left empty.
@@ -423,46 +424,46 @@ namespace Shifter.Views
 
             // Each cached value is set before the picker index, so the change handler fired by the
             // index change finds an equal value and does not send it to the helper again.
-            if (!_BeaconInfo["advinterval"].Equals(To_Be_Excluded))
+            if (!beaconInfo["advinterval"].Equals(To_Be_Excluded))
             {
-                advInterval = _BeaconInfo["advinterval"];
+                advInterval = beaconInfo["advinterval"];
                 // Convert.ToInt32 throws on text that is not a number other than "N/A"; a number
                 // missing from the options gives -1, which the fallbacks below replace.
-                AdvIntervalPicker.SelectedIndex = Array.IndexOf(ADV_INT_OPTIONS_MS, Convert.ToInt32(_BeaconInfo["advinterval"]));
+                AdvIntervalPicker.SelectedIndex = Array.IndexOf(ADV_INT_OPTIONS_MS, Convert.ToInt32(beaconInfo["advinterval"]));
             }
 
 
-            if (!_BeaconInfo["accrmsinterval"].Equals(To_Be_Excluded))
+            if (!beaconInfo["accrmsinterval"].Equals(To_Be_Excluded))
             {
-                rmsInterval = _BeaconInfo["accrmsinterval"];
-                RMSPicker.SelectedIndex = Array.IndexOf(ACC_RMS_INTERVAL_OPTIONS_S, Convert.ToInt32(_BeaconInfo["accrmsinterval"]));
+                rmsInterval = beaconInfo["accrmsinterval"];
+                RMSPicker.SelectedIndex = Array.IndexOf(ACC_RMS_INTERVAL_OPTIONS_S, Convert.ToInt32(beaconInfo["accrmsinterval"]));
             }
 
-            if (!_BeaconInfo["accminmaxinterval"].Equals(To_Be_Excluded))
+            if (!beaconInfo["accminmaxinterval"].Equals(To_Be_Excluded))
             {
-                minmaxInterval = _BeaconInfo["accminmaxinterval"];
-                MinMaxPicker.SelectedIndex = Array.IndexOf(ACC_MINMAX_INTERVAL_OPTIONS_S, Convert.ToInt32(_BeaconInfo["accminmaxinterval"]));
+                minmaxInterval = beaconInfo["accminmaxinterval"];
+                MinMaxPicker.SelectedIndex = Array.IndexOf(ACC_MINMAX_INTERVAL_OPTIONS_S, Convert.ToInt32(beaconInfo["accminmaxinterval"]));
             }
 
 
-            if (!_BeaconInfo["accOdr"].Equals(To_Be_Excluded))
+            if (!beaconInfo["accOdr"].Equals(To_Be_Excluded))
             {
-                meterOdr = _BeaconInfo["accOdr"];
-                ODRPicker.SelectedIndex = Array.IndexOf(ACC_ODR_OPTIONS_HZ, Convert.ToInt32(_BeaconInfo["accOdr"]));
+                meterOdr = beaconInfo["accOdr"];
+                ODRPicker.SelectedIndex = Array.IndexOf(ACC_ODR_OPTIONS_HZ, Convert.ToInt32(beaconInfo["accOdr"]));
             }
 
             
-            if (!_BeaconInfo["accFs"].Equals(To_Be_Excluded))
+            if (!beaconInfo["accFs"].Equals(To_Be_Excluded))
             {
-                meterFs = _BeaconInfo["accFs"];
-                FSPicker.SelectedIndex = Array.IndexOf(ACC_FS_OPTIONS_G, Convert.ToInt32(_BeaconInfo["accFs"]));
+                meterFs = beaconInfo["accFs"];
+                FSPicker.SelectedIndex = Array.IndexOf(ACC_FS_OPTIONS_G, Convert.ToInt32(beaconInfo["accFs"]));
             }
 
 
-            if (!_BeaconInfo["txpower"].Equals(To_Be_Excluded))
+            if (!beaconInfo["txpower"].Equals(To_Be_Excluded))
             {
-                txPower = _BeaconInfo["txpower"];
-                TransmitPicker.SelectedIndex = Array.IndexOf(TX_POWER_OPTIONS_DBM, Convert.ToInt32(_BeaconInfo["txpower"]));
+                txPower = beaconInfo["txpower"];
+                TransmitPicker.SelectedIndex = Array.IndexOf(TX_POWER_OPTIONS_DBM, Convert.ToInt32(beaconInfo["txpower"]));
             }
 
 
@@ -472,33 +473,33 @@ namespace Shifter.Views
             // cached value stays null, the pending flag is not raised.
             if (AdvIntervalPicker.SelectedIndex == -1)
             {
-                AdvIntervalPicker.SelectedIndex = Array.IndexOf(ADV_INT_OPTIONS_MS, 1500);
+                AdvIntervalPicker.SelectedIndex = Array.IndexOf(ADV_INT_OPTIONS_MS, Constants.DEFAULT_ADV_INTERVAL_MS);
             }
 
             if (RMSPicker.SelectedIndex == -1)
             {
-                RMSPicker.SelectedIndex = Array.IndexOf(ACC_RMS_INTERVAL_OPTIONS_S, 1);
+                RMSPicker.SelectedIndex = Array.IndexOf(ACC_RMS_INTERVAL_OPTIONS_S, Constants.DEFAULT_RMS_INTERVAL_S);
             }
 
             if (MinMaxPicker.SelectedIndex == -1)
             {
-                MinMaxPicker.SelectedIndex = Array.IndexOf(ACC_MINMAX_INTERVAL_OPTIONS_S, 1);
+                MinMaxPicker.SelectedIndex = Array.IndexOf(ACC_MINMAX_INTERVAL_OPTIONS_S, Constants.DEFAULT_MINMAX_INTERVAL_S);
             }
 
 
             if (TransmitPicker.SelectedIndex == -1)
             {
-                TransmitPicker.SelectedIndex = Array.IndexOf(TX_POWER_OPTIONS_DBM, 4);
+                TransmitPicker.SelectedIndex = Array.IndexOf(TX_POWER_OPTIONS_DBM, Constants.DEFAULT_TX_POWER_DBM);
             }
 
             if (ODRPicker.SelectedIndex == -1)
             {
-                ODRPicker.SelectedIndex = Array.IndexOf(ACC_ODR_OPTIONS_HZ, 1);
+                ODRPicker.SelectedIndex = Array.IndexOf(ACC_ODR_OPTIONS_HZ, Constants.DEFAULT_ODR_INTERVAL_HZ);
             }
 
             if (FSPicker.SelectedIndex == -1)
             {
-                FSPicker.SelectedIndex = Array.IndexOf(ACC_FS_OPTIONS_G, 2);
+                FSPicker.SelectedIndex = Array.IndexOf(ACC_FS_OPTIONS_G, Constants.DEFAULT_FS_INTERVAL_G);
             }
 
             // Both labels are refreshed after the picker and switch are set, since the helper
@@ -547,7 +548,7 @@ namespace Shifter.Views
             // Runs every picker handler again so SetConfigLabel and the helper operation reflect
             // pending configuration once that tab is shown. Before data has loaded, the pickers
             // have no items.
-            if(isDataLodaed)
+            if(isDataLoaded)
             {
                 AdvIntervalPickerValueChanged(this, null);
                 TransmitPickerValueChanged(this, null);
@@ -630,7 +631,7 @@ namespace Shifter.Views
 
         public void UpdateLayoutUI()
         {
-            if(!isDataLodaed)
+            if(!isDataLoaded)
             {
                 NoResultLabel.IsVisible = true;
                 DetailsDataLayout.IsVisible = false;
@@ -655,7 +656,7 @@ namespace Shifter.Views
 
         /// <summary>
         /// Order matters: the operation goes back to "Read Status" and the delegate is cleared
-        /// before the disconnect, so no late update reaches this page. isDataLodaed is reset so a
+        /// before the disconnect, so no late update reaches this page. isDataLoaded is reset so a
         /// new visit shows the no-result view until new data arrives.
         /// </summary>
         public override void PagePoppedFromStack()
@@ -666,7 +667,7 @@ namespace Shifter.Views
                 DependencyService.Get<IBeaconHelper>().SetOperation("Read Status");
             }
 
-            isDataLodaed = false;
+            isDataLoaded = false;
             DependencyService.Get<IBeaconHelper>().SetBeaconInfoDelegate(null);
             
             ShifterApp.Helpers.ServiceHelper.GetService<IConnection>().SetSelectedDevice(null);

@@ -65,10 +65,10 @@ public partial class VehicleCreationPage : TBBasePage
                 {
                     SelectionWarning.IsVisible = false;
                     AutopilotWarning.IsVisible = false;
-                    AutopilotPlatformOptions o = (AutopilotPlatformOptions)EnumTable.GetEnum(autopilotPlatformOptions, action);
+                    AutopilotPlatformOptions platformOption = (AutopilotPlatformOptions)EnumTable.GetEnum(autopilotPlatformOptions, action);
                     // The platform must be assigned before the model id is built, because the cast
                     // in that call reads it back.
-                    viewModel.NewVehicleModel.AutopilotPlatformOptions = o;
+                    viewModel.NewVehicleModel.AutopilotPlatformOptions = platformOption;
                     viewModel.NewVehicle.ModelId = Vehicle.GetModelId((int)viewModel.NewVehicleModel.Type, (int)viewModel.NewVehicleModel.VehicleMake,
                         viewModel.NewVehicleModel.VehicleSeries.id, viewModel.NewVehicleModel.Model,
                         (int)viewModel.NewVehicleModel.VehicleOptions, (int)viewModel.NewVehicleModel.AutopilotPlatformOptions);
@@ -241,13 +241,13 @@ public partial class VehicleCreationPage : TBBasePage
         }
         if (HasVdbValue("alx", vdbDataContent))
         {
-            float referncePointValue = GetVdbValueAsFloat("alx", vdbDataContent, 0f);
-            antennareferencepoint = referncePointValue;
+            float referencePointValue = GetVdbValueAsFloat("alx", vdbDataContent, 0f);
+            antennaReferencePointValue = referencePointValue;
             // The reference point must be resolved before the next call. Its switch decides which
             // axle field receives the value, and a null reference point stores it only in
             // AxleValue.
-            antenntaReferncePoint = GetAntennaReferencePoint(viewModel.NewVehicleModel.Type, viewModel.NewVehicle.GetVehicleSubTypeId());
-            SetAntennaReferencePointValue(referncePointValue);
+            antennaReferencePoint = GetAntennaReferencePoint(viewModel.NewVehicleModel.Type, viewModel.NewVehicle.GetVehicleSubTypeId());
+            SetAntennaReferencePointValue(referencePointValue);
         }
         if (HasVdbValue("vwi", vdbDataContent))
         {
@@ -287,9 +287,9 @@ public partial class VehicleCreationPage : TBBasePage
     /// </summary>
     private void SetAntennaReferencePointValue(float value)
     {
-        if (antenntaReferncePoint != null)
+        if (antennaReferencePoint != null)
         {
-            switch (antenntaReferncePoint)
+            switch (antennaReferencePoint)
             {
                 case AntennaReferencePoint.FRONT_AXLE:
                     AxleLabel.Text = Instance["front_axel_to_antenna"];
@@ -321,9 +321,9 @@ public partial class VehicleCreationPage : TBBasePage
     /// </summary>
     private void SetAntennaReferencePointViewmodelValue()
     {
-        if (antenntaReferncePoint != null)
+        if (antennaReferencePoint != null)
         {
-            switch (antenntaReferncePoint)
+            switch (antennaReferencePoint)
             {
                 case AntennaReferencePoint.FRONT_AXLE:
                     AxleLabel.Text = Instance["front_axel_to_antenna"];
@@ -372,44 +372,44 @@ public partial class VehicleCreationPage : TBBasePage
     {
         // Each popup installs a fresh completion source, so only the most recently shown popup can
         // deliver a value to its awaiting handler.
-        SetFilePickerTask(new TaskCompletionSource<string>());
-        EntryPopup ep = new EntryPopup(title, value, entryPopupStyle, new string[] { ok, cancel })
+        SetEntryPopupTask(new TaskCompletionSource<string>());
+        EntryPopup entryPopup = new EntryPopup(title, value, entryPopupStyle, new string[] { ok, cancel })
         {
             MinValue = minValue,
             MaxValue = maxValue,
             SubText = subText,
             Unit = unit,
         };
-        ep.PopupClosed += PopupClosed;
-        ep.Show();
-        return GetPickedItemTask().Task;
+        entryPopup.PopupClosed += PopupClosed;
+        entryPopup.Show();
+        return GetEntryPopupTask().Task;
     }
     /// <summary>
     /// call back from the popup
     /// </summary>
-    public void PopupClosed(object o, EntryPopupClosedArgs closedArgs)
+    public void PopupClosed(object sender, EntryPopupClosedArgs closedArgs)
     {
         // Only the OK button completes the pending task. Any other button leaves it uncompleted,
         // so a handler's code after its await runs only after OK.
         if (closedArgs.Button.ToUpper() == ok)
         {
             ServiceHelper.GetService<IFileLogger>().LogAndFlush(TAG + "POPUP value entered " + closedArgs.Text);
-            PickedFileTaskCompletion?.TrySetResult(closedArgs.Text);
+            EntryPopupTaskCompletion?.TrySetResult(closedArgs.Text);
         }
     }
     /// <summary>
-    /// SetFilePickerTask
+    /// SetEntryPopupTask
     /// </summary>
-    public void SetFilePickerTask(TaskCompletionSource<string> taskSource)
+    public void SetEntryPopupTask(TaskCompletionSource<string> taskSource)
     {
-        PickedFileTaskCompletion = taskSource;
+        EntryPopupTaskCompletion = taskSource;
     }
     /// <summary>
-    /// GetPickedItemTask
+    /// GetEntryPopupTask
     /// </summary>
-    public TaskCompletionSource<string> GetPickedItemTask()
+    public TaskCompletionSource<string> GetEntryPopupTask()
     {
-        return PickedFileTaskCompletion;
+        return EntryPopupTaskCompletion;
     }
     /// <summary>
     /// SetEntryPopValues
@@ -556,8 +556,7 @@ public partial class VehicleCreationPage : TBBasePage
         else if (CurrentPage == PAGES.MEASUREMENTS)
         {
             CurrentPage = PAGES.SUMMARY;
-            string finish = Instance["finish"];
-            Next.Text = finish;
+            Next.Text = Instance["finish"];
             MeasurementsLayout.IsVisible = false;
             SummaryLayout.IsVisible = true;
         }

@@ -7,10 +7,10 @@ namespace Shifter.Views;
 
 public partial class VehicleSummaryPage : TBBasePage
 {
-    private StackLayout RootLayout, HeaderLayout, DeviceInfoLayout, SummaryLayout, IMUYawLayout, SummaryAxleLayout, SummaryTowHitchLayout,
-        SummaryThreePointHitchLayout, SumamryTrackSpacingLayout;
+    private StackLayout RootLayout, HeaderLayout, VehicleInfoLayout, SummaryLayout, IMUYawLayout, SummaryAxleLayout, SummaryTowHitchLayout,
+        SummaryThreePointHitchLayout, SummaryTrackSpacingLayout;
     private Image DeviceIcon;
-    private Label ControllerType, SerialNumber, AxleLabel, SummaryTowHitchLabel, SummaryThreePointHitchLabel, SummaryTrackSpacingLabel;
+    private Label VehicleNameLabel, VehicleTypeLabel, AxleLabel, SummaryTowHitchLabel, SummaryThreePointHitchLabel, SummaryTrackSpacingLabel;
     private Grid DataLayout, ButtonLayout;
     private Button Cancel, Delete, Edit;
 
@@ -75,18 +75,18 @@ public partial class VehicleSummaryPage : TBBasePage
             AutomationId = "DeviceIcon"
         };
         HeaderLayout.Children.Add(DeviceIcon);
-        DeviceInfoLayout = new StackLayout
+        VehicleInfoLayout = new StackLayout
         {
             Margin = new Thickness(16, 0, 0, 0),
             Orientation = StackOrientation.Vertical
         };
-        ControllerType = new Label { AutomationId = "VehicleName", TextColor = Colors.White };
-        ControllerType.SetBinding(Label.TextProperty, "NewVehicle.Name");
-        DeviceInfoLayout.Children.Add(ControllerType);
-        SerialNumber = new Label { TextColor = Colors.White, AutomationId = "VehicleType" };
-        SerialNumber.SetBinding(Label.TextProperty, new Binding("NewVehicleModel.Type", converter: valueConverter));
-        DeviceInfoLayout.Children.Add(SerialNumber);
-        HeaderLayout.Children.Add(DeviceInfoLayout);
+        VehicleNameLabel = new Label { AutomationId = "VehicleName", TextColor = Colors.White };
+        VehicleNameLabel.SetBinding(Label.TextProperty, "NewVehicle.Name");
+        VehicleInfoLayout.Children.Add(VehicleNameLabel);
+        VehicleTypeLabel = new Label { TextColor = Colors.White, AutomationId = "VehicleType" };
+        VehicleTypeLabel.SetBinding(Label.TextProperty, new Binding("NewVehicleModel.Type", converter: valueConverter));
+        VehicleInfoLayout.Children.Add(VehicleTypeLabel);
+        HeaderLayout.Children.Add(VehicleInfoLayout);
         RootLayout.Children.Add(HeaderLayout);
 
         DataLayout = new Grid
@@ -217,12 +217,12 @@ public partial class VehicleSummaryPage : TBBasePage
         SummaryLayout.Children.Add(SummaryThreePointHitchLayout);
 
         SummaryTrackSpacingLabel = CreateCaption("SummaryTrackSpacingLabel", "track_spacing");
-        SumamryTrackSpacingLayout = CreateRow(
+        SummaryTrackSpacingLayout = CreateRow(
             SummaryTrackSpacingLabel,
             CreateValue("TrackSpacing", "NewVehicle.TrackSpacing", stringConverter),
             CreateUnit("m"));
-        SumamryTrackSpacingLayout.IsVisible = false;
-        SummaryLayout.Children.Add(SumamryTrackSpacingLayout);
+        SummaryTrackSpacingLayout.IsVisible = false;
+        SummaryLayout.Children.Add(SummaryTrackSpacingLayout);
 
         scrollView.Content = SummaryLayout;
         DataLayout.Children.Add(scrollView);
