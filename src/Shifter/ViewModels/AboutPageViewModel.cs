@@ -15,11 +15,11 @@ namespace Shifter.ViewModels
             set { _AppVersion = value; OnPropertyChanged("AppVersion"); }
         }
 
-        public bool _IsNotTrimbleDevice;
-        public bool IsNotTrimbleDevice
+        public bool _CanEmailLog;
+        public bool CanEmailLog
         {
-            get { return _IsNotTrimbleDevice; }
-            set { _IsNotTrimbleDevice = value; OnPropertyChanged("IsNotTrimbleDevice"); }
+            get { return _CanEmailLog; }
+            set { _CanEmailLog = value; OnPropertyChanged("CanEmailLog"); }
         }
 
         public AboutPageViewModel()
@@ -35,7 +35,7 @@ namespace Shifter.ViewModels
             // still sets the flag. The flag is only set true here and never cleared.
             if (!DeviceInfo.Manufacturer.Equals("Trimble"))
             {
-                IsNotTrimbleDevice = true;
+                CanEmailLog = true;
             }
         }
 
