@@ -45,7 +45,7 @@ namespace ShifterApp.Platforms.Android.BluetoothWrapper.strategies
 
         private uint inputBufferIndex = 0;
 
-        private uint outputIufferIndex = 0;
+        private uint outputBufferIndex = 0;
 
         private List<byte[]> BytesList;
 
@@ -116,7 +116,7 @@ namespace ShifterApp.Platforms.Android.BluetoothWrapper.strategies
             PacketsList = new List<TSIPPacket>();
             inputBufferReadSizes = new int[READ_BLOCKS_COUNT];
             inputBufferIndex = 0;
-            outputIufferIndex = 0;
+            outputBufferIndex = 0;
             BytesList = new List<byte[]>();
             RetryCount = 0;
             IgnoreReadTimeout = false;
@@ -205,13 +205,13 @@ namespace ShifterApp.Platforms.Android.BluetoothWrapper.strategies
 
 
                     // Parse the entire responses and clear the buffer.
-                    while (outputIufferIndex < inputBufferIndex || System.Math.Abs(outputIufferIndex - inputBufferIndex) > (READ_BLOCKS_COUNT / 2))
+                    while (outputBufferIndex < inputBufferIndex || System.Math.Abs(outputBufferIndex - inputBufferIndex) > (READ_BLOCKS_COUNT / 2))
                     {
                         // The checked response is cleared before each slot, so the break below only
                         // fires for a response decoded since the check.
                         System.Threading.Interlocked.CompareExchange(ref responseReceived, null, checkedResponse);
-                        ProcessBufferData(inputBuffer[outputIufferIndex], inputBufferReadSizes[outputIufferIndex]);
-                        outputIufferIndex = (outputIufferIndex + 1) % READ_BLOCKS_COUNT;
+                        ProcessBufferData(inputBuffer[outputBufferIndex], inputBufferReadSizes[outputBufferIndex]);
+                        outputBufferIndex = (outputBufferIndex + 1) % READ_BLOCKS_COUNT;
                         if (responseReceived != null)
                             break;
                     }
