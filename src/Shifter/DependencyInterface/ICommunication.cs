@@ -16,8 +16,8 @@ namespace Shifter.DependencyInterface
         /// <summary>
         /// Handlers are registered per response packet id. RemoveTsipHandler takes the same id.
         /// </summary>
-        void AddTsipHandler(int reponsePacketId, ITSIPHandler handler);
-        void RemoveTsipHandler(int reponsePacketId);
+        void AddTsipHandler(int responsePacketId, ITSIPHandler handler);
+        void RemoveTsipHandler(int responsePacketId);
         void ReleaseInterface();
     }
 }

@@ -17,8 +17,8 @@ namespace Shifter.DependencyInterface
         /// Handlers are keyed by response packet id. Remove a handler with the id it was added
         /// under.
         /// </summary>
-        void AddTsipHandler(int reponsePacketId, ITSIPHandler handler);
-        void RemoveTsipHandler(int reponsePacketId);
+        void AddTsipHandler(int responsePacketId, ITSIPHandler handler);
+        void RemoveTsipHandler(int responsePacketId);
         /// <summary>
         /// ReleaseInterface ends use of this interface. DeviceDisConnected reports a lost link.
         /// </summary>

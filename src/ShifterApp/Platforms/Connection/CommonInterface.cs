@@ -50,9 +50,9 @@ namespace ShifterApp.Platforms.Connection
         /// Each method below forwards to the selected interface and triggers the selection on first
         /// use.
         /// </summary>
-        public void AddTsipHandler(int reponsePacketId, ITSIPHandler handler)
+        public void AddTsipHandler(int responsePacketId, ITSIPHandler handler)
         {
-            GetConnectionType().AddTsipHandler(reponsePacketId, handler);
+            GetConnectionType().AddTsipHandler(responsePacketId, handler);
         }
 
         public void DeviceConnected()
@@ -75,9 +75,9 @@ namespace ShifterApp.Platforms.Connection
             GetConnectionType().ReleaseInterface();
         }
 
-        public void RemoveTsipHandler(int reponsePacketId)
+        public void RemoveTsipHandler(int responsePacketId)
         {
-            GetConnectionType().RemoveTsipHandler(reponsePacketId);
+            GetConnectionType().RemoveTsipHandler(responsePacketId);
         }
 
         public void SendTSIPPacket(TSIPPacket packet)

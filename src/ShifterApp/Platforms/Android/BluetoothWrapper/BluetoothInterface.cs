@@ -96,14 +96,14 @@ namespace ShifterApp.Platforms.Android.BluetoothWrapper
         /**
          * Adds a TSIPHandler to listen for messages from the AP
          */
-        public void AddTsipHandler(int reponsePacketId, TSIPCodec.ITSIPHandler handler)
+        public void AddTsipHandler(int responsePacketId, TSIPCodec.ITSIPHandler handler)
         {
-            BTConnectionMgr?.GetTSIPCodec().AddHandler(reponsePacketId, handler);
+            BTConnectionMgr?.GetTSIPCodec().AddHandler(responsePacketId, handler);
         }
 
-        public void RemoveTsipHandler(int reponsePacketId)
+        public void RemoveTsipHandler(int responsePacketId)
         {
-            BTConnectionMgr?.GetTSIPCodec().RemoveHandler(reponsePacketId);
+            BTConnectionMgr?.GetTSIPCodec().RemoveHandler(responsePacketId);
         }
         public void SendDataToConnectedDevice(Byte[] data)
         {

@@ -60,14 +60,14 @@ namespace ShifterApp.Platforms.Android.UART
         /// <summary>
         /// Handlers are keyed by response packet id on the manager's codec.
         /// </summary>
-        public void AddTsipHandler(int reponsePacketId, TSIPCodec.ITSIPHandler handler)
+        public void AddTsipHandler(int responsePacketId, TSIPCodec.ITSIPHandler handler)
         {
-            UARTConnectionMgr.GetTSIPCodec().AddHandler(reponsePacketId, handler);
+            UARTConnectionMgr.GetTSIPCodec().AddHandler(responsePacketId, handler);
         }
 
-        public void RemoveTsipHandler(int reponsePacketId)
+        public void RemoveTsipHandler(int responsePacketId)
         {
-            UARTConnectionMgr.GetTSIPCodec().RemoveHandler(reponsePacketId);
+            UARTConnectionMgr.GetTSIPCodec().RemoveHandler(responsePacketId);
         }
 
         public void ConnectDevice(DeviceModel uartDevice)
