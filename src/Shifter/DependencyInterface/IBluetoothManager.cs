@@ -27,6 +27,6 @@ namespace Shifter.DependencyInterface
         /// <summary>
         /// Takes an untyped Delegate, so a mismatched callback signature is caught only at runtime.
         /// </summary>
-        void SetUpdateFirmwareStateDelegate(Delegate updateFrimwareStateDelegate);
+        void SetUpdateFirmwareStateDelegate(Delegate updateFirmwareStateDelegate);
     }
 }

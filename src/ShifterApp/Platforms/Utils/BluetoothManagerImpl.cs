@@ -174,10 +174,10 @@ namespace ShifterApp.Platforms.Utils
             btInterface.SetBluetoothSearchDelegate(bluetoothSearchDelegate);
         }
 
-        public void SetUpdateFirmwareStateDelegate(System.Delegate updateFrimwareStateDelegate)
+        public void SetUpdateFirmwareStateDelegate(System.Delegate updateFirmwareStateDelegate)
         {
             BluetoothInterface btInterface = BluetoothInterface.GetInstance();
-            btInterface.SetUpdateFirmwareStateDelegate(updateFrimwareStateDelegate);
+            btInterface.SetUpdateFirmwareStateDelegate(updateFirmwareStateDelegate);
         }
 
        

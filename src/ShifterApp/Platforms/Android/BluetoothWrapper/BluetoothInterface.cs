@@ -467,9 +467,9 @@ namespace ShifterApp.Platforms.Android.BluetoothWrapper
         /// what is passed: (bool) for connection and Bluetooth state, (SearchState) for search, and
         /// (bool, String) for firmware. A mismatch throws when the delegate is invoked.
         /// </summary>
-        public void SetUpdateFirmwareStateDelegate(Delegate updateFrimwareStateDelegate)
+        public void SetUpdateFirmwareStateDelegate(Delegate updateFirmwareStateDelegate)
         {
-            this.UpdateFirmwareStateDelegate = updateFrimwareStateDelegate;
+            this.UpdateFirmwareStateDelegate = updateFirmwareStateDelegate;
         }
         public void SetConnectionStateDelegate(Delegate connectionStateDelegate)
         {
