@@ -226,23 +226,23 @@ namespace ShifterApp.Platforms.Android.BluetoothWrapper
         /// </summary>
         private void RemoveDuplicateDevices()
         {
-            Boolean check = false;
-            DeviceModel checkPair = null;
-            foreach (var item1 in PairedDevicesList)
+            Boolean isDuplicate = false;
+            DeviceModel duplicate = null;
+            foreach (var pairedDevice in PairedDevicesList)
             {
-                foreach (var item2 in DevicesFoundList)
+                foreach (var foundDevice in DevicesFoundList)
                 {
-                    if (item1.GetMacAddress().Equals(item2.GetMacAddress()))
+                    if (pairedDevice.GetMacAddress().Equals(foundDevice.GetMacAddress()))
                     {
-                        check = true;
-                        checkPair = item2;
+                        isDuplicate = true;
+                        duplicate = foundDevice;
                         break;
                     }
                 }
-                if (check && DevicesFoundList.Contains(checkPair))
+                if (isDuplicate && DevicesFoundList.Contains(duplicate))
                 {
-                    DevicesFoundList.Remove(checkPair);
-                    check = false;
+                    DevicesFoundList.Remove(duplicate);
+                    isDuplicate = false;
                 }
             }
         }
@@ -323,19 +323,19 @@ namespace ShifterApp.Platforms.Android.BluetoothWrapper
         {
             // Fires on every found event, including devices that are already listed.
             BluetoothSearchDelegate?.DynamicInvoke(SearchState.SEARCH_STATE_DEVICE_FOUND);
-            Boolean check = false;
+            Boolean isListed = false;
 
             foreach (var item in DevicesFoundList) 
             {
                 if (item != null && !string.IsNullOrEmpty(item.MacAddress) && item.MacAddress.Equals(deviceFound.MacAddress))
                 {
-                    check = true;
+                    isListed = true;
                     break;
                 }
             }
             // Added only when the MAC is new, the name is not null and the device is not bonded.
             // Bonded devices stay in the paired group.
-            if (!check && deviceFound.GetDeviceName() != null && !IsPaired(deviceFound))
+            if (!isListed && deviceFound.GetDeviceName() != null && !IsPaired(deviceFound))
                 DevicesFoundList?.Add(deviceFound);
         }
 
@@ -375,9 +375,9 @@ namespace ShifterApp.Platforms.Android.BluetoothWrapper
             DeviceDisConnected();
         }
 
-        public void SetFirmwareUpdateStatus(bool isAllow, String selectedDevice)
+        public void SetFirmwareUpdateStatus(bool isAllowed, String selectedDevice)
         {
-            UpdateFirmwareStateDelegate?.DynamicInvoke(isAllow, selectedDevice);
+            UpdateFirmwareStateDelegate?.DynamicInvoke(isAllowed, selectedDevice);
         }
 
         public void BluetoothDiscoveryStarted(Context context)
