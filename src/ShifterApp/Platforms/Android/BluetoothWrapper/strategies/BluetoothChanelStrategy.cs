@@ -66,8 +66,8 @@ namespace ShifterApp.Platforms.Android.BluetoothWrapper.strategies
 
         public bool CreateSockets()
         {
-            var bluetoothDevice = BluetoothAdapter.DefaultAdapter;
-            BluetoothDevice remoteDevice = bluetoothDevice.GetRemoteDevice(bluetoothStateContext.DeviceModel?.GetMacAddress());
+            var bluetoothAdapter = BluetoothAdapter.DefaultAdapter;
+            BluetoothDevice remoteDevice = bluetoothAdapter.GetRemoteDevice(bluetoothStateContext.DeviceModel?.GetMacAddress());
 
             if (remoteDevice == null)
                 return false;
@@ -334,7 +334,7 @@ namespace ShifterApp.Platforms.Android.BluetoothWrapper.strategies
         {
             if (PacketsList.Count != 0)
             {
-                if (SentTSIPPacket())
+                if (SendTSIPPacket())
                 {
                     /*
                      * When we wait for a response, and timeout is not required, we don't set 
@@ -350,7 +350,7 @@ namespace ShifterApp.Platforms.Android.BluetoothWrapper.strategies
             }
         }
 
-        private bool SentTSIPPacket()
+        private bool SendTSIPPacket()
         {
             // The head of the queue is always the packet sent; it stays there until removed, so
             // retries resend the same packet.
