@@ -215,15 +215,15 @@ namespace ShifterApp.Platforms.Android.BluetoothWrapper
                     // them.
                     if (!string.IsNullOrEmpty(device.Name) && !string.IsNullOrEmpty(device.Address))
                     {
-                        var extra = "";
-                        // For a name such as "Meter:42", extra becomes "42"; only the text after
+                        var serialNumber = "";
+                        // For a name such as "Meter:42", serialNumber becomes "42"; only the text after
                         // the first colon is kept.
                         if (device.Name.Contains(":"))
                         {
                             var arr = device.Name.Substring(device.Name.IndexOf(":") + 1);
-                            extra = arr;
+                            serialNumber = arr;
                         }
-                        var deviceModel = new DeviceModel(device.Name ?? "", device.Address ?? "", BluetoothInterface.GetInstance(), extra, DeviceType.BLUETOOTH_DEVICE, false, false);
+                        var deviceModel = new DeviceModel(device.Name ?? "", device.Address ?? "", BluetoothInterface.GetInstance(), serialNumber, DeviceType.BLUETOOTH_DEVICE, false, false);
                         btInterface.BluetoothDeviceFound(deviceModel);
                     }
 
@@ -258,11 +258,11 @@ namespace ShifterApp.Platforms.Android.BluetoothWrapper
                 case global::Android.Bluetooth.BluetoothDevice.ActionAclConnected:
                 {
                     var connectedDevice = (global::Android.Bluetooth.BluetoothDevice)intent.GetParcelableExtra(global::Android.Bluetooth.BluetoothDevice.ExtraDevice);
-                    var deviceModel = BluetoothInterface.GetInstance().GetConnectedDevice()?.DeviceName;
+                    var connectedDeviceName = BluetoothInterface.GetInstance().GetConnectedDevice()?.DeviceName;
                     var isValidDevice = true;
                     // The device counts as valid unless a connected device is known and its name
                     // differs; with no connected device, any device is accepted.
-                    if (deviceModel != null && connectedDevice != null && !deviceModel.Equals(connectedDevice.Name))
+                    if (connectedDeviceName != null && connectedDevice != null && !connectedDeviceName.Equals(connectedDevice.Name))
                     {
                         isValidDevice = false;
                     }
