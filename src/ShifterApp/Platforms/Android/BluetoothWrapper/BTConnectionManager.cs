@@ -48,7 +48,7 @@ namespace ShifterApp.Platforms.Android.BluetoothWrapper
         {
             coyoBluetoothStateContext = new BluetoothStateContext();
             coyoBluetoothStateContext.AddStrategy(new FlatbuffersChannelStrategy(coyoBluetoothStateContext));
-            coyoBluetoothStateContext.bluetoothEventConnection += OnACoyoBluetoothEventConnection;
+            coyoBluetoothStateContext.bluetoothEventConnection += OnCoyoBluetoothEventConnection;
         }
 
         private void OnAppBluetoothEventConnection(object sender, BluetoothEvent btEvent, DeviceModel deviceModel)
@@ -71,7 +71,7 @@ namespace ShifterApp.Platforms.Android.BluetoothWrapper
         /// Failure or loss on this channel stops only this context; the main link and the manager's
         /// state stay as they are.
         /// </summary>
-        private void OnACoyoBluetoothEventConnection(object sender, BluetoothEvent btEvent, DeviceModel deviceModel)
+        private void OnCoyoBluetoothEventConnection(object sender, BluetoothEvent btEvent, DeviceModel deviceModel)
         {
             switch (btEvent)
             {
