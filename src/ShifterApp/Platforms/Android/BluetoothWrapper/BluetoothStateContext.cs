@@ -220,8 +220,7 @@ namespace ShifterApp.Platforms.Android.BluetoothWrapper
                         // the first colon is kept.
                         if (device.Name.Contains(":"))
                         {
-                            var arr = device.Name.Substring(device.Name.IndexOf(":") + 1);
-                            serialNumber = arr;
+                            serialNumber = device.Name.Substring(device.Name.IndexOf(":") + 1);
                         }
                         var deviceModel = new DeviceModel(device.Name ?? "", device.Address ?? "", BluetoothInterface.GetInstance(), serialNumber, DeviceType.BLUETOOTH_DEVICE, false, false);
                         btInterface.BluetoothDeviceFound(deviceModel);

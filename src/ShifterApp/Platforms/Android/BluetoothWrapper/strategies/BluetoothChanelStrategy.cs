@@ -278,8 +278,7 @@ namespace ShifterApp.Platforms.Android.BluetoothWrapper.strategies
                 Microsoft.Maui.Controls.Device.BeginInvokeOnMainThread(() =>
                 {
 
-                    TSIPPacket tsip = ConnectionMgr.GetTSIPCodec().Decode(buffer, 0, len);
-                    responseReceived = tsip;
+                    responseReceived = ConnectionMgr.GetTSIPCodec().Decode(buffer, 0, len);
 
                 });
             }
