@@ -96,7 +96,7 @@ namespace ShifterApp.Platforms.Android.BluetoothWrapper
             CurrentConnectionState = state;
             // Message 1 tells the handler that the state changed; the handler reads the new value
             // back through GetState.
-            var message = ConnectionHandler.ObtainMessage(1);
+            var message = ConnectionHandler.ObtainMessage(MESSAGE_STATE_CHANGE);
             ConnectionHandler.SendMessage(message);
         }
 
@@ -136,7 +136,7 @@ namespace ShifterApp.Platforms.Android.BluetoothWrapper
         public override void Connected(object sockets, DeviceModel device)
         {
             FileLoggerImp.Instance.LogAndFlush("connected");
-            var msg = ConnectionHandler.ObtainMessage(4);
+            var msg = ConnectionHandler.ObtainMessage(MESSAGE_DEVICE_CONNECTED);
             var bundle = new Bundle();
             // Message 4 carries the device name in the bundle under DEVICE_NAME.
             bundle.PutString(DEVICE_NAME, device.GetDeviceName());
@@ -187,7 +187,7 @@ namespace ShifterApp.Platforms.Android.BluetoothWrapper
             // The manager is stopped before the toast message is posted, so the state is already
             // NONE when the handler receives message 6.
             StopConnectionManager();
-            var msg = ConnectionHandler.ObtainMessage(6);
+            var msg = ConnectionHandler.ObtainMessage(MESSAGE_UNABLE_TO_CONNECT);
             var bundle = new Bundle();
             bundle.PutString(TOAST, ResourceLoader.Instance["unable_to_connect_device"]);
             msg.Data = bundle;
@@ -203,7 +203,7 @@ namespace ShifterApp.Platforms.Android.BluetoothWrapper
         public override void ConnectionLost()
         {
             StopConnectionManager();
-            var msg = ConnectionHandler.ObtainMessage(5);
+            var msg = ConnectionHandler.ObtainMessage(MESSAGE_DEVICE_DISCONNECTED);
             var bundle = new Bundle();
             bundle.PutString(TOAST, ResourceLoader.Instance["device_connection_lost"]);
             msg.Data = bundle;
