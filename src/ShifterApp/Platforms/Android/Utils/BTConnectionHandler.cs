@@ -54,7 +54,7 @@ namespace ShifterApp.Platforms.Android.Utils
                     // seconds have passed since it was sent; e.g. sent at 10000 ms, checked at
                     // 17500 ms gives 7500 > 7000.
                     long diff = Java.Lang.JavaSystem.CurrentTimeMillis() - MsgSentTime;
-                    if ((MsgSentTime > 0) && diff > 7 * 1000)
+                    if ((MsgSentTime > 0) && diff > BTConnectionManager.TIMEOUT_VALUE)
                     {
                         BluetoothInterface.GetInstance().ReadTimeOut();
                         // Clearing the sent time reports each unanswered request at most once.
