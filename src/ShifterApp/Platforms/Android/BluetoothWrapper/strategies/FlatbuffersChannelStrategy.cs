@@ -135,10 +135,10 @@ namespace ShifterApp.Platforms.Android.BluetoothWrapper.strategies
                 }
 
                 if (isStart)
-                    foundFlatbuffers.Insert(0, (k + BEGIN.Length + 4, 1));
+                    foundFlatbuffers.Insert(0, (k + BEGIN.Length + 4, start_found));
 
                 if (isEnd)
-                    foundFlatbuffers.Insert(0, (k - 1, 2));
+                    foundFlatbuffers.Insert(0, (k - 1, end_found));
             }
         }
 
