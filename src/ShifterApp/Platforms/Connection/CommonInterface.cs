@@ -19,7 +19,7 @@ namespace ShifterApp.Platforms.Connection
          *  
          * Depending on device type, suitable TSIP operation type is selected and handled to the requesting class.
          */
-        private ICommunicationInterface GetConnectionType()
+        private ICommunicationInterface GetSelectedInterface()
         {
             // The choice is made once and cached, so a later change of selected device type has no
             // effect on this instance.
@@ -52,41 +52,41 @@ namespace ShifterApp.Platforms.Connection
         /// </summary>
         public void AddTsipHandler(int responsePacketId, ITSIPHandler handler)
         {
-            GetConnectionType().AddTsipHandler(responsePacketId, handler);
+            GetSelectedInterface().AddTsipHandler(responsePacketId, handler);
         }
 
         public void DeviceConnected()
         {
-            GetConnectionType().DeviceConnected();
+            GetSelectedInterface().DeviceConnected();
         }
 
         public void DeviceDisConnected()
         {
-            GetConnectionType().DeviceDisConnected();
+            GetSelectedInterface().DeviceDisConnected();
         }
 
         public ConnectionState GetConnectionState()
         {
-            return GetConnectionType().GetConnectionState();
+            return GetSelectedInterface().GetConnectionState();
         }
 
         public void ReleaseInterface()
         {
-            GetConnectionType().ReleaseInterface();
+            GetSelectedInterface().ReleaseInterface();
         }
 
         public void RemoveTsipHandler(int responsePacketId)
         {
-            GetConnectionType().RemoveTsipHandler(responsePacketId);
+            GetSelectedInterface().RemoveTsipHandler(responsePacketId);
         }
 
         public void SendTSIPPacket(TSIPPacket packet)
         {
-            GetConnectionType().SendTSIPPacket(packet);
+            GetSelectedInterface().SendTSIPPacket(packet);
         }
         public void SetConnectionFeature(ConnectionFeature feature)
         {
-            GetConnectionType().SetConnectionFeature(feature);
+            GetSelectedInterface().SetConnectionFeature(feature);
         }
     }
 }
