@@ -21,25 +21,25 @@ internal class UARTConnectionHandler : Handler
         base.HandleMessage(msg);
         switch (msg.What)
         {
-            case 4:
+            case UARTConnectionManager.MESSAGE_DEVICE_CONNECTED:
                 FileLoggerImp.Instance.LogAndFlush("Message MESSAGE_DEVICE_CONNECTED");
                 UARTInterface.GetInstance().DeviceConnected();
                 MsgReceivedTime = 0L;
                 MsgSentTime = 0L;
                 break;
-            case 2:
+            case UARTConnectionManager.MESSAGE_READ:
                 FileLoggerImp.Instance.LogAndFlush("Message MESSAGE_READ");
                 MsgReceivedTime = Java.Lang.JavaSystem.CurrentTimeMillis();
                 MsgSentTime = 0L;
                 break;
-            case 3:
+            case UARTConnectionManager.MESSAGE_WRITE:
                 FileLoggerImp.Instance.LogAndFlush("Message MESSAGE_WRITE");
                 MsgSentTime = Java.Lang.JavaSystem.CurrentTimeMillis();
                 break;
             // Reports a read timeout when a write has gone unanswered for more than 7000 ms. A
             // zero MsgSentTime means nothing is pending, and the reset stops the same timeout from
             // being reported twice.
-            case 7:
+            case UARTConnectionManager.MESSAGE_READ_TIMEOUT:
                 {
                     long num = Java.Lang.JavaSystem.CurrentTimeMillis() - MsgSentTime;
                     if (MsgSentTime > 0 && num > 7000)
@@ -50,14 +50,14 @@ internal class UARTConnectionHandler : Handler
 
                     break;
                 }
-            case 6:
+            case UARTConnectionManager.MESSAGE_UNABLE_TO_CONNECT:
                 MsgReceivedTime = 0L;
                 MsgSentTime = 0L;
                 // Falls back to the translated unable_to_connect text when the message has no
                 // toast string.
                 AlertUtil.Instance.ShowToast(msg.Data.GetString("toast", ResourceLoader.Instance["unable_to_connect"])); //"Unable to connect device"
                 break;
-            case 5:
+            case UARTConnectionManager.MESSAGE_DEVICE_DISCONNECTED:
                 MsgReceivedTime = 0L;
                 MsgSentTime = 0L;
                 UARTInterface.GetInstance().DeviceDisConnected();

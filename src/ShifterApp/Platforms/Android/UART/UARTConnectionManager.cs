@@ -70,7 +70,7 @@ namespace ShifterApp.Platforms.Android.UART
         {
             FileLoggerImp.Instance.LogAndFlush("setState() " + CurrentConnectionState.ToString() + " -> " + state.ToString());
             CurrentConnectionState = state;
-            ConnectionHandler.SendEmptyMessage(1);
+            ConnectionHandler.SendEmptyMessage(MESSAGE_STATE_CHANGE);
         }
 
         public override ConnectionFeature GetConnectionFeature()
@@ -100,7 +100,7 @@ namespace ShifterApp.Platforms.Android.UART
             FileLoggerImp.Instance.LogAndFlush("connected .... UART");
             // Message 4 is posted before the state change, so the handler sees it before the
             // CONNECTED notice.
-            ConnectionHandler.SendEmptyMessage(4);
+            ConnectionHandler.SendEmptyMessage(MESSAGE_DEVICE_CONNECTED);
             SetState(ConnectionState.CONNECTION_STATE_CONNECTED);
         }
 
@@ -134,10 +134,10 @@ namespace ShifterApp.Platforms.Android.UART
 
             // Message 3 reports an outgoing write to the UI handler; OnNewData sends 2 for
             // incoming data.
-            ConnectionHandler.SendEmptyMessage(3);
+            ConnectionHandler.SendEmptyMessage(MESSAGE_WRITE);
             // Each write arms a delayed message 7 that fires 7300 ms later (7000 plus the 300 ms
             // offset); the handler decides whether that counts as a read timeout.
-            ConnectionHandler.SendEmptyMessageDelayed(7, 7000 + TIMEOUT_OFFSET);
+            ConnectionHandler.SendEmptyMessageDelayed(MESSAGE_READ_TIMEOUT, 7000 + TIMEOUT_OFFSET);
         }
 
         public override void Write(byte[] data)
@@ -150,8 +150,8 @@ namespace ShifterApp.Platforms.Android.UART
 
             _ModuleAPort.Send(data);
 
-            ConnectionHandler.SendEmptyMessage(3);
-            ConnectionHandler.SendEmptyMessageDelayed(7, 7000 + TIMEOUT_OFFSET);
+            ConnectionHandler.SendEmptyMessage(MESSAGE_WRITE);
+            ConnectionHandler.SendEmptyMessageDelayed(MESSAGE_READ_TIMEOUT, 7000 + TIMEOUT_OFFSET);
         }
 
         public DeviceGroup GetUARTDevices()
@@ -206,7 +206,7 @@ namespace ShifterApp.Platforms.Android.UART
         {
             // Message 2 is posted from the port's receive thread, and decoding is moved to the
             // main thread so codec handlers run on the UI thread.
-            ConnectionHandler.SendEmptyMessage(2);
+            ConnectionHandler.SendEmptyMessage(MESSAGE_READ);
 
             Device.BeginInvokeOnMainThread(() =>
             {
@@ -284,7 +284,7 @@ namespace ShifterApp.Platforms.Android.UART
             StopConnectionManager();
             // Message 6 carries the toast text under the TOAST key for the UI handler;
             // ConnectionLost uses message 5.
-            Message msg = ConnectionHandler.ObtainMessage(6);
+            Message msg = ConnectionHandler.ObtainMessage(MESSAGE_UNABLE_TO_CONNECT);
             Bundle bundle = new Bundle();
             bundle.PutString(TOAST, CommonUtil.Instance.GetString("unable_to_connect_device"));
             msg.Data = bundle;
@@ -295,7 +295,7 @@ namespace ShifterApp.Platforms.Android.UART
         {
             // Stops the manager first so the state is NONE before the UI is notified of the loss.
             StopConnectionManager();
-            Message msg = ConnectionHandler.ObtainMessage(5);
+            Message msg = ConnectionHandler.ObtainMessage(MESSAGE_DEVICE_DISCONNECTED);
             Bundle bundle = new Bundle();
             bundle.PutString(TOAST, CommonUtil.Instance.GetString("device_connection_lost"));
             msg.Data = bundle;
