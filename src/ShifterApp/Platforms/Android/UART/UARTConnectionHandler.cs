@@ -42,7 +42,7 @@ internal class UARTConnectionHandler : Handler
             case UARTConnectionManager.MESSAGE_READ_TIMEOUT:
                 {
                     long num = Java.Lang.JavaSystem.CurrentTimeMillis() - MsgSentTime;
-                    if (MsgSentTime > 0 && num > 7000)
+                    if (MsgSentTime > 0 && num > UARTConnectionManager.TIMEOUT_VALUE)
                     {
                         UARTInterface.GetInstance().ReadTimeout();
                         MsgSentTime = 0L;

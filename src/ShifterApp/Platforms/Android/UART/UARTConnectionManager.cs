@@ -137,7 +137,7 @@ namespace ShifterApp.Platforms.Android.UART
             ConnectionHandler.SendEmptyMessage(MESSAGE_WRITE);
             // Each write arms a delayed message 7 that fires 7300 ms later (7000 plus the 300 ms
             // offset); the handler decides whether that counts as a read timeout.
-            ConnectionHandler.SendEmptyMessageDelayed(MESSAGE_READ_TIMEOUT, 7000 + TIMEOUT_OFFSET);
+            ConnectionHandler.SendEmptyMessageDelayed(MESSAGE_READ_TIMEOUT, TIMEOUT_VALUE + TIMEOUT_OFFSET);
         }
 
         public override void Write(byte[] data)
@@ -151,7 +151,7 @@ namespace ShifterApp.Platforms.Android.UART
             _ModuleAPort.Send(data);
 
             ConnectionHandler.SendEmptyMessage(MESSAGE_WRITE);
-            ConnectionHandler.SendEmptyMessageDelayed(MESSAGE_READ_TIMEOUT, 7000 + TIMEOUT_OFFSET);
+            ConnectionHandler.SendEmptyMessageDelayed(MESSAGE_READ_TIMEOUT, TIMEOUT_VALUE + TIMEOUT_OFFSET);
         }
 
         public DeviceGroup GetUARTDevices()
