@@ -217,7 +217,7 @@ internal class MasterModuleManagerImpl
                         // Type 2 re-registers a channel already known to the selector with new
                         // interest ops; _PortMap is left as it is. A channel closed in the meantime
                         // is logged and skipped.
-                        case 2:
+                        case DaemonPort.ChangeRequest.CHANGEOPS:
                             try
                             {
                                 socketChannel.KeyFor(_Selector);
@@ -231,7 +231,7 @@ internal class MasterModuleManagerImpl
                             break;
                         // Type 1 registers a new channel and maps it to its port. A channel closed
                         // in the meantime is logged and left unmapped.
-                        case 1:
+                        case DaemonPort.ChangeRequest.REGISTER:
                             try
                             {
                                 socketChannel.Register(_Selector, pendingChange._Ops);
@@ -245,7 +245,7 @@ internal class MasterModuleManagerImpl
                             break;
                         // Type 3 only forgets the channel; its selection key is not cancelled
                         // here.
-                        case 3:
+                        case DaemonPort.ChangeRequest.DISCONNECT:
                             _PortMap.Remove(socketChannel);
                             break;
                     }
