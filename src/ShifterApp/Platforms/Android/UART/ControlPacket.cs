@@ -61,7 +61,7 @@ namespace ShifterApp.Platforms.Android.UART
 
         private byte[] Encode()
         {
-            byte[] encoded = new byte[120];
+            byte[] encoded = new byte[LENGTH];
             Arrays.Fill(encoded, 0);
             ByteBuffer buffer = ByteBuffer.Wrap(encoded);
             buffer.Order(ByteOrder.BigEndian);

@@ -187,13 +187,13 @@ namespace ShifterApp.Platforms.Android.UART
         /// </summary>
         private int GenerateFlags()
         {
-            int flags = _Spy ? 1 : 0;
-            flags |= 2;
+            int flags = _Spy ? SocketUartPacket.PKT_CONTROL_FLAG_SPY : 0;
+            flags |= SocketUartPacket.PKT_CONTROL_FLAG_DISABLE_RX;
             for (int i = 0; i < _Users.Size(); ++i)
             {
                 if (!_Users.ValueAt(i).IsRxDisabled())
                 {
-                    flags = flags & (~2);
+                    flags = flags & (~SocketUartPacket.PKT_CONTROL_FLAG_DISABLE_RX);
                     break;
                 }
             }

@@ -32,8 +32,8 @@ internal class SocketUartPacket
     /// </summary>
     public static ByteBuffer EncodeControl(string sn, int portNum, int flags)
     {
-        ByteBuffer byteBuffer = ByteBuffer.Wrap(new byte[120]);
-        byteBuffer = EncodeHeader(byteBuffer, 6, 120 - PKT_HEADER_SIZE);
+        ByteBuffer byteBuffer = ByteBuffer.Wrap(new byte[PKT_CONTROL_SIZE]);
+        byteBuffer = EncodeHeader(byteBuffer, PKT_TYPE_CONTROL, PKT_CONTROL_SIZE - PKT_HEADER_SIZE);
         // At most 31 characters are copied, so the 32-byte field always ends with a zero byte.
         // Each char is cut to its low byte, so text that is not ASCII is mangled.
         int num = Math.Min(sn.Length, 31);
@@ -62,7 +62,7 @@ internal class SocketUartPacket
     /// </summary>
     public static ByteBuffer EncodeData(short dataLength)
     {
-        return EncodeHeader(ByteBuffer.Wrap(new byte[PKT_HEADER_SIZE]), 1, dataLength);
+        return EncodeHeader(ByteBuffer.Wrap(new byte[PKT_HEADER_SIZE]), PKT_TYPE_DATA, dataLength);
     }
 
     private static ByteBuffer EncodeHeader(ByteBuffer bb, short type, short dataLength)
