@@ -223,8 +223,7 @@ namespace ShifterApp.Platforms.Android.UART
 
         public int Send(byte[] data)
         {
-            ByteBuffer bbData = ByteBuffer.Wrap(data);
-            return Send(bbData, true);
+            return Send(ByteBuffer.Wrap(data), true);
         }
         public int Send(ByteBuffer data)
         {

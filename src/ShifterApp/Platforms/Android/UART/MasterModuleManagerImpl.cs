@@ -47,8 +47,7 @@ internal class MasterModuleManagerImpl
             Log.Error(LOG_TAG, "Failed to open Selector: " + ex.StackTrace);
             throw new IllegalStateException("Failed to construct Selector!");
         }
-        System.Threading.ThreadStart start = Sniff;
-        _SniffingThread = new Thread(start);
+        _SniffingThread = new Thread(Sniff);
         _SniffingThread.Start();
         _Reconnector = new PortReconnector(this);
         _PortListener = new PortListener(this);

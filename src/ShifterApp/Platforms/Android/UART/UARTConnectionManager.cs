@@ -128,9 +128,7 @@ namespace ShifterApp.Platforms.Android.UART
             if (_ModuleAPort == null)
                 return;
 
-            byte[] encodedBytes = _TsipCodec.Encode(packet);
-
-            _ModuleAPort.Send(encodedBytes);
+            _ModuleAPort.Send(_TsipCodec.Encode(packet));
 
             // Message 3 reports an outgoing write to the UI handler; OnNewData sends 2 for
             // incoming data.
