@@ -261,11 +261,11 @@ internal class MasterModuleManagerImpl
                 // both call Wakeup so that neither waits here.
                 _Selector.Select();
             }
-            catch (Java.IO.IOException ex2)
+            catch (Java.IO.IOException ex)
             {
                 // A selector failure drops every port and then loops again; the reconnect timer
                 // may open them again later.
-                Log.Error(LOG_TAG, "sniff: " + ex2.StackTrace);
+                Log.Error(LOG_TAG, "sniff: " + ex.StackTrace);
                 Disconnect();
                 continue;
             }
@@ -279,7 +279,7 @@ internal class MasterModuleManagerImpl
 
                 // A key whose channel is not in _PortMap was never registered through a type 1
                 // change, or has been removed since.
-                if (!_PortMap.TryGetValue((SocketChannel)selectedKey.Channel(), out var value))
+                if (!_PortMap.TryGetValue((SocketChannel)selectedKey.Channel(), out var port))
                 {
                     Log.Warn(LOG_TAG, "Received a selection event for an unknown Port!!!");
                     continue;
@@ -287,11 +287,11 @@ internal class MasterModuleManagerImpl
 
                 // The channel is read before HandleKey, because handling may replace or clear it;
                 // the old channel is the one unmapped.
-                SocketChannel socketChannel2 = value.getSocketChannel();
-                if (value.HandleKey(selectedKey) != 0 && socketChannel2 != null)
+                SocketChannel socketChannel = port.getSocketChannel();
+                if (port.HandleKey(selectedKey) != 0 && socketChannel != null)
                 {
-                    Log.Warn(LOG_TAG, value.GetTag() + ": Error while handling port event");
-                    _PortMap.Remove(socketChannel2);
+                    Log.Warn(LOG_TAG, port.GetTag() + ": Error while handling port event");
+                    _PortMap.Remove(socketChannel);
                 }
             }
 
@@ -320,9 +320,9 @@ internal class MasterModuleManagerImpl
         {
         }
 
-        public PortReconnector(MasterModuleManagerImpl outter)
+        public PortReconnector(MasterModuleManagerImpl outer)
         {
-            _MasterModuleMgrImpl = outter;
+            _MasterModuleMgrImpl = outer;
             _Handler.PostDelayed(this, FREQUENCY);
         }
 
@@ -357,14 +357,14 @@ internal class MasterModuleManagerImpl
 
             // Ports are copied out under the locks, so Connect runs without holding _Ports or
             // _SpyPorts.
-            List<DaemonPort> list = new List<DaemonPort>();
+            List<DaemonPort> portsToConnect = new List<DaemonPort>();
             lock (_MasterModuleMgrImpl._Ports)
             {
                 foreach (DaemonPort port in _MasterModuleMgrImpl._Ports)
                 {
                     if (port.NeedsConnection())
                     {
-                        list.Add(port);
+                        portsToConnect.Add(port);
                     }
                 }
             }
@@ -375,16 +375,16 @@ internal class MasterModuleManagerImpl
                 {
                     if (spyPort.NeedsConnection())
                     {
-                        list.Add(spyPort);
+                        portsToConnect.Add(spyPort);
                     }
                 }
             }
 
-            foreach (DaemonPort item in list)
+            foreach (DaemonPort port in portsToConnect)
             {
-                if (item.Connect() != 0)
+                if (port.Connect() != 0)
                 {
-                    Log.Warn(LOG_TAG, "Failed to reconnect port " + item.GetTag());
+                    Log.Warn(LOG_TAG, "Failed to reconnect port " + port.GetTag());
                 }
             }
 
@@ -404,9 +404,9 @@ internal class MasterModuleManagerImpl
     {
         private MasterModuleManagerImpl _MasterModuleMgrImpl;
 
-        public PortListener(MasterModuleManagerImpl outter)
+        public PortListener(MasterModuleManagerImpl outer)
         {
-            _MasterModuleMgrImpl = outter;
+            _MasterModuleMgrImpl = outer;
         }
 
         /// <summary>
