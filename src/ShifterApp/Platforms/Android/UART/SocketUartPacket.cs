@@ -12,9 +12,9 @@ internal class SocketUartPacket
 
     private const int PKT_CONTROL_SIZE = 120;
 
-    private const int PKT_HEADER_START_SENTINAL = -1549434071;
+    private const int PKT_HEADER_START_SENTINEL = -1549434071;
 
-    private const int PKT_HEADER_END_SENTINAL = 1549434070;
+    private const int PKT_HEADER_END_SENTINEL = 1549434070;
 
     private const int PROTOCOL_VERSION_1 = -2039140351;
 
@@ -36,13 +36,13 @@ internal class SocketUartPacket
         byteBuffer = EncodeHeader(byteBuffer, PKT_TYPE_CONTROL, PKT_CONTROL_SIZE - PKT_HEADER_SIZE);
         // At most 31 characters are copied, so the 32-byte field always ends with a zero byte.
         // Each char is cut to its low byte, so text that is not ASCII is mangled.
-        int num = Math.Min(sn.Length, 31);
-        for (int i = 0; i < num; i++)
+        int snLength = Math.Min(sn.Length, 31);
+        for (int i = 0; i < snLength; i++)
         {
             byteBuffer.Put((sbyte)sn.ToCharArray()[i]);
         }
 
-        for (int j = num; j < 32; j++)
+        for (int j = snLength; j < 32; j++)
         {
             byteBuffer.Put((sbyte)0);
         }
@@ -68,11 +68,11 @@ internal class SocketUartPacket
     private static ByteBuffer EncodeHeader(ByteBuffer bb, short type, short dataLength)
     {
         bb.Order(ByteOrder.BigEndian);
-        bb.PutInt(PKT_HEADER_START_SENTINAL);
+        bb.PutInt(PKT_HEADER_START_SENTINEL);
         bb.PutInt(PROTOCOL_VERSION_1);
         bb.PutShort(type);
         bb.PutShort(dataLength);
-        bb.PutInt(PKT_HEADER_END_SENTINAL);
+        bb.PutInt(PKT_HEADER_END_SENTINEL);
         return bb;
     }
 }

@@ -41,8 +41,8 @@ internal class UARTConnectionHandler : Handler
             // being reported twice.
             case UARTConnectionManager.MESSAGE_READ_TIMEOUT:
                 {
-                    long num = Java.Lang.JavaSystem.CurrentTimeMillis() - MsgSentTime;
-                    if (MsgSentTime > 0 && num > UARTConnectionManager.TIMEOUT_VALUE)
+                    long elapsed = Java.Lang.JavaSystem.CurrentTimeMillis() - MsgSentTime;
+                    if (MsgSentTime > 0 && elapsed > UARTConnectionManager.TIMEOUT_VALUE)
                     {
                         UARTInterface.GetInstance().ReadTimeout();
                         MsgSentTime = 0L;
