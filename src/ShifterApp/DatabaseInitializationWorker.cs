@@ -199,19 +199,19 @@ namespace ShifterApp
         /// </summary>
         public static void InitPersistablesTables()
         {
-            foreach (var persitableItem in Persistables.Keys)
+            foreach (var tableName in Persistables.Keys)
             {
-                if (EquipmentDatabase.Instance.DoesTableExist(persitableItem) == false)
+                if (EquipmentDatabase.Instance.DoesTableExist(tableName) == false)
                 {
-                    EquipmentDatabase.Instance.CreateEnumTable(persitableItem);
+                    EquipmentDatabase.Instance.CreateEnumTable(tableName);
 
                     // Each member becomes a row of its integer value and name, e.g. a member with
                     // value 3 gives (3, ' Name'). The value is read as int, so the enum must use
                     // int as its underlying type.
-                    foreach (var item in Persistables[persitableItem].GetEnumValues().Cast<int>().ToArray())
+                    foreach (var value in Persistables[tableName].GetEnumValues().Cast<int>().ToArray())
                     {
-                        EquipmentDatabase.Instance.ExecuteScript("insert into " + persitableItem +
-                            " values ( " + item + " , ' " + Persistables[persitableItem].GetEnumName(item) + " ')");
+                        EquipmentDatabase.Instance.ExecuteScript("insert into " + tableName +
+                            " values ( " + value + " , ' " + Persistables[tableName].GetEnumName(value) + " ')");
                     }
                 }
             }

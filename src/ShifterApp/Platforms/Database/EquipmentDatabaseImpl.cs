@@ -68,9 +68,9 @@ namespace ShifterApp.Platforms.Database
       return 0;
     }
 
-    public int CreateEnumTable(string TableName)
+    public int CreateEnumTable(string tableName)
     {
-      return GetConnection().Execute("Create table " + TableName + " ( _id integer UNIQUE PRIMARY KEY, name string)");
+      return GetConnection().Execute("Create table " + tableName + " ( _id integer UNIQUE PRIMARY KEY, name string)");
     }
 
     private static void SetDatabaseToVersion(int version)
@@ -228,11 +228,11 @@ namespace ShifterApp.Platforms.Database
       }
     }
 
-    public void BeginTransaction(SQLiteConnection _db)
+    public void BeginTransaction(SQLiteConnection connection)
     {
       // Beginning while a transaction is open would fail, so the open one is reused.
-      if (!_db.IsInTransaction)
-        _db.BeginTransaction();
+      if (!connection.IsInTransaction)
+        connection.BeginTransaction();
     }
 
     public int Delete<T>(object pk)

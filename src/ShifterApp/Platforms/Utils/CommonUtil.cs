@@ -64,12 +64,12 @@ namespace ShifterApp.Platforms.Utils
 
             if(type!=null)
             {
-                string res=  type.Name + "_" + name;
+                string key=  type.Name + "_" + name;
 
-                if(ResourceLoader.Instance[res]== null)
+                if(ResourceLoader.Instance[key]== null)
                     label = name;
                 else
-                label= ResourceLoader.Instance[res];
+                label= ResourceLoader.Instance[key];
             }
 
             return label;
@@ -77,13 +77,13 @@ namespace ShifterApp.Platforms.Utils
 
         public string GetString(string name, string objects1 = null, string objects2 = null)
         {
-            Context c = global::Android.App.Application.Context;
+            Context context = global::Android.App.Application.Context;
             // GetIdentifier returns 0 for an unknown name, and then null is returned. objects1 and
             // objects2 fill the string's format arguments.
-            int x = c.Resources.GetIdentifier(name, "string", "com.brimeto.ag.toolbox");
-            if (x != 0)
+            int resourceId = context.Resources.GetIdentifier(name, "string", "com.brimeto.ag.toolbox");
+            if (resourceId != 0)
             {
-                return c.Resources.GetString(x, objects1, objects2);
+                return context.Resources.GetString(resourceId, objects1, objects2);
             }
             return null;
         }
@@ -91,16 +91,16 @@ namespace ShifterApp.Platforms.Utils
         public bool IsServiceRunning()
         {
             bool isServiceRunning = false;
-            Context c = global::Android.App.Application.Context;
+            Context context = global::Android.App.Application.Context;
 
-            var manager = (ActivityManager)c.GetSystemService(Context.ActivityService);
+            var manager = (ActivityManager)context.GetSystemService(Context.ActivityService);
             IList<ActivityManager.RunningServiceInfo> services = manager
                     .GetRunningServices(Int32.MaxValue);
             foreach (ActivityManager.RunningServiceInfo rsi in services)
             {
                 string serviceClassName = typeof(DatabaseService).Name;
 
-                if (rsi.Process == c.PackageName && rsi.Service.ClassName.EndsWith(serviceClassName))
+                if (rsi.Process == context.PackageName && rsi.Service.ClassName.EndsWith(serviceClassName))
                 {
                     isServiceRunning = true;
                     break;
@@ -134,15 +134,15 @@ namespace ShifterApp.Platforms.Utils
 
         public bool IsNotificationListener()
         {
-            bool x = false;
+            bool isListener = false;
 
             var listeners = NotificationManagerCompat.GetEnabledListenerPackages(global::Android.App.Application.Context);
             if (listeners.ToList().Contains(global::Android.App.Application.Context.PackageName))
             {
-                x = true;
+                isListener = true;
             }
 
-            return x;
+            return isListener;
         }
 
         /// <summary>
@@ -181,10 +181,10 @@ namespace ShifterApp.Platforms.Utils
 
         public int GetNumCameras()
         {
-            var c = global::Android.App.Application.Context;
+            var context = global::Android.App.Application.Context;
             var numCameras = 0;
             // Devices without the camera feature report 0 without asking the camera API.
-            if (c.PackageManager.HasSystemFeature(PackageManager.FeatureCamera))
+            if (context.PackageManager.HasSystemFeature(PackageManager.FeatureCamera))
             {
                 numCameras = global::Android.Hardware.Camera.NumberOfCameras;
             }
