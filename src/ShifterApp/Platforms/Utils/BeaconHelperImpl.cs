@@ -123,9 +123,9 @@ namespace ShifterApp.Platforms.Utils
             configuration[Constants.AdvInterval] = advInterval;
         }
 
-        public void SetAccRMSInterval(string rmsInerval)
+        public void SetAccRMSInterval(string rmsInterval)
         {
-            configuration[Constants.ACC_Satistics_RMS_Interval] = rmsInerval;
+            configuration[Constants.ACC_Satistics_RMS_Interval] = rmsInterval;
         }
 
         public void SetAccMinMaxInterval(string minmaxInterval)
@@ -133,14 +133,14 @@ namespace ShifterApp.Platforms.Utils
             configuration[Constants.ACC_Satistics_Min_Max_Interval] = minmaxInterval;
         }
 
-        public void SetAccMeterODR(string minmaxInterval)
+        public void SetAccMeterODR(string odr)
         {
-            configuration[Constants.ACC_ODR] = minmaxInterval;
+            configuration[Constants.ACC_ODR] = odr;
         }
 
-        public void SetAccMeterFS(string minmaxInterval)
+        public void SetAccMeterFS(string fullScale)
         {
-            configuration[Constants.ACC_FS] = minmaxInterval;
+            configuration[Constants.ACC_FS] = fullScale;
         }
 
         /// <summary>

@@ -45,7 +45,7 @@ namespace ShifterApp.Platforms.Utils
 
             // Assumes the current activity is MainActivity. Any other activity gives null and the
             // permission branch then throws.
-            MainActivity instance = Microsoft.Maui.ApplicationModel.Platform.CurrentActivity as MainActivity;
+            MainActivity activity = Microsoft.Maui.ApplicationModel.Platform.CurrentActivity as MainActivity;
             BluetoothInterface btInterface = BluetoothInterface.GetInstance();
 
             FileLoggerImp.Instance.LogAndFlush("Main activity Pair to Device Called "+ deviceInfo.GetDeviceName());
@@ -54,8 +54,8 @@ namespace ShifterApp.Platforms.Utils
                 // Without location permission the device is parked on the activity and request
                 // code 119 is sent. The connection is left to whoever handles that permission
                 // result.
-                instance.SetDeviceToConnect(deviceInfo);
-                PermissionsHelper.RequestPermissions(instance, PermissionsHelper.LocationPermission, 119);
+                activity.SetDeviceToConnect(deviceInfo);
+                PermissionsHelper.RequestPermissions(activity, PermissionsHelper.LocationPermission, 119);
                 return;
             }
             btInterface.ConnectToDevice(Microsoft.Maui.ApplicationModel.Platform.AppContext, deviceInfo);
@@ -91,12 +91,12 @@ namespace ShifterApp.Platforms.Utils
 
         public void TurnOnBluetooth()
         {
-            MainActivity instance = Microsoft.Maui.ApplicationModel.Platform.CurrentActivity as MainActivity;
+            MainActivity activity = Microsoft.Maui.ApplicationModel.Platform.CurrentActivity as MainActivity;
             // The state delegate goes to the activity before Bluetooth is turned on, so the
             // activity can report the outcome of the enable request.
-            instance.SetBluetoothStateDelegate(BluetoothInterface.GetInstance().GetBluetoothStateDelegate());
+            activity.SetBluetoothStateDelegate(BluetoothInterface.GetInstance().GetBluetoothStateDelegate());
             BluetoothInterface btInterface = BluetoothInterface.GetInstance();
-            btInterface.TurnOnBluetooth(instance);
+            btInterface.TurnOnBluetooth(activity);
         }
 
         public void CancelDiscovery()
@@ -119,14 +119,14 @@ namespace ShifterApp.Platforms.Utils
 
         public void RefreshDevicesFound()
         {
-            MainActivity instance = Microsoft.Maui.ApplicationModel.Platform.CurrentActivity as MainActivity;
+            MainActivity activity = Microsoft.Maui.ApplicationModel.Platform.CurrentActivity as MainActivity;
             BluetoothInterface btInterface = BluetoothInterface.GetInstance();
             // The permission request (code 111) does not stop the flow. The GPS check and the scan
             // below still run whether or not the permission is granted.
             if (!PermissionsHelper.IsPermissionsGranted(Microsoft.Maui.ApplicationModel.Platform.AppContext, PermissionsHelper.LocationPermission))
             {
                 // Request Location Permission
-                PermissionsHelper.RequestPermissions(instance, PermissionsHelper.LocationPermission, 111);
+                PermissionsHelper.RequestPermissions(activity, PermissionsHelper.LocationPermission, 111);
             }
             var manager = global::Android.Locations.LocationManager.FromContext(Microsoft.Maui.ApplicationModel.Platform.CurrentActivity as MainActivity);
 
@@ -143,7 +143,7 @@ namespace ShifterApp.Platforms.Utils
                 return;
             }
             // Reached only when the GPS provider is enabled.
-            btInterface.UpdateAvailableDevices(instance, true);
+            btInterface.UpdateAvailableDevices(activity, true);
         }
 
 
@@ -174,10 +174,10 @@ namespace ShifterApp.Platforms.Utils
             btInterface.SetBluetoothSearchDelegate(bluetoothSearchDelegate);
         }
 
-        public void SetUpdateFirmwareStateDelegate(System.Delegate updateFrimwareStateDelegate)
+        public void SetUpdateFirmwareStateDelegate(System.Delegate updateFirmwareStateDelegate)
         {
             BluetoothInterface btInterface = BluetoothInterface.GetInstance();
-            btInterface.SetUpdateFirmwareStateDelegate(updateFrimwareStateDelegate);
+            btInterface.SetUpdateFirmwareStateDelegate(updateFirmwareStateDelegate);
         }
 
        
