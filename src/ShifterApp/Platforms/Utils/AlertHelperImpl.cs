@@ -29,7 +29,7 @@ namespace ShifterApp.Platforms.Utils
         private Button btnForward;
         private Button btnBack;
         private LinearLayout forwardback;
-        private TextView text;
+        private TextView hintText;
         private EntryPopup popup;
 
         static AlertHelperImpl instance;
@@ -66,7 +66,7 @@ namespace ShifterApp.Platforms.Utils
                 // leaves that side without a button.
                 if (!string.IsNullOrEmpty(negativeActionText))
                 {
-                    builder.SetNegativeButton(negativeActionText, (sender, EventArgs) =>
+                    builder.SetNegativeButton(negativeActionText, (sender, args) =>
                     {
                         if (cancelOnAction)
                         {
@@ -80,7 +80,7 @@ namespace ShifterApp.Platforms.Utils
 
                 if (!string.IsNullOrEmpty(positiveActionText))
                 {
-                    builder.SetPositiveButton(positiveActionText, (sender, EventArgs) =>
+                    builder.SetPositiveButton(positiveActionText, (sender, args) =>
                     {
                         if (cancelOnAction)
                         {
@@ -122,7 +122,7 @@ namespace ShifterApp.Platforms.Utils
                 // The layout must contain textView1, number, btn_forward, btn_back and
                 // forwardBack, or the lookups below return null.
                 View view = LayoutInflater.From(Platform.CurrentActivity).Inflate(Resource.Layout.popup_number_for_back, null);
-                text = (view.FindViewById<TextView>(Resource.Id.textView1));
+                hintText = (view.FindViewById<TextView>(Resource.Id.textView1));
                 edit = view.FindViewById<EditText>(Resource.Id.number);
                 btnForward = view.FindViewById<Button>(Resource.Id.btn_forward);
                 btnBack = view.FindViewById<Button>(Resource.Id.btn_back);
@@ -155,7 +155,7 @@ namespace ShifterApp.Platforms.Utils
                 else if (popup.Style == EntryPopupStyle.NumberInput || popup.Style == EntryPopupStyle.NumberForwardBackInput || popup.Style == EntryPopupStyle.NumberLeftRightInput)
                 {
                     this.popup = popup;
-                    text.Visibility = ViewStates.Visible;
+                    hintText.Visibility = ViewStates.Visible;
 
                     // popup.Text must parse as a number in the current culture, or the conversion
                     // throws inside the main-thread callback.
@@ -214,7 +214,7 @@ namespace ShifterApp.Platforms.Utils
                     }                       
 
                     
-                    text.Text = ResourceLoader.Instance["enter_a_value_between"] + " " + string.Format("{0:0.00}", popup.MinValue) + " "
+                    hintText.Text = ResourceLoader.Instance["enter_a_value_between"] + " " + string.Format("{0:0.00}", popup.MinValue) + " "
                         + ResourceLoader.Instance["and"] + " " + string.Format("{0:0.00}", popup.MaxValue) + " " + popup.Unit;
                 }
                 else
@@ -225,8 +225,8 @@ namespace ShifterApp.Platforms.Utils
                 // SubText, when set, replaces the range hint written above.
                 if (popup.SubText != null)
                 {
-                    text.Text = popup.SubText;
-                    text.Visibility = ViewStates.Visible;
+                    hintText.Text = popup.SubText;
+                    hintText.Visibility = ViewStates.Visible;
                 }
             });
         }
@@ -235,15 +235,15 @@ namespace ShifterApp.Platforms.Utils
         /// A minus is added only when the back/left button is selected. Views start unselected, and
         /// only the direction styles change this.
         /// </summary>
-        private string GetText(string editext)
+        private string GetText(string editText)
         {
             string text = "";
             if ((btnBack != null) && (btnBack.Selected))
             {
-                text = "-" + editext;
+                text = "-" + editText;
             } else
             {
-                text = editext;
+                text = editText;
             }
 
             return text;
@@ -264,11 +264,11 @@ namespace ShifterApp.Platforms.Utils
                 alert = alertDialog;
             }
 
-            public void OnTextChanged(Java.Lang.ICharSequence dest, int start, int before, int count)
+            public void OnTextChanged(Java.Lang.ICharSequence text, int start, int before, int count)
             {
                 try
                 {
-                    string value = dest.ToString();
+                    string value = text.ToString();
                     double number = double.PositiveInfinity;
 
                     try

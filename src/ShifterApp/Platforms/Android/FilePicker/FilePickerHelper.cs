@@ -133,11 +133,11 @@ namespace ShifterApp.Platforms.Android.FilePicker
             {
                 try
                 {
-                    Intent i = new Intent();
-                    i.SetAction(Intent.ActionOpenDocument);
-                    i.AddCategory(Intent.CategoryOpenable);
-                    i.SetType("image/*");   //sets MIME to Image
-                    activity.StartActivityForResult(i, requestCode);
+                    Intent intent = new Intent();
+                    intent.SetAction(Intent.ActionOpenDocument);
+                    intent.AddCategory(Intent.CategoryOpenable);
+                    intent.SetType("image/*");   //sets MIME to Image
+                    activity.StartActivityForResult(intent, requestCode);
                 }
                 catch (System.Exception e)
                 {
@@ -234,19 +234,19 @@ namespace ShifterApp.Platforms.Android.FilePicker
                 String desiredExtn = GetDesiredExtension(requestCode);
                 if (AP_CONFIG_FILE_EXT.Equals(desiredExtn))
                 {
-                    Uri uriFileName = data.Data;
-                    if (!isValidFileName(uriFileName, activity))
+                    Uri fileUri = data.Data;
+                    if (!isValidFileName(fileUri, activity))
                     {
                         // The picker has already created the document, so a rejected name is
                         // removed again rather than left behind as an empty file. After the toast
                         // the method falls through and completes the task with null.
-                        bool isDeleted = DocumentsContract.DeleteDocument(Microsoft.Maui.ApplicationModel.Platform.AppContext.ContentResolver, uriFileName);
+                        bool isDeleted = DocumentsContract.DeleteDocument(Microsoft.Maui.ApplicationModel.Platform.AppContext.ContentResolver, fileUri);
                         FileLoggerImp.Instance.LogAndFlush("Is the file deleted : " + isDeleted);
                         AlertUtil.Instance.ShowToast(ResourceLoader.Instance["invalid_file_name"]);
                     }
                     else
                     {
-                        PickedFileTaskCompletion?.TrySetResult(new PickedItemDetails((string)uriFileName));
+                        PickedFileTaskCompletion?.TrySetResult(new PickedItemDetails((string)fileUri));
                         PickedFileTaskCompletion = null;
                         return;
                     }
@@ -283,10 +283,10 @@ namespace ShifterApp.Platforms.Android.FilePicker
             if (cursor == null)
                 return null;
             int nameIndex = cursor.GetColumnIndex(IOpenableColumns.DisplayName);
-            int mbSize = cursor.GetColumnIndex(IOpenableColumns.Size);
+            int sizeIndex = cursor.GetColumnIndex(IOpenableColumns.Size);
             cursor.MoveToFirst();
             String fileName = cursor.GetString(nameIndex);
-            double fileSize = FileUtil.Instance.ConvertBytesToMegabytes(cursor.GetLong(mbSize));
+            double fileSize = FileUtil.Instance.ConvertBytesToMegabytes(cursor.GetLong(sizeIndex));
             cursor.Close();
             return new PickedItemDetails(fileUri, fileSize, fileName);
         }
@@ -299,7 +299,7 @@ namespace ShifterApp.Platforms.Android.FilePicker
         private bool isValidFileName(Uri data, global::Android.App.Activity activity)
         {
             String requiredExt = "." + AP_CONFIG_FILE_EXT;
-            Regex sWhitespace = new Regex(@"^[a-zA-Z0-9\.\-_ ]+$");
+            Regex validNamePattern = new Regex(@"^[a-zA-Z0-9\.\-_ ]+$");
             var cursor = activity.ContentResolver.Query(data, null, null, null, null);
             if (cursor != null && cursor.MoveToFirst())
             {
@@ -308,7 +308,7 @@ namespace ShifterApp.Platforms.Android.FilePicker
                 if (!String.IsNullOrEmpty(fileName) &&
                     fileName.EndsWith(requiredExt) &&
                     !fileName.Equals(requiredExt) &&
-                    sWhitespace.IsMatch(fileName))
+                    validNamePattern.IsMatch(fileName))
                 {
                     return true;
                 }
