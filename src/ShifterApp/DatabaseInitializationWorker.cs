@@ -88,7 +88,7 @@ namespace ShifterApp
 
             // Channels exist only from API 26; on older releases the channel id passed to the
             // builder is ignored.
-            if ((int)Build.VERSION.SdkInt >= 26)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
             {
                 var channel = new NotificationChannel(channelId, ResourceLoader.Instance["notification_text"], NotificationImportance.High);
                 if (notificationManager != null)
@@ -101,7 +101,7 @@ namespace ShifterApp
             bigTextStyle.BigText(ResourceLoader.Instance["notification_text"]);
 
             var builder = new NotificationCompat.Builder(ApplicationContext, channelId);
-            if ((int)Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 builder.SetSmallIcon(2131165361);
                 builder.SetColor(0x437B);

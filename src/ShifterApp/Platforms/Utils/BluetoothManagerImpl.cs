@@ -55,7 +55,7 @@ namespace ShifterApp.Platforms.Utils
                 // code 119 is sent. The connection is left to whoever handles that permission
                 // result.
                 activity.SetDeviceToConnect(deviceInfo);
-                PermissionsHelper.RequestPermissions(activity, PermissionsHelper.LocationPermission, 119);
+                PermissionsHelper.RequestPermissions(activity, PermissionsHelper.LocationPermission, (int)PermissionsHelper.PermissionRequests.REQUEST_BLUETOOTH_CONNECT);
                 return;
             }
             btInterface.ConnectToDevice(Microsoft.Maui.ApplicationModel.Platform.AppContext, deviceInfo);
@@ -126,7 +126,7 @@ namespace ShifterApp.Platforms.Utils
             if (!PermissionsHelper.IsPermissionsGranted(Microsoft.Maui.ApplicationModel.Platform.AppContext, PermissionsHelper.LocationPermission))
             {
                 // Request Location Permission
-                PermissionsHelper.RequestPermissions(activity, PermissionsHelper.LocationPermission, 111);
+                PermissionsHelper.RequestPermissions(activity, PermissionsHelper.LocationPermission, (int)PermissionsHelper.PermissionRequests.REQUEST_LOCATION_PERMISSION_TO_SEARCH);
             }
             var manager = global::Android.Locations.LocationManager.FromContext(Microsoft.Maui.ApplicationModel.Platform.CurrentActivity as MainActivity);
 

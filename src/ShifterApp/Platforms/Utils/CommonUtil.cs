@@ -326,7 +326,7 @@ namespace ShifterApp.Platforms.Utils
             }
             else
             {
-                PermissionsHelper.RequestPermissions(Platform.CurrentActivity, PermissionsHelper.CameraPermission, 115, CameraPermissionDelegate);
+                PermissionsHelper.RequestPermissions(Platform.CurrentActivity, PermissionsHelper.CameraPermission, (int)PermissionsHelper.PermissionRequests.REQUEST_PERMISSION_CAMERA, CameraPermissionDelegate);
             }
 
         }
