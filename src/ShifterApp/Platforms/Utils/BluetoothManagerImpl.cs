@@ -63,14 +63,12 @@ namespace ShifterApp.Platforms.Utils
 
         public void DisconnectDevice()
         {
-            BluetoothInterface btInterface = BluetoothInterface.GetInstance();
-            btInterface.DisconnectDevice();
+            BluetoothInterface.GetInstance().DisconnectDevice();
         }
 
         public void RequestDiscoverable(int timeoutInSeconds)
         {
-            BluetoothInterface btInterface = BluetoothInterface.GetInstance();
-            btInterface.RequestDiscoverable(Microsoft.Maui.ApplicationModel.Platform.CurrentActivity, timeoutInSeconds);
+            BluetoothInterface.GetInstance().RequestDiscoverable(Microsoft.Maui.ApplicationModel.Platform.CurrentActivity, timeoutInSeconds);
         }
 
         public DeviceGroup GetDevicesFound()
@@ -85,8 +83,7 @@ namespace ShifterApp.Platforms.Utils
 
         public void TurnOffBluetooth()
         {
-            BluetoothInterface btInterface = BluetoothInterface.GetInstance();
-            btInterface.TurnOffBluetooth();
+            BluetoothInterface.GetInstance().TurnOffBluetooth();
         }
 
         public void TurnOnBluetooth()
@@ -95,8 +92,7 @@ namespace ShifterApp.Platforms.Utils
             // The state delegate goes to the activity before Bluetooth is turned on, so the
             // activity can report the outcome of the enable request.
             activity.SetBluetoothStateDelegate(BluetoothInterface.GetInstance().GetBluetoothStateDelegate());
-            BluetoothInterface btInterface = BluetoothInterface.GetInstance();
-            btInterface.TurnOnBluetooth(activity);
+            BluetoothInterface.GetInstance().TurnOnBluetooth(activity);
         }
 
         public void CancelDiscovery()
@@ -113,8 +109,7 @@ namespace ShifterApp.Platforms.Utils
 
         public void RefreshPairedDevices()
         {
-            BluetoothInterface btInterface = BluetoothInterface.GetInstance();
-            btInterface.UpdatePairedDevices();
+            BluetoothInterface.GetInstance().UpdatePairedDevices();
         }
 
         public void RefreshDevicesFound()
@@ -158,26 +153,22 @@ namespace ShifterApp.Platforms.Utils
         public ConnectionInfo GetConnectionState()
         {
             // Returns a new default ConnectionInfo on every call, not the live link state.
-            ConnectionInfo connectionInfo = new ConnectionInfo();
-            return connectionInfo;
+            return new ConnectionInfo();
         }
 
         public void SetBluetoothStateDelegate(System.Delegate bluetoothStateDelegate)
         {
-            BluetoothInterface btInterface = BluetoothInterface.GetInstance();
-            btInterface.SetBluetoothStateDelegate(bluetoothStateDelegate);
+            BluetoothInterface.GetInstance().SetBluetoothStateDelegate(bluetoothStateDelegate);
         }
 
         public void SetBluetoothSearchDelegate(System.Delegate bluetoothSearchDelegate)
         {
-            BluetoothInterface btInterface = BluetoothInterface.GetInstance();
-            btInterface.SetBluetoothSearchDelegate(bluetoothSearchDelegate);
+            BluetoothInterface.GetInstance().SetBluetoothSearchDelegate(bluetoothSearchDelegate);
         }
 
         public void SetUpdateFirmwareStateDelegate(System.Delegate updateFirmwareStateDelegate)
         {
-            BluetoothInterface btInterface = BluetoothInterface.GetInstance();
-            btInterface.SetUpdateFirmwareStateDelegate(updateFirmwareStateDelegate);
+            BluetoothInterface.GetInstance().SetUpdateFirmwareStateDelegate(updateFirmwareStateDelegate);
         }
 
        
@@ -194,8 +185,7 @@ namespace ShifterApp.Platforms.Utils
         {
             // Declining GPS is treated as the end of discovery, so search listeners can stop
             // waiting.
-            BluetoothInterface btInterface = BluetoothInterface.GetInstance();
-            btInterface.BluetoothDiscoveryFinished();
+            BluetoothInterface.GetInstance().BluetoothDiscoveryFinished();
         }
 
         /// <summary>

@@ -34,9 +34,7 @@ namespace ShifterApp.Platforms.Utils
                 return;
             }
 
-            DeviceType deviceType = selectedDevice._DeviceType;
-
-            switch (deviceType)
+            switch (selectedDevice._DeviceType)
             {
                 case DeviceType.BLUETOOTH_DEVICE:
 
@@ -68,12 +66,10 @@ namespace ShifterApp.Platforms.Utils
         {
             // Both interfaces get the same delegate, so state changes are reported whichever route
             // is active later.
-            UARTInterface ui = UARTInterface.GetInstance();
-            ui.SetConnectionStateDelegate(connectionStateDelegate);
+            UARTInterface.GetInstance().SetConnectionStateDelegate(connectionStateDelegate);
 
 
-            BluetoothInterface btInterface = BluetoothInterface.GetInstance();
-            btInterface.SetConnectionStateDelegate(connectionStateDelegate);
+            BluetoothInterface.GetInstance().SetConnectionStateDelegate(connectionStateDelegate);
         }
 
         public DeviceModel? GetSelectedDevice()

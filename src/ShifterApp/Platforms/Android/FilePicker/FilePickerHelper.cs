@@ -183,7 +183,6 @@ namespace ShifterApp.Platforms.Android.FilePicker
                         break;
                 }
                 intent.SetType("*/*");
-                PackageManager packageManager = Microsoft.Maui.ApplicationModel.Platform.AppContext.PackageManager;
                 try
                 {
                     activity.StartActivityForResult(intent, requestCode);

@@ -135,7 +135,6 @@ namespace ShifterApp.Platforms.Android.Helpers
             // versions return true.
             if (Build.VERSION.SdkInt >= BuildVersionCodes.S)
             {
-                var activity = Microsoft.Maui.ApplicationModel.Platform.CurrentActivity;
                 return IsPermissionsGranted(Microsoft.Maui.ApplicationModel.Platform.CurrentActivity, BluetoothPermission);
             }
             return true;
