@@ -330,7 +330,7 @@ namespace ShifterApp.Platforms.Android.FilePicker
         private long GetFileSize(Uri uri, global::Android.App.Activity activity)
         {
             using ParcelFileDescriptor? parcelFileDescriptor = activity.ContentResolver.OpenFileDescriptor(uri, "r");
-            return (long)parcelFileDescriptor.StatSize;
+            return parcelFileDescriptor.StatSize;
         }
 
         private String GetPath(Uri uri, global::Android.App.Activity activity)
