@@ -88,7 +88,7 @@ namespace ShifterApp
 
             // Channels exist only from API 26; on older releases the channel id passed to the
             // builder is ignored.
-            if ((int)Build.VERSION.SdkInt >= 26)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
             {
                 var channel = new NotificationChannel(channelId, ResourceLoader.Instance["notification_text"], NotificationImportance.High);
                 if (notificationManager != null)
@@ -101,7 +101,7 @@ namespace ShifterApp
             bigTextStyle.BigText(ResourceLoader.Instance["notification_text"]);
 
             var builder = new NotificationCompat.Builder(ApplicationContext, channelId);
-            if ((int)Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 builder.SetSmallIcon(2131165361);
                 builder.SetColor(0x437B);
@@ -199,19 +199,19 @@ namespace ShifterApp
         /// </summary>
         public static void InitPersistablesTables()
         {
-            foreach (var persitableItem in Persistables.Keys)
+            foreach (var tableName in Persistables.Keys)
             {
-                if (EquipmentDatabase.Instance.DoesTableExist(persitableItem) == false)
+                if (EquipmentDatabase.Instance.DoesTableExist(tableName) == false)
                 {
-                    EquipmentDatabase.Instance.CreateEnumTable(persitableItem);
+                    EquipmentDatabase.Instance.CreateEnumTable(tableName);
 
                     // Each member becomes a row of its integer value and name, e.g. a member with
                     // value 3 gives (3, ' Name'). The value is read as int, so the enum must use
                     // int as its underlying type.
-                    foreach (var item in Persistables[persitableItem].GetEnumValues().Cast<int>().ToArray())
+                    foreach (var value in Persistables[tableName].GetEnumValues().Cast<int>().ToArray())
                     {
-                        EquipmentDatabase.Instance.ExecuteScript("insert into " + persitableItem +
-                            " values ( " + item + " , ' " + Persistables[persitableItem].GetEnumName(item) + " ')");
+                        EquipmentDatabase.Instance.ExecuteScript("insert into " + tableName +
+                            " values ( " + value + " , ' " + Persistables[tableName].GetEnumName(value) + " ')");
                     }
                 }
             }

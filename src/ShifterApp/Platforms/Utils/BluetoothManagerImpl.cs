@@ -45,7 +45,7 @@ namespace ShifterApp.Platforms.Utils
 
             // Assumes the current activity is MainActivity. Any other activity gives null and the
             // permission branch then throws.
-            MainActivity instance = Microsoft.Maui.ApplicationModel.Platform.CurrentActivity as MainActivity;
+            MainActivity activity = Microsoft.Maui.ApplicationModel.Platform.CurrentActivity as MainActivity;
             BluetoothInterface btInterface = BluetoothInterface.GetInstance();
 
             FileLoggerImp.Instance.LogAndFlush("Main activity Pair to Device Called "+ deviceInfo.GetDeviceName());
@@ -54,8 +54,8 @@ namespace ShifterApp.Platforms.Utils
                 // Without location permission the device is parked on the activity and request
                 // code 119 is sent. The connection is left to whoever handles that permission
                 // result.
-                instance.SetDeviceToConnect(deviceInfo);
-                PermissionsHelper.RequestPermissions(instance, PermissionsHelper.LocationPermission, 119);
+                activity.SetDeviceToConnect(deviceInfo);
+                PermissionsHelper.RequestPermissions(activity, PermissionsHelper.LocationPermission, (int)PermissionsHelper.PermissionRequests.REQUEST_BLUETOOTH_CONNECT);
                 return;
             }
             btInterface.ConnectToDevice(Microsoft.Maui.ApplicationModel.Platform.AppContext, deviceInfo);
@@ -63,14 +63,12 @@ namespace ShifterApp.Platforms.Utils
 
         public void DisconnectDevice()
         {
-            BluetoothInterface btInterface = BluetoothInterface.GetInstance();
-            btInterface.DisconnectDevice();
+            BluetoothInterface.GetInstance().DisconnectDevice();
         }
 
         public void RequestDiscoverable(int timeoutInSeconds)
         {
-            BluetoothInterface btInterface = BluetoothInterface.GetInstance();
-            btInterface.RequestDiscoverable(Microsoft.Maui.ApplicationModel.Platform.CurrentActivity, timeoutInSeconds);
+            BluetoothInterface.GetInstance().RequestDiscoverable(Microsoft.Maui.ApplicationModel.Platform.CurrentActivity, timeoutInSeconds);
         }
 
         public DeviceGroup GetDevicesFound()
@@ -85,18 +83,16 @@ namespace ShifterApp.Platforms.Utils
 
         public void TurnOffBluetooth()
         {
-            BluetoothInterface btInterface = BluetoothInterface.GetInstance();
-            btInterface.TurnOffBluetooth();
+            BluetoothInterface.GetInstance().TurnOffBluetooth();
         }
 
         public void TurnOnBluetooth()
         {
-            MainActivity instance = Microsoft.Maui.ApplicationModel.Platform.CurrentActivity as MainActivity;
+            MainActivity activity = Microsoft.Maui.ApplicationModel.Platform.CurrentActivity as MainActivity;
             // The state delegate goes to the activity before Bluetooth is turned on, so the
             // activity can report the outcome of the enable request.
-            instance.SetBluetoothStateDelegate(BluetoothInterface.GetInstance().GetBluetoothStateDelegate());
-            BluetoothInterface btInterface = BluetoothInterface.GetInstance();
-            btInterface.TurnOnBluetooth(instance);
+            activity.SetBluetoothStateDelegate(BluetoothInterface.GetInstance().GetBluetoothStateDelegate());
+            BluetoothInterface.GetInstance().TurnOnBluetooth(activity);
         }
 
         public void CancelDiscovery()
@@ -113,20 +109,19 @@ namespace ShifterApp.Platforms.Utils
 
         public void RefreshPairedDevices()
         {
-            BluetoothInterface btInterface = BluetoothInterface.GetInstance();
-            btInterface.UpdatePairedDevices();
+            BluetoothInterface.GetInstance().UpdatePairedDevices();
         }
 
         public void RefreshDevicesFound()
         {
-            MainActivity instance = Microsoft.Maui.ApplicationModel.Platform.CurrentActivity as MainActivity;
+            MainActivity activity = Microsoft.Maui.ApplicationModel.Platform.CurrentActivity as MainActivity;
             BluetoothInterface btInterface = BluetoothInterface.GetInstance();
             // The permission request (code 111) does not stop the flow. The GPS check and the scan
             // below still run whether or not the permission is granted.
             if (!PermissionsHelper.IsPermissionsGranted(Microsoft.Maui.ApplicationModel.Platform.AppContext, PermissionsHelper.LocationPermission))
             {
                 // Request Location Permission
-                PermissionsHelper.RequestPermissions(instance, PermissionsHelper.LocationPermission, 111);
+                PermissionsHelper.RequestPermissions(activity, PermissionsHelper.LocationPermission, (int)PermissionsHelper.PermissionRequests.REQUEST_LOCATION_PERMISSION_TO_SEARCH);
             }
             var manager = global::Android.Locations.LocationManager.FromContext(Microsoft.Maui.ApplicationModel.Platform.CurrentActivity as MainActivity);
 
@@ -143,7 +138,7 @@ namespace ShifterApp.Platforms.Utils
                 return;
             }
             // Reached only when the GPS provider is enabled.
-            btInterface.UpdateAvailableDevices(instance, true);
+            btInterface.UpdateAvailableDevices(activity, true);
         }
 
 
@@ -158,26 +153,22 @@ namespace ShifterApp.Platforms.Utils
         public ConnectionInfo GetConnectionState()
         {
             // Returns a new default ConnectionInfo on every call, not the live link state.
-            ConnectionInfo connectionInfo = new ConnectionInfo();
-            return connectionInfo;
+            return new ConnectionInfo();
         }
 
         public void SetBluetoothStateDelegate(System.Delegate bluetoothStateDelegate)
         {
-            BluetoothInterface btInterface = BluetoothInterface.GetInstance();
-            btInterface.SetBluetoothStateDelegate(bluetoothStateDelegate);
+            BluetoothInterface.GetInstance().SetBluetoothStateDelegate(bluetoothStateDelegate);
         }
 
         public void SetBluetoothSearchDelegate(System.Delegate bluetoothSearchDelegate)
         {
-            BluetoothInterface btInterface = BluetoothInterface.GetInstance();
-            btInterface.SetBluetoothSearchDelegate(bluetoothSearchDelegate);
+            BluetoothInterface.GetInstance().SetBluetoothSearchDelegate(bluetoothSearchDelegate);
         }
 
         public void SetUpdateFirmwareStateDelegate(System.Delegate updateFirmwareStateDelegate)
         {
-            BluetoothInterface btInterface = BluetoothInterface.GetInstance();
-            btInterface.SetUpdateFirmwareStateDelegate(updateFirmwareStateDelegate);
+            BluetoothInterface.GetInstance().SetUpdateFirmwareStateDelegate(updateFirmwareStateDelegate);
         }
 
        
@@ -194,8 +185,7 @@ namespace ShifterApp.Platforms.Utils
         {
             // Declining GPS is treated as the end of discovery, so search listeners can stop
             // waiting.
-            BluetoothInterface btInterface = BluetoothInterface.GetInstance();
-            btInterface.BluetoothDiscoveryFinished();
+            BluetoothInterface.GetInstance().BluetoothDiscoveryFinished();
         }
 
         /// <summary>
