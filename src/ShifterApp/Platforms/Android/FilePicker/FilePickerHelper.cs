@@ -312,7 +312,8 @@ namespace ShifterApp.Platforms.Android.FilePicker
                     return true;
                 }
             }
-            cursor?.Close();
+            else
+                cursor?.Close();
             return false;
         }
 
