@@ -148,7 +148,9 @@ public class DeviceTests
         foreach (var (row, page) in new[] { ("Licences", "LicensesPage"), ("Autopilot", "APConfigPage"), ("Vehicles", "VehicleListPage"),
                      ("Update firmware", "UpdatePage"), ("Remote display", "RDIPage") })
         {
-            Assert.Contains("== " + page, rig.Send("tap " + row));
+            // A page blocks back while it waits for the controller (the remote display's first screen comes after
+            // half a second): wait until it is no longer busy, as a user would.
+            Assert.Contains("== " + page, rig.Phone.Until("tap " + row, @"^(?![\s\S]*\(busy\))"));
             Assert.Contains("== DeviceDetailsPage", rig.Send("back"));
         }
     }
