@@ -142,7 +142,8 @@ public class AutopilotTests
         phone.Send("wait 1");
         Assert.Equal(held, controller.AutocalProgress);
 
-        screen = phone.Send("tap StartOver");
+        // A reading asked for before the start over may still come back: the bar shows 0% once the next one has.
+        screen = phone.Until("tap StartOver", "progress 0%");
         Assert.Equal("0", controller.AutocalState);
         Assert.Equal(0, controller.AutocalProgress);
         Assert.Contains("N/A  #Status", screen);
