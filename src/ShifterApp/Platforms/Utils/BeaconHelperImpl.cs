@@ -133,14 +133,14 @@ namespace ShifterApp.Platforms.Utils
             configuration[Constants.ACC_Statistics_Min_Max_Interval] = minmaxInterval;
         }
 
-        public void SetAccMeterODR(string odr)
+        public void SetAccMeterODR(string meterOdr)
         {
-            configuration[Constants.ACC_ODR] = odr;
+            configuration[Constants.ACC_ODR] = meterOdr;
         }
 
-        public void SetAccMeterFS(string fullScale)
+        public void SetAccMeterFS(string meterFs)
         {
-            configuration[Constants.ACC_FS] = fullScale;
+            configuration[Constants.ACC_FS] = meterFs;
         }
 
         /// <summary>
